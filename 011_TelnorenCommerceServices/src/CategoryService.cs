@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using System.Linq;
+using Telnoren.Commerce.Categories;
+using Telnoren.Commerce.Contexts.Categories;
+using Telnoren.Commerce.Products;
+using Telnoren.Commerce.Contexts.Products;
+using Telnoren.Connect;
+
+namespace Telnoren.Commerce.Services
+{
+    public class CategoryService : ServiceBase
+    {
+        
+        /// <summary>
+        /// Categories visible to the current actor, as cast to IVistor.
+        /// </summary>
+        public IEnumerable<ICategory> GetAllCategories()
+        {
+            return Telnoren.Commerce.Contexts.Categories.VistorBehavior
+                               .QueryCategories((IVistor)Actor);
+        }
+
+
+        /// <summary>
+        /// Uses the first product visible to the actor whose Id matches, and returns that product's
+        /// categories.
+        /// </summary>
+        public IEnumerable<ICategory> GetCategoriesByProductId(int id)
+        {
+            return Telnoren.Commerce.Contexts.Products.VistorBehavior
+                               .QueryProducts((IVistor)Actor).Where(i=>i.Id == id).FirstOrDefault().Categories;
+        }
+
+    }
+}

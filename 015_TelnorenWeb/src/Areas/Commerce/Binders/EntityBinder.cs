@@ -1,0 +1,58 @@
+using System;
+using Telnoren.IoC;
+using System.Linq;
+using System.Web.Mvc;
+
+namespace Telnoren.Web.Areas.Commerce.Binders
+{
+    /// <summary>
+    /// Model binder that creates models through the IoC container and leaves properties named in
+    /// SkipProperties unbound.
+    /// </summary>
+    public class EntityBinder : DefaultModelBinder
+    {
+        /// <summary>
+        /// Overridden by subclasses to list property names to leave untouched; the base list is
+        /// empty, so everything binds.
+        /// </summary>
+        protected virtual string[] SkipProperties
+        {
+            get
+            {
+                return new string[] { };
+            }
+        }
+        protected override object CreateModel(ControllerContext controllerContext, ModelBindingContext bindingContext, Type modelType)
+        {
+            // Falls back to the default creation when the container returns null for the type.
+            var model = ObjectContainer.CreateInstance(modelType);
+            if (model == null)
+            {
+                return base.CreateModel(controllerContext, bindingContext, modelType);
+            }
+            return model;
+        }
+
+        protected override void BindProperty(ControllerContext controllerContext, ModelBindingContext bindingContext, System.ComponentModel.PropertyDescriptor propertyDescriptor)
+        {
+            // Compared by DisplayName, so a display-name attribute on a property changes which
+            // name has to be listed.
+            if (!SkipProperties.Contains(propertyDescriptor.DisplayName))
+            {
+                base.BindProperty(controllerContext, bindingContext, propertyDescriptor);
+            }
+        }
+
+        /// <summary>
+        /// Also checked here so a value reaching SetProperty by another path still leaves a skipped
+        /// property unchanged.
+        /// </summary>
+        protected override void SetProperty(ControllerContext controllerContext, ModelBindingContext bindingContext, System.ComponentModel.PropertyDescriptor propertyDescriptor, object value)
+        {
+            if (!SkipProperties.Contains(propertyDescriptor.DisplayName))
+            {
+                base.SetProperty(controllerContext, bindingContext, propertyDescriptor, value);
+            }
+        }
+    }
+}
