@@ -1,0 +1,9 @@
+namespace Telnoren.HtmlFunc.Providers
+{
+    /// <summary>
+    /// The body element.
+    /// </summary>
+    public interface IBodyTag : INode
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Telnoren.HtmlFunc.Providers
+{
+    /// <summary>
+    /// The html element.
+    /// </summary>
+    public interface IHtmlTag : INode
+    {
+    }
+}

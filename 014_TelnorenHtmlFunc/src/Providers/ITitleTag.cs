@@ -1,0 +1,9 @@
+namespace Telnoren.HtmlFunc.Providers
+{
+    /// <summary>
+    /// The title element.
+    /// </summary>
+    public interface ITitleTag : INode
+    {
+    }
+}
