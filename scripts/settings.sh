@@ -1,0 +1,4 @@
+# Settings shared by the scripts. Each one can be set in the environment instead.
+DB_HOST="${DB_HOST:-127.0.0.1}"
+DB_PORT="${DB_PORT:-5544}"
+DB_NAME="${DB_NAME:-telnoren}"
