@@ -162,8 +162,8 @@ namespace Telnoren.CMS.SiteConverter.Winform
                 }
                 else
                 {
-                    // The encoding decides how entry names are stored in the temporary zip.
-                    using (var zipFile = new Ionic.Zip.ZipFile(encoding))
+                    // Entry names are stored as UTF-8; the encoding is for the content only.
+                    using (var zipFile = new Ionic.Zip.ZipFile(Encoding.UTF8))
                     {
                         zipFile.AddFiles(Directory.GetFiles(txtInput.Text, "*", SearchOption.AllDirectories));
                         zipFile.Save(memoryStream);

@@ -27,7 +27,7 @@ namespace Telnoren.CMS.SiteConverter
 
         #region Static fields
 
-        private static List<IDirectoryMap> DirectoryMap = new List<IDirectoryMap>();
+        internal static List<IDirectoryMap> DirectoryMap = new List<IDirectoryMap>();
 
         /// <summary>
         /// A DirectoryMap.xml file on disk overrides the embedded default. The map is loaded once
@@ -134,10 +134,13 @@ namespace Telnoren.CMS.SiteConverter
             {
                 parser.PositionParser.Parse(item);
             }
-            // The title is stored only when present. It must be set before PageSettingParser and
-            // LayoutParser, which run last.
+            // The title is stored only when present, and cleared otherwise, as the context is
+            // shared by all pages. It must be set before PageSettingParser and LayoutParser, which
+            // run last.
             if (analyseResult.TitleTag != null)
                 parser.Context.Items["TitleKey"] = analyseResult.TitleTag;
+            else
+                parser.Context.Items.Remove("TitleKey");
             parser.PageSettingParser.Parse(analyseResult.PageSetting);
             parser.LayoutParser.Parse(analyseResult.Layout);
             return result;
@@ -195,7 +198,7 @@ namespace Telnoren.CMS.SiteConverter
             ZipFile outputZip = null;
             if (!string.IsNullOrWhiteSpace(ParserSetting.SiteTemplatePath) && File.Exists(ParserSetting.SiteTemplatePath))
             {
-                outputZip = new ZipFile(ParserSetting.SiteTemplatePath, encoding);
+                outputZip = ZipFile.Read(ParserSetting.SiteTemplatePath);
             }
             else
             {
@@ -267,7 +270,7 @@ namespace Telnoren.CMS.SiteConverter
                 // CreateRepository stores the repository on disk under this path. The files are
                 // zipped from there and the folder is then deleted.
                 var repositoryDirectory = Path.Combine(Content.Models.Paths.RepositoryPath.BasePhysicalPath, repository.Name);
-                var repositoryZip = new ZipFile(encoding);
+                var repositoryZip = new ZipFile(Encoding.UTF8);
                 var repositoryFiles = Directory.GetFiles(repositoryDirectory, "*", SearchOption.AllDirectories);
                 foreach (var item in repositoryFiles)
                 {
@@ -399,10 +402,7 @@ namespace Telnoren.CMS.SiteConverter
                         {
                             stream.Position = 0;
                             var relativeName = entry.FileName.Substring(sourceDirectory.Length);
-                            // map.To and relativeName are joined as plain strings before
-                            // ZipPathCombine, so a To without a trailing separator fuses with the
-                            // relative name.
-                            outputZip.AddEntry(ZipPathCombine(map.To + relativeName), stream);
+                            outputZip.AddEntry(ZipPathCombine(map.To, relativeName), stream);
                         }
                         break;
                     };
@@ -466,7 +466,7 @@ namespace Telnoren.CMS.SiteConverter
         /// Empty parts are dropped and both separator kinds are trimmed from each part's ends.
         /// Example: ("a/", "/b") gives "a/b", and ("", "x") gives "x".
         /// </summary>
-        private static string ZipPathCombine(params string[] paths)
+        internal static string ZipPathCombine(params string[] paths)
         {
             var directorySeparator = Path.AltDirectorySeparatorChar.ToString();
             List<string> list = new List<string>();
@@ -487,7 +487,7 @@ namespace Telnoren.CMS.SiteConverter
             // mergeFrom is [a.js, b.js, c.js]. a.js matches at index 0, so b.js is inserted at 0 +
             // 1 = 1, giving [a.js, b.js, c.js].
             int space = 0; //Unmatched position index.
-            int matchIndex = 0; //Last matched from the values in the mergeFrom.
+            int matchIndex = -1; //Last matched from the values in the mergeFrom, -1 before any match.
             for (int i = 0; i < mergeFrom.Count; i++)
             {
                 space++;

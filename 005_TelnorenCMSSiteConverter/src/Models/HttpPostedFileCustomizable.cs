@@ -47,14 +47,13 @@ namespace Telnoren.CMS.SiteConverter.Models
         }
 
         /// <summary>
-        /// Length, content type and SaveAs go straight to the base and ignore the supplied name and
-        /// stream.
+        /// Length, content type and SaveAs come from the supplied name and stream.
         /// </summary>
         public override int ContentLength
         {
             get
             {
-                return base.ContentLength;
+                return (int)InputStream.Length;
 
             }
         }
@@ -63,13 +62,17 @@ namespace Telnoren.CMS.SiteConverter.Models
         {
             get
             {
-                return base.ContentType;
+                return MimeMapping.GetMimeMapping(FileName);
             }
         }
 
         public override void SaveAs(string filename)
         {
-            base.SaveAs(filename);
+            InputStream.Position = 0;
+            using (var file = File.Create(filename))
+            {
+                InputStream.CopyTo(file);
+            }
         }
     }
 }
