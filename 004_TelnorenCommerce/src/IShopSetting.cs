@@ -9,7 +9,6 @@ namespace Telnoren.Commerce
     {
         int Id { get; set; }
 
-        [StringLength(18)]
         decimal PriceIndex { get; set; }
 
         [StringLength(50)]

@@ -84,6 +84,10 @@ namespace Telnoren.Commerce
                     }
 
                     var entity = Telnoren.Commerce.Contexts.Customers.VistorBehavior.QueryCustomers(this).Where(i => i.Id == customer.Id).FirstOrDefault();
+                    if (entity == null)
+                    {
+                        throw new KeyNotFoundException("Customer: " + customer.Id);
+                    }
                     entity.Birthday = customer.Birthday;
                     entity.City = customer.City;
                     entity.Country = customer.Country;

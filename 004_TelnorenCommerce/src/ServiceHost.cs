@@ -1,6 +1,4 @@
 using Telnoren.Commerce;
-using Telnoren.Commerce.Contexts.Carts.Calculation;
-using Telnoren.Commerce.Repositories;
 using Telnoren.Domain;
 using Telnoren.IoC;
 

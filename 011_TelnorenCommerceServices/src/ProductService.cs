@@ -173,7 +173,7 @@ namespace Telnoren.Commerce.Services
                             SkuAlias = i.ProductType.SkuAlias ?? "SKU",
                             BrandName = i.Brand.Name,
                             BrandId = i.Brand.Id,
-                            Images = i.ProductImages.Select(m => ProductImageCommand.DetailUrl(m, Telnoren.Commerce.AppEnvironment.Folders.Product)).ToArray(),
+                            Images = i.ProductImages.Select(m => ProductImageCommand.DetailUrl(m, Telnoren.Commerce.Configuration.ProductImageFolder)).ToArray(),
                             Sales = i.SaleItems.Select(m => new SaleInfo
                             {
                                 Id = m.Id,

@@ -127,9 +127,9 @@ namespace Telnoren.Commerce.Payments.PayPal.Controllers
                             //改变订单状态
                             ServiceHost host = new ServiceHost();
                             IOrder order = host.QueryOrders().Where(o => o.Id == orderToken.OrderID).FirstOrDefault();
-                            if (order != null && order.OrderStatus == OrderStatus.NotPaid)
+                            if (order != null && order.OrderStatus == OrderStatus.PaymentPending)
                             {
-                                order.OrderStatus = OrderStatus.PaidButNotProcessed; //已支付
+                                order.OrderStatus = OrderStatus.InProgress; //已支付
                                 host.Put(order);
                             }
                         }

@@ -11,7 +11,6 @@ using System.Linq;
 using System.Web;
 using System.Web.Mvc;
 using Telnoren.Web.Mvc.Paging;
-using Telnoren.Commerce.Configuration;
 
 namespace Telnoren.Web.Controllers
 {

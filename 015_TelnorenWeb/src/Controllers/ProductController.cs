@@ -58,7 +58,7 @@ namespace Telnoren.Web.Controllers
                         if (null != c && c.Id > 0)
                         {
                             var s = new OrderService();
-                            var o = s.GetOrderForReview(orderId, c.Id, product.Id, OrderStatus.Delivered);
+                            var o = s.GetOrderForReview(orderId, c.Id, product.Id, OrderStatus.DeliveryCompleted);
                             if (null != o)
                             {
                                 var count = product.Reviews.Count(r => r.Customer.Id == c.Id && r.Order.Id == orderId);

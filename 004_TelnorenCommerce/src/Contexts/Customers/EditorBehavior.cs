@@ -1,14 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Telnoren.Data.Context;
 using Telnoren.Domain;
 using Telnoren.IoC;
 using Telnoren.Commerce.Contexts;
 using Telnoren.Commerce.Contexts.Customers;
-using Telnoren.Data.Message;
-using Telnoren.Data.Language;
-using Telnoren.Data.Log;
 using System.Data;
 using Telnoren.Connect;
 
@@ -41,7 +37,7 @@ namespace Telnoren.Commerce.Contexts.Customers {
                         // The login is created outside the repository, so rolling back the
                         // transaction may not undo it.
                         UserCreateStatus result = UserServices.CreateUser(customer.UserName, password, customer.MailAddress);
-                        if (result != UserCreateStatus.Ok) {
+                        if (result != UserCreateStatus.Success) {
                             throw new InvalidOperationException(result.ToString());
                         }
                     }
@@ -83,6 +79,9 @@ namespace Telnoren.Commerce.Contexts.Customers {
                     // Only the fields copied below are taken from the argument. CreateDate, Id and
                     // addresses keep their stored values.
                     var item = repos.Customers.Where(i => i.Id == customer.Id).FirstOrDefault();
+                    if (item == null) {
+                        throw new KeyNotFoundException("Customer: " + customer.Id);
+                    }
 
                     item.Birthday = customer.Birthday;
                     item.City = customer.City;

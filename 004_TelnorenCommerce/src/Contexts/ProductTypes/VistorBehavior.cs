@@ -2,9 +2,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using Telnoren.Domain;
 using Telnoren.IoC;
-using Telnoren.Data.Context;
 using Telnoren.Commerce.Contexts;
-using Telnoren.Data.Language;
 using Telnoren.Commerce.Contexts.ProductTypes;
 
 namespace Telnoren.Commerce.Contexts.ProductTypes {

@@ -2,7 +2,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using Telnoren.Domain;
 using Telnoren.IoC;
-using Telnoren.Data.Context;
 
 
 namespace Telnoren.Commerce.Contexts.SupportTickets {

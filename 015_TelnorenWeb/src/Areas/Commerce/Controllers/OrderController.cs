@@ -129,7 +129,7 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
             ViewData["search_products_action"] = Url.Action<OrderController>(i => i.SearchProducts(default(string)));
             ViewData["search_customers_keyword"] = customers == null ? "" : customers;
             ViewData["customer_add_action"] = Url.Action<CustomerController>(i => i.Create(default(string)));
-            ViewData["OrderStatus"] = BuildOrderStatus(OrderStatus.Created);
+            ViewData["OrderStatus"] = BuildOrderStatus(OrderStatus.PaymentPending);
             ViewData["customer_validator"] = ModelClientMetadataBuilder
                 .BuildFor<ICustomer>(Url.Action<CustomerController>(i => i.Create(default(string))))
                 .ValidateFor(i => i.City)
@@ -188,7 +188,7 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
         {
             if (ModelState.IsValid)
             {
-                Orders.IEditorBehavior.Post(Actor, order);
+                Orders.EditorBehavior.Post(Actor, order);
 
                 return Json(true);
             }
@@ -290,7 +290,7 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
         [ValidateInput(false)]
         public ActionResult Calculate(IOrder order)
         {
-            Orders.IEditorBehavior.UpdateTotal(Actor, order);
+            Orders.EditorBehavior.UpdateTotal(Actor, order);
 
             return Json(new
             {

@@ -1,0 +1,16 @@
+using System.Linq;
+
+namespace Telnoren.Commerce.Contexts.Shippings
+{
+    public static class VistorBehavior
+    {
+        /// <summary>
+        /// Returns the repository query without running it, so callers can add filters before it
+        /// executes.
+        /// </summary>
+        public static IQueryable<IShipping> QueryShippings(this IVistor actor)
+        {
+            return Telnoren.IoC.ContextContainer.Current.Resolve<IShippingRepository>().Shippings;
+        }
+    }
+}
