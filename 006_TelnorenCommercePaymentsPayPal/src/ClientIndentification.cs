@@ -6,11 +6,11 @@ namespace Telnoren.Commerce.Payments.PayPal {
   /// </summary>
   public class ClientIndentification {
     /// <summary>
-    /// Every instance starts with this fixed ID. TryToPay passes a new instance each time, so this
-    /// is the ID every Pay call sends.
+    /// Every instance starts with the configured ID (appSetting PayPal.ApplicationId). TryToPay
+    /// passes a new instance each time, so this is the ID every Pay call sends.
     /// </summary>
     public ClientIndentification() {
-      this.X_PAYPAL_APPLICATION_ID = "YOUR-PAYPAL-APPLICATION-ID";
+      this.X_PAYPAL_APPLICATION_ID = PayPalEndpoints.ApplicationId;
     }
 
     /// <summary>

@@ -27,6 +27,9 @@ namespace Telnoren.Commerce.Payments.PayPal {
 
       context.MapRoute("PayPal_IPN", "commerce/shop/payments/paypal/ipn/{token}",
           new { controller = "PayPalService", action = "IPN", token = UrlParameter.Optional });
+
+      context.MapRoute("PayPal_CheckLogs", "commerce/shop/payments/paypal/checklogs/{id}",
+          new { controller = "PayPal", action = "CheckLogs", id = UrlParameter.Optional });
     }
   }
 }

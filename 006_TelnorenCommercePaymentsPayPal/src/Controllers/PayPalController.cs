@@ -1,5 +1,6 @@
 using Telnoren.Commerce.Payments.PayPal.Models;
 using System;
+using System.Linq;
 using System.Web;
 using System.Web.Mvc;
 
@@ -46,9 +47,6 @@ namespace Telnoren.Commerce.Payments.PayPal.Controllers
         [HttpPost]
         public ActionResult Settings(Settings settings, string next)
         {
-            settings.APIPassword = "APIPassword";
-            settings.APIUsername = "APIUsername";
-            settings.APISignature = "APISignature";
             Services.Update(settings);
             string url = string.Empty;
             if (next == "prev")
@@ -60,6 +58,21 @@ namespace Telnoren.Commerce.Payments.PayPal.Controllers
                 url = Url.Action("Index", "Payment");
             }
             return Json(new { Url = url });
+        }
+        #endregion
+
+        #region Logs
+        /// <summary>
+        /// The Pay exchanges kept for one order (id), or for all orders, newest first.
+        /// </summary>
+        public ActionResult CheckLogs(int? id)
+        {
+            IQueryable<Payment_Paypal_OrderToken> tokens = Services.Current.DataConext.Payment_Paypal_OrderTokens;
+            if (id.HasValue)
+            {
+                tokens = tokens.Where(t => t.OrderID == id.Value);
+            }
+            return View(tokens.OrderByDescending(t => t.CreateTime).ToList());
         }
         #endregion
 

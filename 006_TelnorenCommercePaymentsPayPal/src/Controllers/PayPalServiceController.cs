@@ -49,8 +49,8 @@ namespace Telnoren.Commerce.Payments.PayPal.Controllers
             }
         }
 
-        private string strSandbox_IPNVerifyURL = "https://www.sandbox.paypal.com/cgi-bin/webscr";
-        private string strIPNVerifyURL = "https://www.paypal.com/cgi-bin/webscr";
+        private string strSandbox_IPNVerifyURL = PayPalEndpoints.Webscr(false);
+        private string strIPNVerifyURL = PayPalEndpoints.Webscr(true);
         #endregion
 
         //IPN is a message service that notifies you of events related to payment transactions.In response to such events, 

@@ -14,6 +14,7 @@ using Telnoren.Commerce.Promotions.DiscountByProduct.Models;
 #endregion
 namespace Telnoren.Commerce.Promotions.DiscountByProduct.Controllers
 {
+    [Authorize(Roles = "Administrator")]
     public class DiscountByProductController : Controller
     {
         public ActionResult Index(int id)
