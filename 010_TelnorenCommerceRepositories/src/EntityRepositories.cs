@@ -20,7 +20,7 @@ using Telnoren.Commerce.ProductAttributes.Definition;
 #endregion
 
 namespace Telnoren.Commerce.Repositories
-{
+{ using Commerce = Telnoren.Commerce.Repositories;
     [Export(typeof(IShippingRepository))]
     [Export(typeof(ICartItemRepository))]
     [Export(typeof(IOrderRepository))]
@@ -287,7 +287,7 @@ namespace Telnoren.Commerce.Repositories
                     dataSubTax.State = subTax.State;
 
                     DataWriterContext.SubTaxes.InsertOnSubmit(dataSubTax);
-
+                    DataWriterContext.SubmitChanges();
                     subTax.Id = dataSubTax.Id;
                 }
             }
@@ -785,7 +785,8 @@ namespace Telnoren.Commerce.Repositories
 
         /// <summary>
         /// Updates the brand and syncs its product-type links. A logo containing "-upload" marks a
-        /// staged file that replaces the current files on disk under the stored name.
+        /// staged file that replaces the current files on disk under the stored name (for a brand
+        /// without a logo, the staged name without "-upload").
         /// </summary>
         public void Put(IBrand brand)
         {
@@ -795,7 +796,8 @@ namespace Telnoren.Commerce.Repositories
             // Brand.Logo is dereferenced, so it must not be null.
             if (brand.Logo.Contains("-upload"))
             {
-
+                // A brand without a logo yet takes the staged name without "-upload".
+                if (string.IsNullOrEmpty(item.Logo)) item.Logo = brand.Logo.Replace("-upload", "");
                 string thumbnailPath = HttpContext.Current.Server.MapPath("~/images/brand/thumbnails/");
                 string originalPath = HttpContext.Current.Server.MapPath("~/images/brand/");
 
@@ -1024,7 +1026,9 @@ namespace Telnoren.Commerce.Repositories
                                            TaxCost = item.TaxCost,
                                            SaleItemId = item.SaleItem.Id,
                                            ProductId = item.Product.Id,
-                                           Total = item.Total
+                                           Total = item.Total,
+                                           CartId = data.Id,
+                                           UnitPrice = item.UnitPrice
                                        };
 
                 DataWriterContext.CartItems.InsertOnSubmit(cartItemData);
@@ -1077,6 +1081,8 @@ namespace Telnoren.Commerce.Repositories
             data.TotalDiscount = cart.TotalDiscount;
             data.TotalTaxCost = cart.TotalTaxCost;
             data.CustomerId = cart.Customer == null ? default(int?) : cart.Customer.Id;
+            data.IsOrdered = cart.IsOrdered;
+            data.UseInvoiceAddress = cart.UseInvoiceAddress;
 
             var itemsInCartTable = DataWriterContext.CartItems.Where(i => i.CartId == cart.Id);
 
@@ -1117,6 +1123,7 @@ namespace Telnoren.Commerce.Repositories
                                        SaleItemId = entity.SaleItem.Id,
                                        ProductId = entity.Product.Id,
                                        Total = entity.Total,
+                                       UnitPrice = entity.UnitPrice,
                                    };
                 // New items are tied to the cart through CartId, set from the caller's cart Id.
                 cartItem.CartId = cart.Id;
@@ -1531,7 +1538,7 @@ namespace Telnoren.Commerce.Repositories
             var item = DataWriterContext.SupportTickets.Where(i => i.Id == supportTicket.Id).FirstOrDefault();
 
             if (item == null)
-                throw new System.Collections.Generic.KeyNotFoundException("ShopSetting: " + supportTicket.Id);
+                throw new System.Collections.Generic.KeyNotFoundException("SupportTicket: " + supportTicket.Id);
 
             item.Body = supportTicket.Body;
             item.CreateDate = supportTicket.CreateDate;
@@ -1774,7 +1781,7 @@ namespace Telnoren.Commerce.Repositories
                 var cp = new CategoryProduct()
                              {
                                  CategoryId = category.Id,
-                                 ProductId = product.Id
+                                 Product = data
                              };
 
                 DataWriterContext.CategoryProducts.InsertOnSubmit(cp);

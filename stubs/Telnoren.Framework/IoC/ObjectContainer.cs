@@ -44,7 +44,11 @@ namespace Telnoren.IoC
         {
             get
             {
-                if (HttpRuntime.AppDomainAppId != null && !string.IsNullOrEmpty(HttpRuntime.BinDirectory))
+                // Only an ASP.NET application domain has ".appPath"; outside one, touching
+                // HttpRuntime makes Mono's System.Web take over ConfigurationManager, which then no
+                // longer reads the application's own config file.
+                if (AppDomain.CurrentDomain.GetData(".appPath") != null
+                    && HttpRuntime.AppDomainAppId != null && !string.IsNullOrEmpty(HttpRuntime.BinDirectory))
                 {
                     return HttpRuntime.BinDirectory;
                 }
