@@ -282,7 +282,7 @@ namespace Telnoren.Commerce.Services
 
             if (!string.IsNullOrEmpty(info.Payment))
             {
-                cart.Payment = Contexts.Payments.VistorBehavior.QueryPayments(Actor).Where(i => i.MethodName == info.Payment).FirstOrDefault();
+                cart.Payment = Contexts.Payments.VistorBehavior.QueryPayments(Actor).Where(i => i.MethodName == info.Payment && i.IsEnable).FirstOrDefault();
             }
             cart.Coupon = info.Coupon;
 
@@ -294,7 +294,7 @@ namespace Telnoren.Commerce.Services
             var cart = Contexts.Carts.VistorBehavior.QueryCarts(Actor).Where(i => i.Id == GetCartId()).FirstOrDefault();
 
             cart.Shipping = Contexts.Shippings.VistorBehavior.QueryShippings(Actor).Where(i => i.Id == shippingMethod).FirstOrDefault();
-            cart.Payment = Contexts.Payments.VistorBehavior.QueryPayments(Actor).Where(i => i.MethodName == payment).FirstOrDefault();
+            cart.Payment = Contexts.Payments.VistorBehavior.QueryPayments(Actor).Where(i => i.MethodName == payment && i.IsEnable).FirstOrDefault();
             cart.Coupon = couponCode;
 
             Contexts.Carts.VistorBehavior.Put(Actor, cart);
@@ -322,7 +322,7 @@ namespace Telnoren.Commerce.Services
             string Image = string.Empty;
             if (productImages != null && productImages.Count >= 0)
             {
-                Image = productImages.Where(n => n.CoverImage).Select(n => ProductImageCommand.CartUrl(n, Configuration.ProductImageFolder)).FirstOrDefault();
+                Image = productImages.OrderByDescending(n => n.CoverImage).Select(n => ProductImageCommand.CartUrl(n, Configuration.ProductImageFolder)).FirstOrDefault();
             }
 
             if (string.IsNullOrEmpty(Image))

@@ -51,7 +51,7 @@ namespace Telnoren.Commerce.Services
         {
             name = name ?? "";
 
-            return Actor.QueryPayments()
+            return Actor.QueryPayments().Where(i => i.IsEnable)
                 .Select(i => new Tuple<string, string, bool>(i.MethodName, i.HeadLine, i.MethodName == name));
         }
     }

@@ -177,7 +177,6 @@ namespace Telnoren.Commerce.Services
                             Sales = i.SaleItems.Select(m => new SaleInfo
                             {
                                 Id = m.Id,
-                                Name = string.Join("+", m.ProductVariations.Select(n => n.Value).ToArray()),
                                 Stock = m.Stock,
                                 Price = m.RetailPrice,
                                 Sku = m.SKU,
@@ -217,7 +216,17 @@ namespace Telnoren.Commerce.Services
                                            Order = m.Order
                                        }).ToArray()
                         };
-            return query.FirstOrDefault();
+            // The variation values are joined after the query has run: a join inside the
+            // projection is not safe under the Mono JIT.
+            var product = query.FirstOrDefault();
+            if (product != null)
+            {
+                foreach (var sale in product.Sales)
+                {
+                    sale.Name = string.Join("+", sale.Items.Select(n => n.Value).ToArray());
+                }
+            }
+            return product;
         }
 
         public object GetProductQuestions(int productId, int? pageIndex = null, int? pageSize = null)

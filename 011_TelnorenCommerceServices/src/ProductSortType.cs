@@ -8,6 +8,7 @@ namespace Telnoren.Commerce.Services
         NameByAsc = 1,
         NameByDesc,
         PriceByAsc,
-        PriceByDesc
+        PriceByDesc,
+        Featured
     }
 }

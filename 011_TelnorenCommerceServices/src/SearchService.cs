@@ -66,8 +66,8 @@ namespace Telnoren.Commerce.Services
                 }
             }
             // Products are ordered before being flattened, so the variants follow their product's
-            // name order.
-            return products.SelectMany(i => i.SaleItems)
+            // name order. Prices belong to the sale items, so the price sorts order the rows.
+            var rows = products.SelectMany(i => i.SaleItems)
                     .Select(i => new SaleProduct
                     {
                         ProductId = i.Product.Id,
@@ -77,8 +77,17 @@ namespace Telnoren.Commerce.Services
                             .OrderByDescending(m => m.CoverImage)
                             .Select(m => m.Name)
                             .FirstOrDefault(),
-                    })
-                    .AsEnumerable();
+                    });
+            switch ((sort ?? "").ToLower())
+            {
+                case "pricelh":
+                    rows = rows.OrderBy(i => i.Price);
+                    break;
+                case "pricehl":
+                    rows = rows.OrderByDescending(i => i.Price);
+                    break;
+            }
+            return rows.AsEnumerable();
         }
     }
 }

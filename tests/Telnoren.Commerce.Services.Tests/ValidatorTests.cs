@@ -1,0 +1,84 @@
+using System.Collections.Generic;
+using System.Linq;
+using Telnoren.Commerce.AddIn;
+using Telnoren.IoC;
+using Xunit;
+
+namespace Telnoren.Commerce.Services.Tests
+{
+    /// <summary>
+    /// The validators as the shop finds them: MEF exports of IValidator, looked up by Name.
+    /// </summary>
+    public class ValidatorTests
+    {
+        private static bool Validate(string name, string value, params string[] args)
+        {
+            var validator = ObjectContainer.CreateInstances<IValidator>().Single(i => i.Name == name);
+            var parameters = new List<ValidatorParameter>();
+            for (var i = 0; i < args.Length; i += 2)
+            {
+                parameters.Add(new ValidatorParameter { Name = args[i], Value = args[i + 1] });
+            }
+            return validator.Validate(value, parameters);
+        }
+
+        [Fact]
+        public void All_five_validators_are_found_with_the_parameters_they_read()
+        {
+            var validators = ObjectContainer.CreateInstances<IValidator>().ToDictionary(i => i.Name);
+
+            Assert.Equal(new[] { "GreaterThan", "LessThan", "Range", "Regex", "Required" }, validators.Keys.OrderBy(i => i));
+            Assert.Equal(new[] { "Minimum", "Maximum" }, validators["Range"].GetParameters().Select(i => i.Name));
+            Assert.Equal("Pattern", validators["Regex"].GetParameters().Single().Name);
+        }
+
+        [Theory]
+        [InlineData("Required", "x", true)]
+        [InlineData("Required", " ", false)]
+        public void Required(string name, string value, bool valid)
+        {
+            Assert.Equal(valid, Validate(name, value));
+        }
+
+        [Theory]
+        [InlineData("ab12", true)]   // unanchored: a matching part is enough
+        [InlineData("abc", false)]
+        public void Regex_matches_the_pattern(string value, bool valid)
+        {
+            Assert.Equal(valid, Validate("Regex", value, "Pattern", @"\d+"));
+        }
+
+        [Theory]
+        // numbers: both bounds inclusive; a value that is not a number fails
+        [InlineData("0", "100", "100", true)]
+        [InlineData("0", "100", "0", true)]
+        [InlineData("0", "100", "100.5", false)]
+        [InlineData("0", "100", "-1", false)]
+        [InlineData("0", "100", "ten", false)]
+        // dates
+        [InlineData("2020-01-01", "2020-12-31", "2020-12-31", true)]
+        [InlineData("2020-01-01", "2020-12-31", "2021-01-01", false)]
+        // text: both bounds exclusive
+        [InlineData("b", "y", "m", true)]
+        [InlineData("b", "y", "y", false)]
+        [InlineData("b", "y", "a", false)]
+        // a blank bound is not checked
+        [InlineData("", "", "anything", true)]
+        public void Range_checks_each_bound_given(string minimum, string maximum, string value, bool valid)
+        {
+            Assert.Equal(valid, Validate("Range", value, "Minimum", minimum, "Maximum", maximum));
+        }
+
+        [Theory]
+        [InlineData("GreaterThan", "MinValue", "10", "10", true)]
+        [InlineData("GreaterThan", "MinValue", "10", "9", false)]
+        [InlineData("GreaterThan", "MinValue", "m", "m", false)]
+        [InlineData("LessThan", "MaxValue", "10", "10", true)]
+        [InlineData("LessThan", "MaxValue", "10", "11", false)]
+        [InlineData("LessThan", "MaxValue", "2020-06-01", "2020-06-02", false)]
+        public void GreaterThan_and_LessThan_compare_with_their_bound(string name, string parameter, string bound, string value, bool valid)
+        {
+            Assert.Equal(valid, Validate(name, value, parameter, bound));
+        }
+    }
+}
