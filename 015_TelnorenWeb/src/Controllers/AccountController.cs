@@ -1,6 +1,9 @@
 using Telnoren;
 using Telnoren.Commerce;
 using Telnoren.Commerce.Contexts;
+using ShopSettings = Telnoren.Commerce.Contexts.ShopSettings;
+using SupportTickets = Telnoren.Commerce.Contexts.SupportTickets;
+using AddIn = Telnoren.Commerce.AddIn;
 using Telnoren.Commerce.Services;
 using Telnoren.Connect;
 using Telnoren.Globalization;

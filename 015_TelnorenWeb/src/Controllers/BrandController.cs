@@ -20,9 +20,10 @@ namespace Telnoren.Web.Controllers
             ProductSortType orderType = ProductSortType.Featured;
             switch (sort)
             {
-                case "nameza": orderType = ProductSortType.Name; break;
-                case "pricelh": orderType = ProductSortType.PriceLowToHigh; break;
-                case "pricehl": orderType = ProductSortType.PriceHighToLow; break;
+                case "nameaz": orderType = ProductSortType.NameByAsc; break;
+                case "nameza": orderType = ProductSortType.NameByDesc; break;
+                case "pricelh": orderType = ProductSortType.PriceByAsc; break;
+                case "pricehl": orderType = ProductSortType.PriceByDesc; break;
                 default: orderType = ProductSortType.Featured; break;
             }
 

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Web.Mvc;
 using Telnoren.Commerce;
 using Telnoren.Commerce.Contexts;
+using Customers = Telnoren.Commerce.Contexts.Customers;
 using Telnoren.Commerce.Contexts.Countries;
 using Telnoren.Commerce.Contexts.Customers;
 using Telnoren.Connect;

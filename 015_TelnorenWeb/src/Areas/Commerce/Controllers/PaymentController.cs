@@ -7,6 +7,7 @@ using Telnoren.Web.Mvc.Paging;
 using Telnoren.Commerce.Services.Results;
 using Telnoren.Commerce.Forms;
 using Telnoren.Commerce.Contexts;
+using Payments = Telnoren.Commerce.Contexts.Payments;
 using Telnoren.Commerce.AddIn;
 using Telnoren.IoC;
 

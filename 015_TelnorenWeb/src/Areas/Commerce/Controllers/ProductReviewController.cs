@@ -3,6 +3,7 @@ using System.Linq;
 using System.Web.Mvc;
 using Telnoren.Web.Mvc;
 using Telnoren.Commerce.Contexts;
+using Products = Telnoren.Commerce.Contexts.Products;
 using Telnoren.Commerce;
 
 namespace Telnoren.Web.Areas.Commerce.Controllers
