@@ -1,3 +1,5 @@
+using System.Globalization;
+using System.Threading;
 using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
@@ -76,6 +78,15 @@ namespace Telnoren.Web
             RegisterGlobalFilters(GlobalFilters.Filters);
             RegisterRoutes(RouteTable.Routes);
             RegisterModelBinders(ModelBinders.Binders);
+        }
+
+        /// <summary>
+        /// Prices and dates are formatted in the shop setting's culture (ThreadCulture, e.g. "en").
+        /// </summary>
+        protected void Application_BeginRequest()
+        {
+            Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture =
+                CultureInfo.CreateSpecificCulture(Telnoren.Commerce.Contexts.ShopSettings.VistorBehavior.GetShopSettings(new Vistor()).ThreadCulture);
         }
 
         protected void Application_EndRequest()

@@ -61,7 +61,8 @@ namespace Telnoren.Web.Controllers
             BindViewData();
             BindProfileLinks();
 
-            UserServices.ChangePassword(HttpContext.User.Identity.Name, oldPassword, newPassword);
+            ViewBag.Message = newPassword != reNewPassword ? "The new passwords do not match.".Localize()
+                : UserServices.ChangePassword(HttpContext.User.Identity.Name, oldPassword, newPassword) ? "Your password has been changed.".Localize() : "The current password is incorrect.".Localize();
 
             return View();
         }
@@ -195,6 +196,7 @@ namespace Telnoren.Web.Controllers
             if (ModelState.IsValid)
             {
                 supportTicket.CreateDate = DateTime.Now;
+                supportTicket.Customer = UserAction.GetCustomer(ContextContainer.Current.Resolve<User>());
                 SupportTickets.VistorBehavior.Post(UserAction.GetCustomer(ContextContainer.Current.Resolve<User>()), supportTicket);
 
                 return Json(true);
@@ -292,7 +294,7 @@ namespace Telnoren.Web.Controllers
         {
             BindViewData();
             BindProfileLinks();
-            ViewBag.Message = HttpUtility.UrlDecode(Request.QueryString["Message"]);
+            ViewBag.Message = Request.QueryString["Message"];
 
             return View();
         }
@@ -310,6 +312,10 @@ namespace Telnoren.Web.Controllers
 
                 var payment = ObjectContainer.CreateInstances<AddIn.IPaymentMethod>()
                                 .Where(i => i.Name == order.PaymentName).FirstOrDefault();
+                if (payment == null)
+                {
+                    return RedirectToAction("Error", new { Message = "The payment method of this order is not available.".Localize() });
+                }
                 payment.ThankYouPageUrl = thankyouUrl;
 
                 try

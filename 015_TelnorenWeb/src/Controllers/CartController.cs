@@ -25,7 +25,7 @@ namespace Telnoren.Web.Controllers
         public ActionResult Index(List<CartItem> cartItems)
         {
             Dictionary<int, int> cartIdQuantities = new Dictionary<int, int>();
-            // The form posts a comma-separated list of cart item ids in "Id", and each id's
+            // The form posts a comma-separated list of sale item ids in "Id", and each id's
             // quantity in its own field named "Id_{id}_Quantity", e.g. Id "3,7" with Id_3_Quantity
             // "2" and Id_7_Quantity "5" gives {3:2, 7:5}.
             string ids = Request["Id"];

@@ -156,9 +156,9 @@ namespace Telnoren.Web.Controllers
             items.Add(new SelectListItem { Text = indent + category.Name, Value = category.Id.ToString() });
             foreach (var child in category.Children)
             {
-                // The indent doubles at each level rather than growing by one mark: depth 0 gets 1
-                // dot, depth 1 gets 2, depth 2 gets 4.
-                Enumerate(child, indent + indent, items);
+                // The indent grows by one mark at each level: depth 0 gets 1 dot, depth 1 gets 2,
+                // depth 2 gets 3.
+                Enumerate(child, indent + "·", items);
             }
         }
 

@@ -21,6 +21,10 @@ namespace Telnoren.Web.Controllers
 
         public ActionResult View(int id, int? page)
         {
+            if (!Actor.QueryProducts().Any(i => i.Id == id && i.SaleItems.Any()))
+            {
+                return HttpNotFound();
+            }
             BindViewData();
 
             var cs = new CategoryService();

@@ -29,7 +29,7 @@ namespace Telnoren.Web.Controllers
             else
             {
                 System.Web.Security.FormsAuthentication.SetAuthCookie(model.UserName, false);
-                if (!string.IsNullOrWhiteSpace(returnUrl))
+                if (Url.IsLocalUrl(returnUrl))
                 {
                     return Redirect(returnUrl);
                 }
