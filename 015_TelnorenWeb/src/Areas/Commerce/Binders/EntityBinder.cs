@@ -39,6 +39,16 @@ namespace Telnoren.Web.Areas.Commerce.Binders
             // name has to be listed.
             if (!SkipProperties.Contains(propertyDescriptor.DisplayName))
             {
+                // The metadata of a created model lists the public properties of its class, the
+                // properties bound are those of the interface asked for: a member the class
+                // implements explicitly (e.g. IOrder.OrderItems) takes its metadata from the
+                // interface.
+                if (!bindingContext.PropertyMetadata.ContainsKey(propertyDescriptor.Name))
+                {
+                    var model = bindingContext.Model;
+                    bindingContext.PropertyMetadata[propertyDescriptor.Name] = ModelMetadataProviders.Current
+                        .GetMetadataForProperty(() => propertyDescriptor.GetValue(model), bindingContext.ModelType, propertyDescriptor.Name);
+                }
                 base.BindProperty(controllerContext, bindingContext, propertyDescriptor);
             }
         }

@@ -28,6 +28,12 @@ namespace Telnoren.Web.Areas.Commerce.Binders
 
         protected override object CreateModel(ControllerContext controllerContext, ModelBindingContext bindingContext, Type modelType)
         {
+            // The form below is the product form's; a product inside another model (a review's or
+            // a question's "Product.Id") is bound from its own fields.
+            if (!string.IsNullOrEmpty(bindingContext.ModelName))
+            {
+                return base.CreateModel(controllerContext, bindingContext, modelType);
+            }
             var ret = Telnoren.IoC.ObjectContainer.CreateInstance<IProduct>();
             var context = controllerContext.HttpContext.Request.Form;
             // Throws when the form has no parseable "Id", so every post must carry one, including

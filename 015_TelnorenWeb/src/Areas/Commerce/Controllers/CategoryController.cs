@@ -119,7 +119,7 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
                 try
                 {
                     CategoryEditor.Post(Actor, category);
-                    ViewData["Message"] = "Add category successfully";
+                    TempData["Message"] = "Add category successfully";
                     return RedirectToIndex();
                 }
                 catch (Exception ex)
@@ -130,6 +130,7 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
                 }
             }
 
+            SetFormData(category, null);
             return View(category);
         }
 
@@ -176,7 +177,7 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
                 try
                 {
                     CategoryEditor.Put(Actor, category);
-                    ViewData["Message"] = "Update category successfully";
+                    TempData["Message"] = "Update category successfully";
                     return RedirectToIndex();
                 }
                 catch (Exception ex)
@@ -184,6 +185,7 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
                     ViewData["ErrorMessage"] = ex.Message;
                 }
             }
+            SetFormData(category, category);
             return View(category);
         }
 
@@ -197,15 +199,14 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
             try
             {
                 CategoryEditor.Delete(Actor, category);
-                ViewData["Message"] = "Delete category successfully";
+                TempData["Message"] = "Delete category successfully";
             }
             catch (Exception ex)
             {
-                ViewData["ErrorMessage"] = ex.Message;
+                TempData["ErrorMessage"] = ex.Message;
             }
 
-            // Redirects on both success and failure, so the messages set in ViewData are not
-            // carried to the next request.
+            // Redirects on both success and failure; TempData carries the message to the list.
             return RedirectToIndex();
         }
 
@@ -230,11 +231,11 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
                     category.MoveTo(null);
                 }
 
-                ViewData["Message"] = "Move category successfully";
+                TempData["Message"] = "Move category successfully";
             }
             catch (Exception ex)
             {
-                ViewData["ErrorMessage"] = ex.Message;
+                TempData["ErrorMessage"] = ex.Message;
             }
 
             return RedirectToIndex();
@@ -243,6 +244,17 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
         #endregion
 
         #region Private methods
+
+        /// <summary>
+        /// The form data of Create and Edit, for a form shown again after a failed post.
+        /// </summary>
+        void SetFormData(ICategory category, ICategory removeCategory)
+        {
+            ViewData["BindingCategories"] = CreateBindingCategories(Actor.QueryCategories().Where(c => c.Parent == null), category.Parent != null ? new ICategory[] { category.Parent } : null, removeCategory);
+            ViewData["CategoryContainerID"] = "Parent.ID";
+            ViewData["UploadUrl"] = Url.Action<ImageController>(i => i.Upload("category", false));
+            ViewData["PhotoUrl"] = CategoryCommand.BuildThubmailPhotoUrl(category);
+        }
 
         /// <summary>
         /// Builds the parent picker tree lazily; Children are evaluated only as the view walks

@@ -25,6 +25,19 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
             rvd.Add("Area", "Commerce");
             return RedirectToAction("Index", rvd);
         }
+
+        /// <summary>
+        /// Views are found by the controller and action names of the url, which the menu writes in
+        /// lower case ("/commerce/settings/index"); file names differ by case on Linux, so the
+        /// names are set as the classes and methods have them.
+        /// </summary>
+        protected override void OnActionExecuting(ActionExecutingContext filterContext)
+        {
+            RouteData.Values["controller"] = filterContext.ActionDescriptor.ControllerDescriptor.ControllerName;
+            var action = filterContext.ActionDescriptor as ReflectedActionDescriptor;
+            RouteData.Values["action"] = action != null ? action.MethodInfo.Name : filterContext.ActionDescriptor.ActionName;
+            base.OnActionExecuting(filterContext);
+        }
           
     }
 }

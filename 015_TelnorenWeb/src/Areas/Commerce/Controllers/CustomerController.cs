@@ -196,6 +196,8 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
 
         public ActionResult Orders(ICustomer customer, int pageIndex)
         {
+            // The bound customer carries only its id; its orders come with the stored one.
+            customer = Customers.VistorBehavior.QueryCustomers(Actor).First(i => i.Id == customer.Id);
             return Json(GetOrders(customer, pageIndex), JsonRequestBehavior.AllowGet);
         }
 
@@ -209,7 +211,8 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
             // send staff back here.
             var currentUrl = Request.Url.ToString();
 
-            return customer.Orders.Skip((pageIndex - 1) * 2).Take(2).Select(i => new CustomerOrderViewModel()
+            // The rows are made after the query has run: the order items are not mapped for SQL.
+            return customer.Orders.Skip((pageIndex - 1) * 2).Take(2).AsEnumerable().Select(i => new CustomerOrderViewModel()
             {
                 Id = i.Id,
                 Quantity = i.OrderItems.Count,
@@ -238,17 +241,18 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
 
             if (UserServices.ChangePassword(userName, newPassword))
             {
-                return Json(new Fail(Telnoren.Globalization.LocalizeExtension.Localize("The password is changed.")));
+                return Json(true);
             }
             else
             {
-                return Json(new Fail(Telnoren.Globalization.LocalizeExtension.Localize("The old password is incorrect.")));
+                return Json(new Fail(Telnoren.Globalization.LocalizeExtension.Localize("The customer has no login account.")));
             }
 
         }
 
         public ActionResult Addresses(ICustomer customer)
         {
+            customer = Customers.VistorBehavior.QueryCustomers(Actor).First(i => i.Id == customer.Id);
             return View(customer.Addresses);
         }
 

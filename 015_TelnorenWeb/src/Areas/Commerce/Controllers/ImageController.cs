@@ -14,7 +14,7 @@ using Telnoren.Commerce;
 namespace Telnoren.Web.Areas.Commerce.Controllers
 {  
     [FileIOPermission(SecurityAction.Demand)]
-    public class ImageController : Controller
+    public class ImageController : ControllerBase
     {
         public ActionResult Index()
         {
@@ -31,8 +31,8 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
 
                 var serviceHost = new ServiceHost();
                 var shopSetting = Telnoren.Commerce.Contexts.ShopSettings.VistorBehavior.GetShopSettings(serviceHost);
-                var imageRootPath = HttpContext.Server.MapPath(Configuration.AppRootPath) + Configuration.ImageFolderName + "\\";
-                var destinationFolderPath = imageRootPath + folder + "\\"; ;
+                var imageRootPath = Path.Combine(HttpContext.Server.MapPath(Configuration.AppRootPath), Configuration.ImageFolderName);
+                var destinationFolderPath = Path.Combine(imageRootPath, folder);
                 if (!IsInsideFolder(destinationFolderPath, imageRootPath))
                 {
                     throw new InvalidOperationException("The destination folder is outside the image folder.");
@@ -45,25 +45,25 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
                 var thumbnailImageWidth = (int)shopSetting.ImageSettings.Thumbnail.Width;
                 var thumbnailImageHeight = (int)shopSetting.ImageSettings.Thumbnail.Height;
                 var thumbnailImage = ScaleImage(defaultImage, thumbnailImageWidth, thumbnailImageHeight);
-                var thumbnailImagePath = SaveImage(thumbnailImage, name, extension, destinationFolderPath + shopSetting.ImageSettings.Thumbnail.Name, isOverwrite);
+                var thumbnailImagePath = SaveImage(thumbnailImage, name, extension, Path.Combine(destinationFolderPath, shopSetting.ImageSettings.Thumbnail.Name), isOverwrite);
 
                 // Save detail image
                 var detailImageWidth = (int)shopSetting.ImageSettings.Detail.Width;
                 var detailImageHeight = (int)shopSetting.ImageSettings.Detail.Height;
                 var detailImage = ScaleImage(defaultImage, detailImageWidth, detailImageHeight);
-                var detailImagePath = SaveImage(detailImage, name, extension, destinationFolderPath + shopSetting.ImageSettings.Detail.Name, isOverwrite);
+                var detailImagePath = SaveImage(detailImage, name, extension, Path.Combine(destinationFolderPath, shopSetting.ImageSettings.Detail.Name), isOverwrite);
 
                 // Save list image
                 var listImageWidth = (int)shopSetting.ImageSettings.List.Width;
                 var listImageHeight = (int)shopSetting.ImageSettings.List.Height;
                 var listImage = ScaleImage(defaultImage, listImageWidth, listImageHeight);
-                var listImagePath = SaveImage(listImage, name, extension, destinationFolderPath + shopSetting.ImageSettings.List.Name, isOverwrite);
+                var listImagePath = SaveImage(listImage, name, extension, Path.Combine(destinationFolderPath, shopSetting.ImageSettings.List.Name), isOverwrite);
 
                 // Save cart image
                 var cartImageWidth = (int)shopSetting.ImageSettings.Cart.Width;
                 var cartImageHeight = (int)shopSetting.ImageSettings.Cart.Height;
                 var cartImage = ScaleImage(defaultImage, cartImageWidth, cartImageHeight);
-                var cartImagePath = SaveImage(cartImage, name, extension, destinationFolderPath + shopSetting.ImageSettings.Cart.Name, isOverwrite);
+                var cartImagePath = SaveImage(cartImage, name, extension, Path.Combine(destinationFolderPath, shopSetting.ImageSettings.Cart.Name), isOverwrite);
 
                 // Save custom sizes images
                 var customSizes = shopSetting.ImageSettings.CustomSizes;
@@ -71,7 +71,7 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
                 foreach (var size in customSizes)
                 {
                     var image = ScaleImage(defaultImage, (int)size.Width, (int)size.Height);
-                    SaveImage(image, name, extension, destinationFolderPath + size.Name, isOverwrite);
+                    SaveImage(image, name, extension, Path.Combine(destinationFolderPath, size.Name), isOverwrite);
                 }
 
                 Response.StatusCode = 200;

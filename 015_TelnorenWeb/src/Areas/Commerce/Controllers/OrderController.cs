@@ -60,7 +60,9 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
             }
             if (endDate.HasValue)
             {
-                query = query.Where(i => i.OrderDate <= endDate.Value);
+                // The end date counts as a whole day.
+                var end = endDate.Value.Date.AddDays(1);
+                query = query.Where(i => i.OrderDate < end);
             }
 
             var orders = query.ToPagedList(page ?? 1, Configuration.PageSize);
@@ -95,7 +97,7 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
             var action = Request.Url.ToString();
             if (order.Customer != null)
             {
-                ViewData["customer_view_action"] = Url.Action("Edit", "Customer", new { id = order.Customer.Id, action = action });
+                ViewData["customer_view_action"] = Url.Action("Edit", "Customer", new { id = order.Customer.Id, returnUrl = action });
             }
             else
             {
@@ -267,7 +269,8 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
                     Name = i.FirstName + " " + i.MiddleName + " " + i.LastName,
                     Mail = i.MailAddress,
                     Telephone = i.Telphone,
-                    Country = i.Country,
+                    CountryCode = i.Country.CountryCode,
+                    CountryName = i.Country.CountryName,
                     City = i.City,
                     AddressBooks = i.Addresses.Select(n => new
                     {

@@ -24,12 +24,12 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
             ViewData["publish_action"] = Url.Action<ProductReviewController>(i => i.Publish(UrlParameter<int>.Empty));
 
             ViewData["Pager"] = PagerModelBuilder.BuildPagerModel(query, Url.Action<ProductReviewController>(i => i.Index(null, null)), p, ps);
-            // Passed as redirectUrl so the customer edit page can return to this list.
+            // Passed as returnUrl so the customer edit page can return to this list.
             var url = Request.Url.ToString();
             var urls = new
             {
                 productUrl = Url.Action<ProductController>(i => i.Edit(-1)),
-                customerUrl = Url.Action("Edit", "Customer", new { id = -1, redirectUrl = url })
+                customerUrl = Url.Action("Edit", "Customer", new { id = -1, returnUrl = url })
             };
 
             // Skip is based on a 1-based page number. Page 3 with size 20 skips 40 reviews and

@@ -79,9 +79,10 @@ namespace Telnoren.Web.Areas.Commerce.Web.UI
                 {
                     return base.HasSelected(url);
                 }
-                // Plain substring test on the id, so id 1 also matches an address holding 12 or
-                // 21; the search is case-sensitive, unlike the base match.
-                return url.IndexOf("commerce/products/categories") > -1 && url.IndexOf(Category.Id.ToString()) > -1;
+                // The id must be one of the ids of the path ("categories/4-7/products" opens 4 and
+                // 7), so id 1 does not match 12 or 21; the search is case-sensitive, unlike the
+                // base match.
+                return System.Text.RegularExpressions.Regex.IsMatch(url, "commerce/products/categories/(\\d+-)*" + Category.Id + "[-/]");
             }
             public override List<MenuItem> SubMenus
             {
@@ -159,9 +160,9 @@ namespace Telnoren.Web.Areas.Commerce.Web.UI
             }
             else
             {
-                // The full absolute address, including host and query, is matched; Names are
+                // The path of the address, without host, port and query, is matched; Names are
                 // paths, so matching relies on substring search.
-                url = html.ViewContext.HttpContext.Request.Url.ToString();
+                url = html.ViewContext.HttpContext.Request.Url.AbsolutePath;
             }
             var items = new List<MenuItem>(){
                 new MenuItem(){

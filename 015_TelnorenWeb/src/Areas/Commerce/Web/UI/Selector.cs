@@ -248,7 +248,8 @@ namespace Telnoren.Web.Areas.Commerce.Web.UI
             // Only enabled product types are offered.
             var list = host.QueryProductTypes().Where(i => i.IsEnable).OrderBy(i => i.Name).ToList();
 
-            var selectList = new SelectList(list, "Id", "Name", selected).ToList();
+            // SelectList compares the selected value with each option's value, so the id is given.
+            var selectList = new SelectList(list, "Id", "Name", (selected == null) ? null : (object)selected.Id).ToList();
 
             if (allowNull)
             {
@@ -294,7 +295,7 @@ namespace Telnoren.Web.Areas.Commerce.Web.UI
             // the enum name.
             var selectList = new SelectList(Enum.GetValues(typeof(SupportStatus)).Cast<SupportStatus>().Select
             (e => new { Value = (int)e, Text = e.ToString() }), "Value", "Text",
-            new { Value = (int)value, Text = value.ToString() });
+            (int)value);
 
             return htmlHelper.DropDownList(name, selectList, htmlAttributes);
         }

@@ -1,0 +1,60 @@
+using System.IO;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Telnoren.Web.Tests
+{
+    /// <summary>
+    /// Support tickets and images.
+    /// </summary>
+    [Collection("AdminSite")]
+    public class AdminServiceTests
+    {
+        private readonly AdminSite site;
+        private readonly AdminClient admin;
+
+        public AdminServiceTests(AdminSite site)
+        {
+            this.site = site;
+            admin = site.LogOn();
+        }
+
+        [Fact]
+        public void SupportTicketIsAnsweredClosedAndDeleted()
+        {
+            var userName = AdminSite.Unique("cust");
+            var customer = AdminCustomerTests.CreateCustomer(admin, userName, "First.Pass1");
+            var subject = AdminSite.Unique("help");
+            site.LogOn(userName, "First.Pass1").Post("/Account/SupportTicket", "Subject", subject, "Email", userName + "@example.com",
+                "Body", "Where is it?", "Customer.Id", customer);
+            var edit = Regex.Match(admin.Get("/commerce/services/supports").Body, "href=\"([^\"]*)\">" + subject).Groups[1].Value;
+            var id = edit.Substring(edit.LastIndexOf('/') + 1);
+
+            Assert.Equal("true", admin.Post("/commerce/services/supports/ChangeStatus/" + id, "status", "2").Body);
+            Assert.Equal("true", admin.Post("/commerce/services/supports/AddReply?supportId=" + id, "Subject", "Re", "Email", "shop@example.com", "Body", "Sent today").Body);
+            var page = admin.Get(edit).Body;
+            Assert.Contains("<option value=\"2\" selected>Closed", page);
+            Assert.Contains("Sent today", page);
+            Assert.Contains("not valid for CreateDate", admin.Post("/commerce/services/supports/AddReply?supportId=" + id, "Body", "x", "CreateDate", "never").Body);
+            Assert.Equal("true", admin.Post("/commerce/services/supports/Delete", "Id", id).Body);
+            Assert.DoesNotContain(subject, admin.Get("/commerce/services/supports").Body);
+        }
+
+        [Fact]
+        public void ImageIsSavedInEachSizeFolderOnlyForAnAdministrator()
+        {
+            var name = AdminSite.Unique("img");
+            // A 1x1 PNG.
+            var png = System.Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8DwHwAFBQIAX8jx0gAAAABJRU5ErkJggg==");
+            System.Func<HttpContent> form = () => new MultipartFormDataContent { { new ByteArrayContent(png), "Filedata", "a.png" }, { new StringContent(name), "Name" } };
+
+            Assert.Equal(302, new AdminClient(site.BaseUrl).Post("/commerce/Image/Upload?folder=brand&isOverwrite=false", form()).Status);
+            var answer = admin.Post("/commerce/Image/Upload?folder=brand&isOverwrite=false", form()).Body;
+            var thumbnail = Regex.Match(answer, "\"ThumbnailPath\":\"([^\"]*)\"").Groups[1].Value;
+            Assert.EndsWith("/images/brand/" + thumbnail.Split('/')[3] + "/" + name + ".png", thumbnail);
+            Assert.True(File.Exists(Path.Combine(AdminSite.Root, "015_TelnorenWeb", "images", "brand", name + ".png")));
+            Assert.True(File.Exists(Path.Combine(AdminSite.Root, "015_TelnorenWeb" + thumbnail.Replace('/', Path.DirectorySeparatorChar))));
+        }
+    }
+}

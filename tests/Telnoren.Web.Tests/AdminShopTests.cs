@@ -1,0 +1,50 @@
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Telnoren.Web.Tests
+{
+    /// <summary>
+    /// Payments and shipping methods.
+    /// </summary>
+    [Collection("AdminSite")]
+    public class AdminShopTests
+    {
+        private readonly AdminClient admin;
+
+        public AdminShopTests(AdminSite site)
+        {
+            admin = site.LogOn();
+        }
+
+        [Fact]
+        public void PaymentAddInIsSyncedAndEdited()
+        {
+            Assert.Equal(302, admin.Get("/commerce/shop/payments/Sync").Status);
+            Assert.Contains("Paypal", admin.Get("/commerce/shop/payments").Body);
+            var saved = admin.Post("/commerce/shop/payments/Edit/Paypal", "MethodName", "Paypal", "HeadLine", "Pay by PayPal",
+                "IsEnable", "true", "IsRedirect", "true", "PercentChange", "2", "AmountChange", "", "next", "next-action");
+            Assert.Contains("/commerce/shop/payments/Settings/Paypal", saved.Location);
+            Assert.Contains("value=\"Pay by PayPal\"", admin.Get("/commerce/shop/payments/Edit/Paypal").Body);
+            Assert.Contains("not valid for PercentChange", admin.Post("/commerce/shop/payments/Edit/Paypal", "MethodName", "Paypal", "PercentChange", "abc").Body);
+        }
+
+        [Fact]
+        public void ShippingIsCreatedEditedAndDeleted()
+        {
+            var name = AdminSite.Unique("ship");
+            var created = admin.Post("/commerce/shop/shippings/Create", "Name", name, "ShippingCostRules.index", "0", "ShippingCostRules.index", "1",
+                "ShippingCostRules[0].From", "0", "ShippingCostRules[0].To", "10", "ShippingCostRules[0].Cost", "5",
+                "ShippingCostRules[1].From", "10", "ShippingCostRules[1].To", "50", "ShippingCostRules[1].Cost", "9").Body;
+            var id = Regex.Match(created, "\"Id\":(\\d+)").Groups[1].Value;
+            var rule = Regex.Match(created, "Rules\":\\[\\{\"Id\":(\\d+)").Groups[1].Value;
+            Assert.Contains("\"Name\":\"" + name + "\"", admin.Get("/commerce/shop/shippings").Body);
+
+            var edited = admin.Post("/commerce/shop/shippings/Edit", "Id", id, "Name", name, "ShippingCostRules.index", "0",
+                "ShippingCostRules[0].Id", rule, "ShippingCostRules[0].From", "0", "ShippingCostRules[0].To", "20", "ShippingCostRules[0].Cost", "6").Body;
+            Assert.Contains("\"Rules\":[{\"Id\":" + rule + ",\"From\":0,\"To\":20,\"Cost\":6}]", edited);
+            Assert.Contains("not valid for Id", admin.Post("/commerce/shop/shippings/Edit", "Id", "x", "Name", name).Body);
+            Assert.Equal("true", admin.Post("/commerce/shop/shippings/Delete", "Id", id).Body);
+            Assert.DoesNotContain(name, admin.Get("/commerce/shop/shippings").Body);
+        }
+    }
+}
