@@ -29,6 +29,29 @@ namespace Telnoren.Web.Tests
         }
 
         [Fact]
+        public void SettingsAreSavedWithACustomImageSize()
+        {
+            // Every field of the form goes back as shown, with a changed delivery time and a new size.
+            var page = admin.Get("/commerce/settings/index").Body;
+            var fields = new System.Collections.Generic.List<string>();
+            foreach (Match field in Regex.Matches(page, "<input (?:id=\"[^\"]*\" )?name=\"([^\"]*)\" type=\"(?:text|hidden)\" value=\"([^\"]*)\"|<input type=\"(?:text|hidden)\" name=\"([^\"]*)\" value=\"([^\"]*)\""))
+            {
+                var name = field.Groups[1].Success ? field.Groups[1].Value : field.Groups[3].Value;
+                if (!name.Contains("999999") && name != "DefaultDeliveryDays")
+                    fields.AddRange(new[] { name, field.Groups[1].Success ? field.Groups[2].Value : field.Groups[4].Value });
+            }
+            fields.AddRange(new[] { "CurrencyISOCode", Regex.Match(page, "selected=\"selected\" value=\"([A-Z]+)\"").Groups[1].Value, "DefaultDeliveryDays", "4",
+                "ImageSettings.CustomSizes.index", "99", "ImageSettings.CustomSizes[99].Id", "0", "ImageSettings.CustomSizes[99].Name", "Zoom",
+                "ImageSettings.CustomSizes[99].Width", "900", "ImageSettings.CustomSizes[99].Height", "900" });
+
+            Assert.Equal("true", admin.Post("/commerce/settings/index", fields.ToArray()).Body);
+            page = admin.Get("/commerce/settings/index").Body;
+            Assert.Contains("value=\"Zoom\"", page);
+            Assert.Matches("name=\"DefaultDeliveryDays\" type=\"text\" value=\"4\"", page);
+            Assert.Contains("not valid for DefaultDeliveryDays", admin.Post("/commerce/settings/index", "DefaultDeliveryDays", "soon").Body);
+        }
+
+        [Fact]
         public void ShippingIsCreatedEditedAndDeleted()
         {
             var name = AdminSite.Unique("ship");

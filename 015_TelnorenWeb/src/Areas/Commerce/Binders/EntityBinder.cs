@@ -41,9 +41,11 @@ namespace Telnoren.Web.Areas.Commerce.Binders
             {
                 // The metadata of a created model lists the public properties of its class, the
                 // properties bound are those of the interface asked for: a member the class
-                // implements explicitly (e.g. IOrder.OrderItems) takes its metadata from the
-                // interface.
-                if (!bindingContext.PropertyMetadata.ContainsKey(propertyDescriptor.Name))
+                // implements explicitly (e.g. IOrder.OrderItems, or ITax.SubTaxes beside a public
+                // SubTaxes of another type) takes its metadata from the interface.
+                ModelMetadata metadata;
+                if (!bindingContext.PropertyMetadata.TryGetValue(propertyDescriptor.Name, out metadata)
+                    || metadata.ModelType != propertyDescriptor.PropertyType)
                 {
                     var model = bindingContext.Model;
                     bindingContext.PropertyMetadata[propertyDescriptor.Name] = ModelMetadataProviders.Current

@@ -1,13 +1,72 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Web.Mvc;
 using Telnoren.Commerce;
+using Telnoren.Commerce.Contexts.Brands;
+using Telnoren.Commerce.Contexts.Categories;
 using Telnoren.Commerce.Contexts.Products;
+using Telnoren.Commerce.Contexts.ProductTypes;
+using Telnoren.Commerce.Contexts.ShopSettings;
+using Telnoren.Domain;
+using Telnoren.IoC;
+using Telnoren.Web.Mvc;
+using Telnoren.Web.Mvc.Paging;
 
 namespace Telnoren.Web.Areas.Commerce.Controllers
 {
     //http://{domain}/Commerce/Product/
     public class ProductController : ManagementController
     {
+        //http://{domain}/commerce/products?page=1
+        public ActionResult Index(int? page)
+        {
+            var products = Actor.QueryProducts().OrderByDescending(i => i.Id).Select(i => new ProductModel
+            {
+                Id = i.Id,
+                Name = i.Name,
+                BrandName = i.Brand.Name,
+                ProductTypeName = i.ProductType.Name
+            });
+            ViewData["ProductTypes"] = Actor.QueryProductTypes().Where(i => i.IsEnable).AsEnumerable();
+            return View(products.ToPagedList(page ?? 1, Configuration.PageSize));
+        }
+
+        /// <summary>
+        /// A new product of the product type, whose custom fields and variations the form shows.
+        /// </summary>
+        public ActionResult Create(int productTypeId)
+        {
+            var productType = Actor.QueryProductTypes().FirstOrDefault(i => i.Id == productTypeId);
+            if (productType == null)
+            {
+                return this.HttpNotFound();
+            }
+            var product = ObjectContainer.CreateInstance<IProduct>();
+            product.ProductType = productType;
+            SetFormData(product);
+            return View(product);
+        }
+
+        /// <summary>
+        /// The product comes from ProductBinder; its categories are the ids posted as CategoryList.
+        /// Answers the url of the product's page, or the errors.
+        /// </summary>
+        [HttpPost]
+        public ActionResult Create(IProduct product, int[] categoryList)
+        {
+            if (ModelState.IsValid)
+            {
+                product.Categories = ToCategories(categoryList);
+                using (var context = ObjectContainer.CreateInstance<TransactionContext>())
+                {
+                    ContextContainer.Current.Resolve<IProductRepository>().Post(product);
+                    context.Commit();
+                }
+                return Json(new { url = Url.Action<ProductController>(i => i.Edit(product.Id)) });
+            }
+            return Json(new { errors = ModelState.GetErrorMessages() });
+        }
+
         public ActionResult Edit(int id)
         {
             IProduct product = Actor.QueryProducts().FirstOrDefault(i => i.Id == id);
@@ -15,7 +74,54 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
             {
                 return this.HttpNotFound();
             }
+            SetFormData(product);
             return View(product);
+        }
+
+        [HttpPost]
+        public ActionResult Edit(IProduct product, int[] categoryList)
+        {
+            if (ModelState.IsValid)
+            {
+                product.Categories = ToCategories(categoryList);
+                using (var context = ObjectContainer.CreateInstance<TransactionContext>())
+                {
+                    ContextContainer.Current.Resolve<IProductRepository>().Put(product);
+                    context.Commit();
+                }
+                return Json(new { url = Url.Action<ProductController>(i => i.Edit(product.Id)) });
+            }
+            return Json(new { errors = ModelState.GetErrorMessages() });
+        }
+
+        [HttpPost]
+        public ActionResult Delete(IProduct product)
+        {
+            using (var context = ObjectContainer.CreateInstance<TransactionContext>())
+            {
+                ContextContainer.Current.Resolve<IProductRepository>().Delete(product);
+                context.Commit();
+            }
+            return Json(true);
+        }
+
+        private List<ICategory> ToCategories(int[] ids)
+        {
+            return (ids ?? new int[0]).Select(id =>
+            {
+                var category = ObjectContainer.CreateInstance<ICategory>();
+                category.Id = id;
+                return category;
+            }).ToList();
+        }
+
+        private void SetFormData(IProduct product)
+        {
+            ViewData["Brands"] = Actor.QueryBrands().OrderBy(i => i.Name).ToSelectableList(product.Brand);
+            ViewData["Taxes"] = ContextContainer.Current.Resolve<ITaxRepository>().Taxes.OrderBy(i => i.Name).ToSelectableList(product.Tax);
+            ViewData["Categories"] = Telnoren.Web.Areas.Commerce.Web.UI.Selector.BuildCategories(product.Categories);
+            ViewData["UploadUrl"] = Url.Action<ImageController>(i => i.Upload(Configuration.ProductImageFolder, false));
+            ViewData["ImageUrlBase"] = Configuration.FindImageUrlBase(Configuration.ProductImageFolder, Actor.GetShopSettings().ImageSettings.Thumbnail.Name);
         }
     }
 }

@@ -1,0 +1,67 @@
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Telnoren.Web.Tests
+{
+    /// <summary>
+    /// Reviews and questions that customers leave in the storefront.
+    /// </summary>
+    [Collection("AdminSite")]
+    public class AdminFeedbackTests
+    {
+        private readonly AdminSite site;
+        private readonly AdminClient admin;
+
+        public AdminFeedbackTests(AdminSite site)
+        {
+            this.site = site;
+            admin = site.LogOn();
+        }
+
+        [Fact]
+        public void ReviewIsPublishedLinkedAndDeleted()
+        {
+            string saleItemId;
+            var product = AdminCatalogTests.CreateProduct(admin, out saleItemId);
+            var productId = product.Substring(product.LastIndexOf('/') + 1);
+            var userName = AdminSite.Unique("cust");
+            var customer = AdminCustomerTests.CreateCustomer(admin, userName, "First.Pass1");
+            admin.Post("/commerce/orders/Create", "Customer.Id", customer, "OrderStatus", "3", "OrderItems.index", "0", "OrderItems[0].ProductId", productId,
+                "OrderItems[0].SaleItemId", saleItemId, "OrderItems[0].UnitPrice", "7.5", "OrderItems[0].Quantity", "1");
+            var order = Regex.Match(admin.Get("/commerce/orders/Search?emailAddress=" + userName + "@example.com").Body, "Detail/(\\d+)\">").Groups[1].Value;
+            var remark = AdminSite.Unique("nice");
+            site.LogOn(userName, "First.Pass1").Post("/Product/Review", "Product.Id", productId, "Order.Id", order, "Rate", "4", "Remark", remark);
+
+            var reviews = admin.Get("/commerce/services/reviews").Body;
+            var review = Regex.Match(reviews, "\"Id\":(\\d+),\"IsPublished\":false,[^}]*" + remark).Groups[1].Value;
+            Assert.Equal("true", admin.Post("/commerce/services/reviews/Publish", "id", review).Body);
+            reviews = admin.Get("/commerce/services/reviews").Body;
+            Assert.Contains("\"Id\":" + review + ",\"IsPublished\":true", reviews);
+            // The product and customer links open their admin pages; the customer page leads back.
+            Assert.Equal(200, admin.Get(product).Status);
+            var customerUrl = Regex.Match(reviews, "\"CustomerUrl\":\"(/commerce/customers/Edit/" + customer + "[^\"]*)\"").Groups[1].Value;
+            Assert.Contains("/commerce/services/reviews\">Back", admin.Get(Regex.Unescape(customerUrl)).Body);
+
+            Assert.Equal("true", admin.Post("/commerce/services/reviews/Delete", "Id", review).Body);
+            Assert.DoesNotContain(remark, admin.Get("/commerce/services/reviews").Body);
+            Assert.NotEqual("true", admin.Post("/commerce/services/reviews/Publish", "id", review).Body);
+        }
+
+        [Fact]
+        public void QuestionIsAnsweredAndDeleted()
+        {
+            string saleItemId;
+            var product = AdminCatalogTests.CreateProduct(admin, out saleItemId);
+            var question = AdminSite.Unique("size");
+            new AdminClient(site.BaseUrl).Post("/Product/Question", "Product.Id", product.Substring(product.LastIndexOf('/') + 1),
+                "QuestionBy", "Bob", "QuestionEmail", "bob@example.com", "Question", question);
+            var answer = Regex.Match(admin.Get("/commerce/services/questions").Body, question + "</pre>\\s*<form action=\"([^\"]*)\"").Groups[1].Value;
+
+            Assert.Equal("true", admin.Post(answer, "answer", "It is 10 cm").Body);
+            Assert.Contains("It is 10 cm</textarea>", admin.Get("/commerce/services/questions").Body);
+            Assert.Contains("cannot be found", admin.Post("/commerce/services/questions/Answer/999999", "answer", "x").Body);
+            Assert.Equal("true", admin.Post(answer.Replace("Answer", "Delete"), "x", "").Body);
+            Assert.DoesNotContain(question, admin.Get("/commerce/services/questions").Body);
+        }
+    }
+}
