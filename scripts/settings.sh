@@ -4,3 +4,5 @@ DB_PORT="${DB_PORT:-5544}"
 DB_NAME="${DB_NAME:-telnoren}"
 WEB_PORT="${WEB_PORT:-8088}"
 FASTCGI_PORT="${FASTCGI_PORT:-9088}"
+# The PayPal stand-in (stubs/PayPalStandIn); 015_TelnorenWeb/Web.config's PayPal.Sandbox* point at it.
+PAYPAL_PORT="${PAYPAL_PORT:-5590}"

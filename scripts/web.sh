@@ -1,8 +1,9 @@
 #!/bin/sh
 # The web shop (015_TelnorenWeb): nginx in front of fastcgi-mono-server4, with the database.
-#   ./scripts/web.sh start   start PostgreSQL (scripts/db.sh), the application server and nginx;
+#   ./scripts/web.sh start   start PostgreSQL (scripts/db.sh), the application server, nginx and
+#                            the PayPal stand-in (stubs/PayPalStandIn, on 127.0.0.1:$PAYPAL_PORT);
 #                            the shop answers on http://127.0.0.1:$WEB_PORT/
-#   ./scripts/web.sh stop    stop nginx, the application server and PostgreSQL
+#   ./scripts/web.sh stop    stop the PayPal stand-in, nginx, the application server and PostgreSQL
 # Build the site first (dotnet build Telnoren.slnx): the site is the folder 015_TelnorenWeb with
 # its bin/. Config, pid files and logs live under run/web (ports in scripts/settings.sh).
 set -e
@@ -15,6 +16,8 @@ RUN="$ROOT/run/web"
 NGINX_CONF="$RUN/nginx.conf"
 MONO_PID="$RUN/fastcgi.pid"
 NGINX_PID="$RUN/nginx.pid"
+PAYPAL_PID="$RUN/paypal.pid"
+PAYPAL_EXE="$ROOT/stubs/PayPalStandIn/bin/Debug/net48/PayPalStandIn.exe"
 
 running() {
     [ -f "$1" ] && kill -0 "$(cat "$1")" 2>/dev/null
@@ -44,6 +47,8 @@ http {
             fastcgi_pass 127.0.0.1:$FASTCGI_PORT;
             include /etc/nginx/fastcgi_params;
             fastcgi_param PATH_INFO "";
+            # Request.Url's host is the one the browser asked for (absolute links, PayPal's return).
+            fastcgi_param SERVER_NAME \$host;
             fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
         }
     }
@@ -56,8 +61,16 @@ start() {
         echo "web.sh: $SITE/bin/Telnoren.Web.dll is missing; build first (dotnet build Telnoren.slnx)" >&2
         exit 1
     fi
+    if [ ! -f "$PAYPAL_EXE" ]; then
+        echo "web.sh: $PAYPAL_EXE is missing; build first (dotnet build Telnoren.slnx)" >&2
+        exit 1
+    fi
     ./scripts/db.sh start
     mkdir -p "$RUN"
+    if ! running "$PAYPAL_PID"; then
+        PAYPAL_PORT="$PAYPAL_PORT" setsid mono "$PAYPAL_EXE" >>"$RUN/paypal.log" 2>&1 </dev/null &
+        echo $! > "$PAYPAL_PID"
+    fi
     if ! running "$MONO_PID"; then
         setsid fastcgi-mono-server4 --applications=/:"$SITE" --socket=tcp:127.0.0.1:"$FASTCGI_PORT" \
             >>"$RUN/fastcgi.log" 2>&1 </dev/null &
@@ -67,7 +80,8 @@ start() {
         write_nginx_conf
         nginx -c "$NGINX_CONF" -p "$RUN" -g "daemon on;" 2>>"$RUN/nginx-error.log"
     fi
-    # Wait until the application server takes requests (the first one also compiles the views).
+    # Wait until the application server takes requests (the first one also compiles the views)
+    # and the stand-in answers.
     i=0
     until curl -sf -o /dev/null "http://127.0.0.1:$WEB_PORT/Content/Site.css"; do
         i=$((i + 1))
@@ -77,10 +91,22 @@ start() {
         fi
         sleep 1
     done
-    echo "Web shop on http://127.0.0.1:$WEB_PORT/"
+    until curl -s -o /dev/null "http://127.0.0.1:$PAYPAL_PORT/"; do
+        i=$((i + 1))
+        if [ $i -ge 60 ] || ! running "$PAYPAL_PID"; then
+            echo "web.sh: the PayPal stand-in did not start; see $RUN/paypal.log" >&2
+            exit 1
+        fi
+        sleep 1
+    done
+    echo "Web shop on http://127.0.0.1:$WEB_PORT/, PayPal stand-in on http://127.0.0.1:$PAYPAL_PORT/"
 }
 
 stop() {
+    if running "$PAYPAL_PID"; then
+        kill "$(cat "$PAYPAL_PID")"
+    fi
+    rm -f "$PAYPAL_PID"
     if running "$NGINX_PID"; then
         nginx -c "$NGINX_CONF" -p "$RUN" -s quit 2>/dev/null || kill "$(cat "$NGINX_PID")"
     fi

@@ -15,7 +15,7 @@ namespace Telnoren.Commerce.Payments.PayPal {
       // are longer, so they never match it.
       context.MapRouteEx("PayPal",
         "commerce/shop/payments/paypal",
-        new { controller = "PayPal", action = "settings" },
+        new { controller = "PayPal", action = "Settings" },
          "/commerce/shop/payments/paypal");
 
       // Return and IPN also match without a trailing token segment.

@@ -3,35 +3,35 @@ using Xunit;
 
 namespace Telnoren.Web.Tests
 {
-    [Collection("AdminSite")]
+    [Collection(Site.Name)]
     public class AdminBrandTests
     {
-        private readonly AdminClient admin;
+        private readonly Browser admin;
 
-        public AdminBrandTests(AdminSite site)
+        public AdminBrandTests()
         {
-            admin = site.LogOn();
+            admin = Browser.SignedIn();
         }
 
         [Fact]
         public void BrandIsCreatedEditedAndDeleted()
         {
-            var name = AdminSite.Unique("brand");
-            Assert.Equal(302, admin.Post("/commerce/products/brands/Create", "Name", name, "Description", "d", "Logo", "").Status);
-            var id = Regex.Match(admin.Get("/commerce/products/brands").Body, "Edit/(\\d+)\">" + name).Groups[1].Value;
+            var name = Catalog.Unique("brand");
+            Assert.Equal(302, (int)admin.Post("/commerce/products/brands/Create", "Name", name, "Description", "d", "Logo", "").Status);
+            var id = Regex.Match(admin.Get("/commerce/products/brands").Html, "Edit/(\\d+)\">" + name).Groups[1].Value;
 
-            Assert.Equal(302, admin.Post("/commerce/products/brands/Edit/" + id, "Id", id, "Name", name + "x", "Description", "", "Logo", "a.png").Status);
-            Assert.Contains("value=\"" + name + "x\"", admin.Get("/commerce/products/brands/Edit/" + id).Body);
-            Assert.Equal("true", admin.Post("/commerce/products/brands/Delete", "Id", id).Body);
-            Assert.Equal(404, admin.Get("/commerce/products/brands/Edit/" + id).Status);
+            Assert.Equal(302, (int)admin.Post("/commerce/products/brands/Edit/" + id, "Id", id, "Name", name + "x", "Description", "", "Logo", "a.png").Status);
+            Assert.Contains("value=\"" + name + "x\"", admin.Get("/commerce/products/brands/Edit/" + id).Html);
+            Assert.Equal("true", admin.Post("/commerce/products/brands/Delete", "Id", id).Html);
+            Assert.Equal(404, (int)admin.Get("/commerce/products/brands/Edit/" + id).Status);
         }
 
         [Fact]
         public void BrandNameInUseIsRefused()
         {
-            var name = AdminSite.Unique("brand");
+            var name = Catalog.Unique("brand");
             admin.Post("/commerce/products/brands/Create", "Name", name, "Logo", "");
-            Assert.Contains("already exists", admin.Post("/commerce/products/brands/Create", "Name", name, "Logo", "").Body);
+            Assert.Contains("already exists", admin.Post("/commerce/products/brands/Create", "Name", name, "Logo", "").Html);
         }
     }
 }

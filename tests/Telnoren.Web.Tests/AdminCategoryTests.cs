@@ -3,45 +3,45 @@ using Xunit;
 
 namespace Telnoren.Web.Tests
 {
-    [Collection("AdminSite")]
+    [Collection(Site.Name)]
     public class AdminCategoryTests
     {
-        private readonly AdminClient admin;
+        private readonly Browser admin;
 
-        public AdminCategoryTests(AdminSite site)
+        public AdminCategoryTests()
         {
-            admin = site.LogOn();
+            admin = Browser.SignedIn();
         }
 
         private string Create(string name, string parentId)
         {
-            Assert.Equal(302, admin.Post("/commerce/products/categories/Create", "Id", "0", "Name", name, "Photo", "", "Parent.ID", parentId).Status);
-            return Regex.Match(admin.Get("/commerce/products/categories").Body, "Edit/(\\d+)\">" + name).Groups[1].Value;
+            Assert.Equal(302, (int)admin.Post("/commerce/products/categories/Create", "Id", "0", "Name", name, "Photo", "", "Parent.ID", parentId).Status);
+            return Regex.Match(admin.Get("/commerce/products/categories").Html, "Edit/(\\d+)\">" + name).Groups[1].Value;
         }
 
         [Fact]
         public void CategoriesAreCreatedMovedAndDeletedWithTheirMessages()
         {
-            var parent = Create(AdminSite.Unique("cat"), "");
-            var child = Create(AdminSite.Unique("cat"), parent);
+            var parent = Create(Catalog.Unique("cat"), "");
+            var child = Create(Catalog.Unique("cat"), parent);
 
             // The menu opens the categories of the path, and no category whose id only contains them.
-            var page = admin.Get("/commerce/products/categories/" + parent + "-" + child + "/products").Body;
+            var page = admin.Get("/commerce/products/categories/" + parent + "-" + child + "/products").Html;
             Assert.Equal(2, Regex.Matches(page, "class='current Product' ><a href='/commerce/products/categories/[\\d-]+/products'").Count);
 
             admin.Post("/commerce/products/categories/ChangeParent", "Id", parent, "parentId", child);
-            Assert.Contains("cannot be moved under itself", admin.Get("/commerce/products/categories").Body);
+            Assert.Contains("cannot be moved under itself", admin.Get("/commerce/products/categories").Html);
             admin.Post("/commerce/products/categories/Delete", "Id", child);
-            Assert.Contains("Delete category successfully", admin.Get("/commerce/products/categories").Body);
+            Assert.Contains("Delete category successfully", admin.Get("/commerce/products/categories").Html);
         }
 
         [Fact]
         public void CategoryWithoutNameShowsTheFormAgain()
         {
-            var parent = Create(AdminSite.Unique("cat"), "");
+            var parent = Create(Catalog.Unique("cat"), "");
             var answer = admin.Post("/commerce/products/categories/Create", "Id", "0", "Photo", "", "Parent.ID", parent);
-            Assert.Contains("class=\"ErrorMessage\"", answer.Body);
-            Assert.Matches("name=\"Parent.ID\" value=\"" + parent + "\" checked", answer.Body);
+            Assert.Contains("class=\"ErrorMessage\"", answer.Html);
+            Assert.Matches("name=\"Parent.ID\" value=\"" + parent + "\" checked", answer.Html);
         }
     }
 }

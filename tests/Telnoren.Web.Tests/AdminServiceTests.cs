@@ -8,53 +8,51 @@ namespace Telnoren.Web.Tests
     /// <summary>
     /// Support tickets and images.
     /// </summary>
-    [Collection("AdminSite")]
+    [Collection(Site.Name)]
     public class AdminServiceTests
     {
-        private readonly AdminSite site;
-        private readonly AdminClient admin;
+        private readonly Browser admin;
 
-        public AdminServiceTests(AdminSite site)
+        public AdminServiceTests()
         {
-            this.site = site;
-            admin = site.LogOn();
+            admin = Browser.SignedIn();
         }
 
         [Fact]
         public void SupportTicketIsAnsweredClosedAndDeleted()
         {
-            var userName = AdminSite.Unique("cust");
+            var userName = Catalog.Unique("cust");
             var customer = AdminCustomerTests.CreateCustomer(admin, userName, "First.Pass1");
-            var subject = AdminSite.Unique("help");
-            site.LogOn(userName, "First.Pass1").Post("/Account/SupportTicket", "Subject", subject, "Email", userName + "@example.com",
+            var subject = Catalog.Unique("help");
+            Browser.SignedIn(userName, "First.Pass1").Post("/Account/SupportTicket", "Subject", subject, "Email", userName + "@example.com",
                 "Body", "Where is it?", "Customer.Id", customer);
-            var edit = Regex.Match(admin.Get("/commerce/services/supports").Body, "href=\"([^\"]*)\">" + subject).Groups[1].Value;
+            var edit = Regex.Match(admin.Get("/commerce/services/supports").Html, "href=\"([^\"]*)\">" + subject).Groups[1].Value;
             var id = edit.Substring(edit.LastIndexOf('/') + 1);
 
-            Assert.Equal("true", admin.Post("/commerce/services/supports/ChangeStatus/" + id, "status", "2").Body);
-            Assert.Equal("true", admin.Post("/commerce/services/supports/AddReply?supportId=" + id, "Subject", "Re", "Email", "shop@example.com", "Body", "Sent today").Body);
-            var page = admin.Get(edit).Body;
+            Assert.Equal("true", admin.Post("/commerce/services/supports/ChangeStatus/" + id, "status", "2").Html);
+            Assert.Equal("true", admin.Post("/commerce/services/supports/AddReply?supportId=" + id, "Subject", "Re", "Email", "shop@example.com", "Body", "Sent today").Html);
+            var page = admin.Get(edit).Html;
             Assert.Contains("<option value=\"2\" selected>Closed", page);
             Assert.Contains("Sent today", page);
-            Assert.Contains("not valid for CreateDate", admin.Post("/commerce/services/supports/AddReply?supportId=" + id, "Body", "x", "CreateDate", "never").Body);
-            Assert.Equal("true", admin.Post("/commerce/services/supports/Delete", "Id", id).Body);
-            Assert.DoesNotContain(subject, admin.Get("/commerce/services/supports").Body);
+            Assert.Contains("not valid for CreateDate", admin.Post("/commerce/services/supports/AddReply?supportId=" + id, "Body", "x", "CreateDate", "never").Html);
+            Assert.Equal("true", admin.Post("/commerce/services/supports/Delete", "Id", id).Html);
+            Assert.DoesNotContain(subject, admin.Get("/commerce/services/supports").Html);
         }
 
         [Fact]
         public void ImageIsSavedInEachSizeFolderOnlyForAnAdministrator()
         {
-            var name = AdminSite.Unique("img");
+            var name = Catalog.Unique("img");
             // A 1x1 PNG.
             var png = System.Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8DwHwAFBQIAX8jx0gAAAABJRU5ErkJggg==");
             System.Func<HttpContent> form = () => new MultipartFormDataContent { { new ByteArrayContent(png), "Filedata", "a.png" }, { new StringContent(name), "Name" } };
 
-            Assert.Equal(302, new AdminClient(site.BaseUrl).Post("/commerce/Image/Upload?folder=brand&isOverwrite=false", form()).Status);
-            var answer = admin.Post("/commerce/Image/Upload?folder=brand&isOverwrite=false", form()).Body;
+            Assert.Equal(302, (int)new Browser(false).Post("/commerce/Image/Upload?folder=brand&isOverwrite=false", form()).Status);
+            var answer = admin.Post("/commerce/Image/Upload?folder=brand&isOverwrite=false", form()).Html;
             var thumbnail = Regex.Match(answer, "\"ThumbnailPath\":\"([^\"]*)\"").Groups[1].Value;
             Assert.EndsWith("/images/brand/" + thumbnail.Split('/')[3] + "/" + name + ".png", thumbnail);
-            Assert.True(File.Exists(Path.Combine(AdminSite.Root, "015_TelnorenWeb", "images", "brand", name + ".png")));
-            Assert.True(File.Exists(Path.Combine(AdminSite.Root, "015_TelnorenWeb" + thumbnail.Replace('/', Path.DirectorySeparatorChar))));
+            Assert.True(File.Exists(Path.Combine(Site.Root, "015_TelnorenWeb", "images", "brand", name + ".png")));
+            Assert.True(File.Exists(Path.Combine(Site.Root, "015_TelnorenWeb" + thumbnail.Replace('/', Path.DirectorySeparatorChar))));
         }
     }
 }

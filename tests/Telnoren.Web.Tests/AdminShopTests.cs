@@ -6,33 +6,33 @@ namespace Telnoren.Web.Tests
     /// <summary>
     /// Payments and shipping methods.
     /// </summary>
-    [Collection("AdminSite")]
+    [Collection(Site.Name)]
     public class AdminShopTests
     {
-        private readonly AdminClient admin;
+        private readonly Browser admin;
 
-        public AdminShopTests(AdminSite site)
+        public AdminShopTests()
         {
-            admin = site.LogOn();
+            admin = Browser.SignedIn();
         }
 
         [Fact]
         public void PaymentAddInIsSyncedAndEdited()
         {
-            Assert.Equal(302, admin.Get("/commerce/shop/payments/Sync").Status);
-            Assert.Contains("Paypal", admin.Get("/commerce/shop/payments").Body);
+            Assert.Equal(302, (int)admin.Get("/commerce/shop/payments/Sync").Status);
+            Assert.Contains("Paypal", admin.Get("/commerce/shop/payments").Html);
             var saved = admin.Post("/commerce/shop/payments/Edit/Paypal", "MethodName", "Paypal", "HeadLine", "Pay by PayPal",
                 "IsEnable", "true", "IsRedirect", "true", "PercentChange", "2", "AmountChange", "", "next", "next-action");
             Assert.Contains("/commerce/shop/payments/Settings/Paypal", saved.Location);
-            Assert.Contains("value=\"Pay by PayPal\"", admin.Get("/commerce/shop/payments/Edit/Paypal").Body);
-            Assert.Contains("not valid for PercentChange", admin.Post("/commerce/shop/payments/Edit/Paypal", "MethodName", "Paypal", "PercentChange", "abc").Body);
+            Assert.Contains("value=\"Pay by PayPal\"", admin.Get("/commerce/shop/payments/Edit/Paypal").Html);
+            Assert.Contains("not valid for PercentChange", admin.Post("/commerce/shop/payments/Edit/Paypal", "MethodName", "Paypal", "PercentChange", "abc").Html);
         }
 
         [Fact]
         public void SettingsAreSavedWithACustomImageSize()
         {
             // Every field of the form goes back as shown, with a changed delivery time and a new size.
-            var page = admin.Get("/commerce/settings/index").Body;
+            var page = admin.Get("/commerce/settings/index").Html;
             var fields = new System.Collections.Generic.List<string>();
             foreach (Match field in Regex.Matches(page, "<input (?:id=\"[^\"]*\" )?name=\"([^\"]*)\" type=\"(?:text|hidden)\" value=\"([^\"]*)\"|<input type=\"(?:text|hidden)\" name=\"([^\"]*)\" value=\"([^\"]*)\""))
             {
@@ -44,30 +44,30 @@ namespace Telnoren.Web.Tests
                 "ImageSettings.CustomSizes.index", "99", "ImageSettings.CustomSizes[99].Id", "0", "ImageSettings.CustomSizes[99].Name", "Zoom",
                 "ImageSettings.CustomSizes[99].Width", "900", "ImageSettings.CustomSizes[99].Height", "900" });
 
-            Assert.Equal("true", admin.Post("/commerce/settings/index", fields.ToArray()).Body);
-            page = admin.Get("/commerce/settings/index").Body;
+            Assert.Equal("true", admin.Post("/commerce/settings/index", fields.ToArray()).Html);
+            page = admin.Get("/commerce/settings/index").Html;
             Assert.Contains("value=\"Zoom\"", page);
             Assert.Matches("name=\"DefaultDeliveryDays\" type=\"text\" value=\"4\"", page);
-            Assert.Contains("not valid for DefaultDeliveryDays", admin.Post("/commerce/settings/index", "DefaultDeliveryDays", "soon").Body);
+            Assert.Contains("not valid for DefaultDeliveryDays", admin.Post("/commerce/settings/index", "DefaultDeliveryDays", "soon").Html);
         }
 
         [Fact]
         public void ShippingIsCreatedEditedAndDeleted()
         {
-            var name = AdminSite.Unique("ship");
+            var name = Catalog.Unique("ship");
             var created = admin.Post("/commerce/shop/shippings/Create", "Name", name, "ShippingCostRules.index", "0", "ShippingCostRules.index", "1",
                 "ShippingCostRules[0].From", "0", "ShippingCostRules[0].To", "10", "ShippingCostRules[0].Cost", "5",
-                "ShippingCostRules[1].From", "10", "ShippingCostRules[1].To", "50", "ShippingCostRules[1].Cost", "9").Body;
+                "ShippingCostRules[1].From", "10", "ShippingCostRules[1].To", "50", "ShippingCostRules[1].Cost", "9").Html;
             var id = Regex.Match(created, "\"Id\":(\\d+)").Groups[1].Value;
             var rule = Regex.Match(created, "Rules\":\\[\\{\"Id\":(\\d+)").Groups[1].Value;
-            Assert.Contains("\"Name\":\"" + name + "\"", admin.Get("/commerce/shop/shippings").Body);
+            Assert.Contains("\"Name\":\"" + name + "\"", admin.Get("/commerce/shop/shippings").Html);
 
             var edited = admin.Post("/commerce/shop/shippings/Edit", "Id", id, "Name", name, "ShippingCostRules.index", "0",
-                "ShippingCostRules[0].Id", rule, "ShippingCostRules[0].From", "0", "ShippingCostRules[0].To", "20", "ShippingCostRules[0].Cost", "6").Body;
+                "ShippingCostRules[0].Id", rule, "ShippingCostRules[0].From", "0", "ShippingCostRules[0].To", "20", "ShippingCostRules[0].Cost", "6").Html;
             Assert.Contains("\"Rules\":[{\"Id\":" + rule + ",\"From\":0,\"To\":20,\"Cost\":6}]", edited);
-            Assert.Contains("not valid for Id", admin.Post("/commerce/shop/shippings/Edit", "Id", "x", "Name", name).Body);
-            Assert.Equal("true", admin.Post("/commerce/shop/shippings/Delete", "Id", id).Body);
-            Assert.DoesNotContain(name, admin.Get("/commerce/shop/shippings").Body);
+            Assert.Contains("not valid for Id", admin.Post("/commerce/shop/shippings/Edit", "Id", "x", "Name", name).Html);
+            Assert.Equal("true", admin.Post("/commerce/shop/shippings/Delete", "Id", id).Html);
+            Assert.DoesNotContain(name, admin.Get("/commerce/shop/shippings").Html);
         }
     }
 }

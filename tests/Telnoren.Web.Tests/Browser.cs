@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
 using HtmlAgilityPack;
@@ -10,12 +11,27 @@ using HtmlAgilityPack;
 namespace Telnoren.Web.Tests
 {
     /// <summary>
-    /// A browser on the started site: keeps its cookies (sign-in, cart), follows redirects and
-    /// fills in and submits the forms of the page it shows, as a user would.
+    /// A browser on the started site: keeps its cookies (sign-in, cart), follows redirects (unless
+    /// told not to) and fills in and submits the forms of the page it shows, as a user would.
     /// </summary>
     public class Browser
     {
         private readonly CookieContainer cookies = new CookieContainer();
+        private readonly bool followRedirects;
+
+        public Browser(bool followRedirects = true)
+        {
+            this.followRedirects = followRedirects;
+        }
+
+        /// <summary>
+        /// A browser that does not follow redirects, signed in as the given user (by default the
+        /// seeded administrator).
+        /// </summary>
+        public static Browser SignedIn(string userName = "admin", string password = "Change.Me1")
+        {
+            return new Browser(false).Post("/Status/LogOn", "UserName", userName, "Password", password);
+        }
 
         static Browser()
         {
@@ -29,6 +45,11 @@ namespace Telnoren.Web.Tests
         public Uri Url { get; private set; }
 
         public HttpStatusCode Status { get; private set; }
+
+        /// <summary>
+        /// The Location header of the last answer (a redirect that was not followed).
+        /// </summary>
+        public string Location { get; private set; }
 
         /// <summary>
         /// The answer as it came: a page's HTML, or the JSON of an action answering JSON.
@@ -63,6 +84,14 @@ namespace Telnoren.Web.Tests
         public Browser Post(string url, params string[] fields)
         {
             return Request("POST", url, Encode(Pairs(fields)));
+        }
+
+        /// <summary>
+        /// Posts the content as it is, e.g. a multipart form with a file.
+        /// </summary>
+        public Browser Post(string url, HttpContent content)
+        {
+            return Request("POST", url, content.ReadAsByteArrayAsync().Result, content.Headers.ContentType.ToString());
         }
 
         /// <summary>
@@ -163,6 +192,11 @@ namespace Telnoren.Web.Tests
 
         private Browser Request(string method, string url, string body)
         {
+            return Request(method, url, body == null ? null : Encoding.UTF8.GetBytes(body), "application/x-www-form-urlencoded");
+        }
+
+        private Browser Request(string method, string url, byte[] data, string contentType)
+        {
             var address = new Uri(Url ?? new Uri(Site.BaseUrl), url);
             for (var redirects = 0; ; redirects++)
             {
@@ -172,10 +206,9 @@ namespace Telnoren.Web.Tests
                 request.AllowAutoRedirect = false;
                 request.ServicePoint.Expect100Continue = false;
                 request.Timeout = 60000;
-                if (body != null)
+                if (data != null)
                 {
-                    var data = Encoding.UTF8.GetBytes(body);
-                    request.ContentType = "application/x-www-form-urlencoded";
+                    request.ContentType = contentType;
                     request.ContentLength = data.Length;
                     using (var stream = request.GetRequestStream())
                     {
@@ -197,12 +230,12 @@ namespace Telnoren.Web.Tests
                     Url = address;
                     Status = response.StatusCode;
                     Html = reader.ReadToEnd();
-                    var location = response.Headers["Location"];
-                    if ((int)Status / 100 == 3 && location != null && redirects < 10)
+                    var location = Location = response.Headers["Location"];
+                    if (followRedirects && (int)Status / 100 == 3 && location != null && redirects < 10)
                     {
                         address = new Uri(address, location);
                         method = "GET";
-                        body = null;
+                        data = null;
                         continue;
                     }
                 }

@@ -322,6 +322,12 @@ namespace Telnoren.Web.Controllers
                 {
                     payment.TryToPay(order, shopSetting.CurrencyISOCode);
                 }
+                // A payment add-in that redirects ends the response with a ThreadAbortException; Mono
+                // does not always raise it again after the catch below, so it is let through here.
+                catch (System.Threading.ThreadAbortException)
+                {
+                    throw;
+                }
                 catch (Exception ex)
                 {
                     return RedirectToAction("Error", new { Message = ex.Message });

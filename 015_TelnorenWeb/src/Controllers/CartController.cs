@@ -205,6 +205,12 @@ namespace Telnoren.Web.Controllers
             {
                 var order = cartService.Purchase(remark, continueUrl);
             }
+            // A payment add-in that redirects ends the response with a ThreadAbortException; Mono
+            // does not always raise it again after the catch below, so it is let through here.
+            catch (System.Threading.ThreadAbortException)
+            {
+                throw;
+            }
             catch (Exception ex)
             {
                 // Any failure during the purchase sends the customer to the account error page
