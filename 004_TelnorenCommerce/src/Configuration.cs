@@ -71,12 +71,12 @@ namespace Telnoren.Commerce
 
         public static string ImageNotAvailable_Thumbnail
         {
-            get { return Setting("ImageNotAvailable_Thumbnail", AppRootPath + ImageFolderName + "/no-image.svg"); }
+            get { return Setting("ImageNotAvailable_Thumbnail", AppRootPath + ImageFolderName + "/no-image.png"); }
         }
 
         public static string ImageNotAvailable_Detail
         {
-            get { return Setting("ImageNotAvailable_Detail", AppRootPath + ImageFolderName + "/no-image.svg"); }
+            get { return Setting("ImageNotAvailable_Detail", AppRootPath + ImageFolderName + "/no-image.png"); }
         }
 
         /// <summary>
