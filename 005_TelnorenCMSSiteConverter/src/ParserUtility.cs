@@ -198,12 +198,12 @@ namespace Telnoren.CMS.SiteConverter
             ZipFile outputZip = null;
             if (!string.IsNullOrWhiteSpace(ParserSetting.SiteTemplatePath) && File.Exists(ParserSetting.SiteTemplatePath))
             {
-                outputZip = ZipFile.Read(ParserSetting.SiteTemplatePath);
+                outputZip = ZipFile.Read(ParserSetting.SiteTemplatePath, new ReadOptions { Encoding = Encoding.UTF8 });
             }
             else
             {
                 var stream = RuntimeKit.LoadEmbeddedResource("TemplateSite.zip");
-                outputZip = ZipFile.Read(stream);
+                outputZip = ZipFile.Read(stream, new ReadOptions { Encoding = Encoding.UTF8 });
             }
 
             List<IAnalyseResult> analyseResults = new List<IAnalyseResult>();
@@ -215,7 +215,7 @@ namespace Telnoren.CMS.SiteConverter
                 entry.OpenReader().CopyTo(htmlStream);
                 // The caller's encoding is used to decode every page. Pages saved in another
                 // encoding will be mis-decoded.
-                string htmlContent = encoding.GetString(htmlStream.ToArray());
+                string htmlContent = encoding.GetString(htmlStream.ToArray()).TrimStart('\uFEFF');
                 var fileName = Path.GetFileName(entry.FileName);
                 analyseResults.AddRange(AnalysePage(fileName, htmlContent));
             }
@@ -393,7 +393,7 @@ namespace Telnoren.CMS.SiteConverter
                 {
                     var sourceDirectory = ZipPathCombine(zipBaseDirectory, map.From);
 
-                    if (entry.FileName.IgnoreCaseStartsWith(sourceDirectory))
+                    if (IsInDirectory(entry.FileName, sourceDirectory))
                     {
                         MemoryStream stream = new MemoryStream();
                         entry.OpenReader().CopyTo(stream);
@@ -456,10 +456,19 @@ namespace Telnoren.CMS.SiteConverter
             ParseZip(File.OpenRead(input), output, encoding, type);
         }
 
-        private static bool IsHtmlFile(string fileName)
+        internal static bool IsHtmlFile(string fileName)
         {
             return fileName.IgnoreCaseEndsWith(".htm")
                 || fileName.IgnoreCaseEndsWith(".html");
+        }
+
+        /// <summary>
+        /// Whether the path lies in the directory (a path of ZipPathCombine); the empty directory
+        /// holds every path.
+        /// </summary>
+        internal static bool IsInDirectory(string path, string directory)
+        {
+            return directory.Length == 0 || path.IgnoreCaseStartsWith(directory + "/");
         }
 
         /// <summary>

@@ -182,7 +182,7 @@ namespace Telnoren.HtmlFunc
                 result.PageSetting.Name = pages[0].Name;
 
             var layout = New<ILayout>();
-            layout.Name = result.PageSetting.Layout ?? Path.GetFileNameWithoutExtension(fileName);
+            layout.Name = result.PageSetting.Layout ?? result.PageSetting.Name;
             layout.Document = document;
             result.Layout = layout;
             CollectTags(document, result, fieldNodes, linkNodes);

@@ -15,7 +15,7 @@ namespace Telnoren.CMS.SiteConverter.Tests
         private const string Head = @"<html><head>{0}<meta name=""description"" content=""Acme site"">
 <link rel=""stylesheet"" href=""css/site.css"">{1}{2}<script src=""js/site.js""></script>
 {3}
-</head><body><img src=""images/logo.png"">
+</head><body><!--#Html--><img src=""images/logo.png""><!--/#Html-->
 <!--#Menu Current=""active""--><ul>
  <!--#Item--><li class=""active""><!--#Link--><a href=""index.html""><!--#LinkText-->Home<!--/#LinkText--></a><!--/#Link--></li><!--/#Item-->
  <li><a href=""news.html"">News</a></li></ul><!--/#Menu-->
@@ -25,10 +25,10 @@ namespace Telnoren.CMS.SiteConverter.Tests
         public static readonly Dictionary<string, string> Files = new Dictionary<string, string>()
         {
             { "index.html", string.Format(Head, "<title>Acme</title>", "", "", @"<!--#Layout Name=""main"" /--><!--#HomePage Value=""true"" /--><!--#MenuIndex Value=""1"" /-->") + @"
-<!--#Position Name=""main""-->
+<!--#Position Name=""main""--><div>
  <!--#Html--><h1>Welcome</h1><img src=""images/news1.jpg""><!--/#Html-->
  <!--#HtmlBlock Name=""contact""--><p>Call 555-0100</p><!--/#HtmlBlock-->
-<!--/#Position-->
+</div><!--/#Position-->
 " + Foot },
             { "news.html", string.Format(Head, "<title>News</title>", @"<link rel=""stylesheet"" href=""css/news.css"">", @"<script src=""js/jquery.js""></script>", @"<!--#Layout Name=""main"" /--><!--#Parent Name=""index"" /--><!--#MenuIndex Value=""2"" /-->") + @"
 <!--#Position Name=""main""-->
@@ -50,10 +50,12 @@ namespace Telnoren.CMS.SiteConverter.Tests
 " + Foot },
             { "css/site.css", "body { background: url(../images/logo.png); }" },
             { "css/news.css", "ul { margin: 0; }" },
+            { "css2/print.css", "body { color: black; }" },
             { "js/jquery.js", "var jQuery = {};" },
             { "js/site.js", "jQuery.site = 1;" },
             { "images/logo.png", "logo" },
             { "images/news1.jpg", "news1" },
+            { "images/фасад.png", "фасад" },
             { "preview.png", "preview" }
         };
 
@@ -88,6 +90,7 @@ namespace Telnoren.CMS.SiteConverter.Tests
         {
             var directory = Path.Combine(Path.GetTempPath(), "siteconverter-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(directory);
+            AppDomain.CurrentDomain.DomainUnload += (s, e) => Directory.Delete(directory, true);
             return directory;
         }
     }

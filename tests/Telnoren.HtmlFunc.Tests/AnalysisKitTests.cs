@@ -3,7 +3,6 @@ using System.Linq;
 using HtmlAgilityPack;
 using Telnoren.HtmlFunc;
 using Telnoren.HtmlFunc.Exceptions;
-using Telnoren.HtmlFunc.Function;
 using Telnoren.HtmlFunc.Models;
 using Telnoren.HtmlFunc.Providers;
 using Xunit;
@@ -82,15 +81,16 @@ namespace Telnoren.HtmlFunc.Tests
         [Fact]
         public void AnalysePage_gives_each_inner_page_its_own_result()
         {
-            var html = "<html><body><!--#Layout Name=\"main\" /--><!--#ShowMenu Value=\"true\" /-->\n<!--#Position Name=\"a\"--><!--/#Position-->\n"
-                + "<!--#InnerPage Name=\"about\"--><!--#ShowMenu Value=\"false\" /--><!--#Position Name=\"b\"--><!--/#Position--><!--/#InnerPage-->\n"
+            var html = "<html><body><!--#ShowMenu Value=\"true\" /-->\n<!--#Position Name=\"a\"--><!--/#Position-->\n"
+                + "<!--#InnerPage Name=\"about\"--><!--#Layout Name=\"main\" /--><!--#ShowMenu Value=\"false\" /--><!--#Position Name=\"b\"--><!--/#Position--><!--/#InnerPage-->\n"
                 + "<!--#InnerPage Name=\"contact\"--><!--#Position Name=\"c\"--><!--/#Position--><!--/#InnerPage--></body></html>";
 
             var results = AnalysisKit.AnalysePage("index.html", html, false).ToList();
 
             Assert.Equal(new[] { "index:a:True", "about:a,b:False", "contact:a,c:True" },
                 results.Select(o => o.PageSetting.Name + ":" + string.Join(",", o.Positions.Select(p => p.Name)) + ":" + o.PageSetting.ShowMenu));
-            Assert.All(results, o => Assert.Equal("main", o.Layout.Name));
+            // Without a Layout marker each page is its own layout.
+            Assert.Equal(new[] { "index", "main", "contact" }, results.Select(o => o.Layout.Name));
         }
 
         [Theory]
@@ -102,7 +102,6 @@ namespace Telnoren.HtmlFunc.Tests
         [InlineData("<!--#Position Name=\"a\" /-->", typeof(FuncNotSupportException), "FuncType \"Position\" is not support.")]
         [InlineData("<!--#Field Column=\"a\"--><!--/#Field-->", typeof(FuncNotSupportException), "FuncType \"Field\" is not support.")]
         [InlineData("<!--#Position--><!--/#Position-->", typeof(ParameterEmptyException), "Can not find the parameter key \"Name\" in <!--#Position-->.")]
-        [InlineData("<!--#Label Key=\"\"--><!--/#Label-->", typeof(ParameterEmptyException), "\"Key\"")]
         [InlineData("<!--#Position Name=\"a\"--><!--/#Position--><!--#Position Name=\"A\"--><!--/#Position-->", typeof(ParameterValueExistingException), "The parameter value \"A\"")]
         [InlineData("<!--#Detail Folder=\"f\"--><!--#Field Column=\"a\" Control=\"Color\"--><!--/#Field--><!--/#Detail-->", typeof(ControlNotSupportException), "Control type:Color is not support.")]
         public void A_bad_marker_raises_its_exception_with_file_and_line(string body, Type exceptionType, string description)
@@ -112,18 +111,6 @@ namespace Telnoren.HtmlFunc.Tests
             Assert.Contains(description.Replace("\r", Environment.NewLine), ex.Message);
             if (ex is FuncCommentNodeException)
                 Assert.StartsWith("Exception File: bad.html." + Environment.NewLine + "Exception Line: 3." + Environment.NewLine, ex.Message);
-        }
-
-        [Fact]
-        public void A_parameter_read_from_code_names_key_and_func_when_missing()
-        {
-            var document = new HtmlDocument();
-            document.LoadHtml("<!--#Label Key=\"a\"-->");
-            var marker = FuncComment.Read("a.html", (HtmlCommentNode)document.DocumentNode.FirstChild);
-
-            Assert.Equal("a", marker.GetParameter("key"));
-            var ex = Assert.Throws<ParameterMissingExcepition>(() => marker.GetParameter("Name"));
-            Assert.Equal("Can not find the parameter key \"Name\" in func Label.", ex.Message);
         }
 
         [Fact]

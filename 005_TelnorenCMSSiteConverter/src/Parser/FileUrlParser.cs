@@ -10,7 +10,7 @@ namespace Telnoren.CMS.SiteConverter.Parser
     /// Rewrites the url of an image, linked style, script or anchor: a page of the site becomes
     /// its page url, a file its path in the output by the DirectoryMap. Linked styles and scripts
     /// are recorded in load order and written by one include where the first of them stood. In
-    /// html parts and blocks, which are content and not templates, the urls are plain paths.
+    /// positioned html parts and blocks, which are content, not templates, the urls are plain paths.
     /// </summary>
     public class FileUrlParser : ParserBase<FileUrl>
     {
@@ -26,7 +26,7 @@ namespace Telnoren.CMS.SiteConverter.Parser
             if (path == null)
                 return;
             var isStatic = IsStatic(node);
-            if (node.Name == "a" && IsHtml(path))
+            if (node.Name == "a" && ParserUtility.IsHtmlFile(path))
             {
                 var page = Path.GetFileNameWithoutExtension(path);
                 node.SetAttributeValue(attribute, (isStatic ? "/" + page : Code(Syntax.Write(Syntax.Call("Url.PageUrl", Syntax.Str(page))))) + suffix);
@@ -51,7 +51,7 @@ namespace Telnoren.CMS.SiteConverter.Parser
         private bool IsStatic(HtmlAgilityPack.HtmlNode node)
         {
             var result = GetItem<IAnalyseResult>(ParserUtility.CurrentAnalyseResultKey);
-            return result != null && result.HtmlParts.Select(o => AnalysisKit.RegionNodes(o.StartNode, o.EndNode))
+            return result != null && result.HtmlParts.Where(o => o.OwnerPosition != null).Select(o => AnalysisKit.RegionNodes(o.StartNode, o.EndNode))
                 .Concat(result.HtmlBlocks.Select(o => AnalysisKit.RegionNodes(o.StartNode, o.EndNode))).Any(o => o.Contains(node));
         }
     }

@@ -17,7 +17,7 @@ namespace Telnoren.CMS.SiteConverter.Parser
                 titleTag.Node.RemoveAllChildren();
                 titleTag.Node.AppendChild(CodeNode(titleTag.Node, Syntax.Write(Syntax.Call("Html.PageTitle"))));
             }
-            RemoveMarkersIn(new[] { item.Document.DocumentNode });
+            RemoveMarkersIn(item.Document.DocumentNode.Descendants());
             Result.Layout.Name = item.Name;
             Result.Layout.EngineName = Syntax.Type.ToString();
             Result.Layout.Body = Syntax.Header(true) + Template(item.Document.DocumentNode.OuterHtml);

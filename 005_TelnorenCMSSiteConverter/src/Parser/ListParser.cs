@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using Telnoren.CMS.Sites.Models;
+using Telnoren.HtmlFunc;
 using Telnoren.HtmlFunc.Providers;
 
 namespace Telnoren.CMS.SiteConverter.Parser
@@ -21,9 +22,9 @@ namespace Telnoren.CMS.SiteConverter.Parser
             foreach (var link in item.LinkItems)
             {
                 string suffix;
-                var anchor = Between(link.StartNode, link.EndNode).SelectMany(o => o.DescendantsAndSelf()).FirstOrDefault(o => o.Name == "a");
+                var anchor = AnalysisKit.RegionNodes(link.StartNode, link.EndNode).FirstOrDefault(o => o.Name == "a");
                 var path = anchor == null ? null : LocalPath(anchor.GetAttributeValue("href", string.Empty), out suffix);
-                if (path != null && IsHtml(path))
+                if (path != null && ParserUtility.IsHtmlFile(path))
                     anchor.SetAttributeValue("href", Code(Syntax.Write(Syntax.Call("Url.ContentUrl", Syntax.Str(Path.GetFileNameWithoutExtension(path)), content))));
                 RemoveMarkers(link.StartNode, link.EndNode);
             }

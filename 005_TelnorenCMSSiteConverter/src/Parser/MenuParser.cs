@@ -1,4 +1,5 @@
 using System.Linq;
+using Telnoren.HtmlFunc;
 using Telnoren.HtmlFunc.Providers;
 
 namespace Telnoren.CMS.SiteConverter.Parser
@@ -18,7 +19,7 @@ namespace Telnoren.CMS.SiteConverter.Parser
             {
                 if (item.LinkStartNode != null)
                 {
-                    var anchor = Between(item.LinkStartNode, item.LinkEndNode).SelectMany(o => o.DescendantsAndSelf()).FirstOrDefault(o => o.Name == "a");
+                    var anchor = AnalysisKit.RegionNodes(item.LinkStartNode, item.LinkEndNode).FirstOrDefault(o => o.Name == "a");
                     if (anchor != null)
                         anchor.SetAttributeValue("href", Code(Syntax.Write(Syntax.Member(menuItem, "Url"))));
                 }

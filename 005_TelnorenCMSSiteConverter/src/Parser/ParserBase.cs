@@ -95,7 +95,7 @@ namespace Telnoren.CMS.SiteConverter.Parser
 
         protected static void RemoveMarkersIn(IEnumerable<HtmlNode> nodes)
         {
-            RemoveMarkers(nodes.SelectMany(o => o.DescendantsAndSelf()).Where(o => Marker(o) != null).ToArray());
+            RemoveMarkers(nodes.Where(o => Marker(o) != null).ToArray());
         }
 
         /// <summary>
@@ -103,7 +103,7 @@ namespace Telnoren.CMS.SiteConverter.Parser
         /// </summary>
         protected static string StaticHtml(HtmlNode startNode, HtmlNode endNode)
         {
-            RemoveMarkersIn(Between(startNode, endNode));
+            RemoveMarkersIn(AnalysisKit.RegionNodes(startNode, endNode));
             return string.Concat(Between(startNode, endNode).Select(o => o.OuterHtml)).Trim();
         }
 
@@ -151,11 +151,6 @@ namespace Telnoren.CMS.SiteConverter.Parser
             return string.Join("/", parts);
         }
 
-        protected static bool IsHtml(string path)
-        {
-            return path.IgnoreCaseEndsWith(".htm") || path.IgnoreCaseEndsWith(".html");
-        }
-
         /// <summary>
         /// The path of a site file in the output, by the first DirectoryMap that holds it.
         /// </summary>
@@ -163,8 +158,8 @@ namespace Telnoren.CMS.SiteConverter.Parser
         {
             foreach (var map in ParserUtility.DirectoryMap)
             {
-                var from = (map.From ?? string.Empty).Trim('/');
-                if (from.Length == 0 || path.IgnoreCaseStartsWith(from + "/"))
+                var from = ParserUtility.ZipPathCombine(map.From);
+                if (ParserUtility.IsInDirectory(path, from))
                     return ParserUtility.ZipPathCombine(map.To, path.Substring(from.Length));
             }
             return null;
@@ -177,7 +172,7 @@ namespace Telnoren.CMS.SiteConverter.Parser
         protected void AddPosition(IPart part, HtmlNode startNode, PagePosition position)
         {
             var index = 0;
-            for (var node = part.OwnerPosition.StartNode.NextSibling; node != null && node != startNode; node = node.NextSibling)
+            foreach (var node in AnalysisKit.RegionNodes(part.OwnerPosition.StartNode, part.OwnerPosition.EndNode).TakeWhile(o => o != startNode))
             {
                 var marker = Marker(node);
                 if (marker != null && !marker.IsClose && (marker.Type == FuncType.Html || marker.Type == FuncType.HtmlBlock
@@ -194,7 +189,7 @@ namespace Telnoren.CMS.SiteConverter.Parser
         /// </summary>
         protected void AddView(IViewPart part, string viewName, DataRuleSetting dataRule)
         {
-            RemoveMarkersIn(Between(part.StartNode, part.EndNode));
+            RemoveMarkersIn(AnalysisKit.RegionNodes(part.StartNode, part.EndNode));
             var view = new CmsView() { Name = viewName, EngineName = Syntax.Type.ToString() };
             view.Body = Syntax.Header(false) + Template(string.Concat(Between(part.StartNode, part.EndNode).Select(o => o.OuterHtml)).Trim());
             if (dataRule != null)
@@ -227,7 +222,7 @@ namespace Telnoren.CMS.SiteConverter.Parser
                 var controlType = dataItem.ControlType ?? ParserSetting.DefaultControlType;
                 var isFile = ParserSetting.ControlType_File.IgnoreCaseEquals(controlType);
                 var nodes = Between(dataItem.StartNode, dataItem.EndNode);
-                var fileNode = nodes.SelectMany(o => o.DescendantsAndSelf()).FirstOrDefault(o => o.Name == "img" || o.Name == "a");
+                var fileNode = AnalysisKit.RegionNodes(dataItem.StartNode, dataItem.EndNode).FirstOrDefault(o => o.Name == "img" || o.Name == "a");
                 var attribute = fileNode == null ? null : fileNode.Name == "img" ? "src" : "href";
                 string suffix;
                 var sample = isFile ? (fileNode == null ? null : LocalPath(fileNode.GetAttributeValue(attribute, string.Empty), out suffix))
@@ -243,7 +238,7 @@ namespace Telnoren.CMS.SiteConverter.Parser
                         Order = dataItem.Order ?? schema.Columns.Count,
                         DefaultValue = sample
                     });
-                var value = Syntax.Write(Syntax.Field(item, dataItem.ColumnName));
+                var value = Syntax.Write(Syntax.Field(item, dataItem.ColumnName, controlType));
                 if (isFile && fileNode != null)
                     fileNode.SetAttributeValue(attribute, Code(value));
                 else

@@ -29,12 +29,12 @@ namespace Telnoren.CMS.SiteConverter.Parser
             return name;
         }
 
-        public virtual string Member(string target, string name)
+        public string Member(string target, string name)
         {
             return target + "." + name;
         }
 
-        public virtual string Field(string target, string column)
+        public virtual string Field(string target, string column, string controlType = null)
         {
             return target + "[" + Str(column) + "]";
         }
@@ -65,6 +65,16 @@ namespace Telnoren.CMS.SiteConverter.Parser
         public override string Escape(string html)
         {
             return html.Replace("@", "@@");
+        }
+
+        /// <summary>
+        /// Rich text is written as it is, as the other engines write every field.
+        /// </summary>
+        public override string Field(string target, string column, string controlType = null)
+        {
+            var field = base.Field(target, column, controlType);
+            return ParserSetting.ControlType_Tinymce.IgnoreCaseEquals(controlType) || ParserSetting.ControlType_Textarea.IgnoreCaseEquals(controlType)
+                ? Call("Html.Raw", field) : field;
         }
 
         public override string Write(string expression)
@@ -128,7 +138,7 @@ namespace Telnoren.CMS.SiteConverter.Parser
             return "$" + name;
         }
 
-        public override string Field(string target, string column)
+        public override string Field(string target, string column, string controlType = null)
         {
             return target + "." + column;
         }

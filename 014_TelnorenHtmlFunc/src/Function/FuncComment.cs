@@ -64,13 +64,5 @@ namespace Telnoren.HtmlFunc.Function
         {
             return Parameters.Where(o => string.Equals(o.Key, key, StringComparison.OrdinalIgnoreCase)).Select(o => o.Value).FirstOrDefault();
         }
-
-        public string GetParameter(string key)
-        {
-            var value = TryGetParameter(key);
-            if (value == null)
-                throw new ParameterMissingExcepition(Type.ToString(), key);
-            return value;
-        }
     }
 }

@@ -39,23 +39,14 @@ namespace Telnoren.HtmlFunc.Providers
             /// </summary>
             public TProvider GetProvider<TProvider>()
             {
-                Type type;
-                lock (providers)
-                {
-                    if (!providers.TryGetValue(typeof(TProvider), out type))
-                        throw new InvalidOperationException(string.Format("No provider is registered for {0}.", typeof(TProvider).FullName));
-                }
-                return (TProvider)Activator.CreateInstance(type);
+                return (TProvider)Activator.CreateInstance(providers[typeof(TProvider)]);
             }
 
             public void RegisterProvider<TProvider>(Type provider)
             {
                 if (provider == null || provider.IsAbstract || provider.IsInterface || !typeof(TProvider).IsAssignableFrom(provider))
                     throw new ArgumentException(string.Format("{0} is no class implementing {1}.", provider, typeof(TProvider).FullName), "provider");
-                lock (providers)
-                {
-                    providers[typeof(TProvider)] = provider;
-                }
+                providers[typeof(TProvider)] = provider;
             }
         }
     }

@@ -19,13 +19,10 @@ namespace Telnoren.CMS.Common.Runtime
         /// </summary>
         public T Resolve<T>()
         {
-            lock (services)
-            {
-                object service;
-                if (!services.TryGetValue(typeof(T), out service))
-                    services[typeof(T)] = service = Activator.CreateInstance(typeof(T));
-                return (T)service;
-            }
+            object service;
+            if (!services.TryGetValue(typeof(T), out service))
+                services[typeof(T)] = service = Activator.CreateInstance(typeof(T));
+            return (T)service;
         }
     }
 }

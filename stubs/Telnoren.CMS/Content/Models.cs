@@ -38,11 +38,8 @@ namespace Telnoren.CMS.Content.Models
         public Schema(Repository repository, string name)
             : this()
         {
-            Repository = repository;
             Name = name;
         }
-
-        public Repository Repository { get; set; }
 
         [DataMember]
         public string Name { get; set; }
@@ -54,10 +51,7 @@ namespace Telnoren.CMS.Content.Models
     public enum DataType
     {
         String,
-        Int,
-        Decimal,
-        DateTime,
-        Bool
+        DateTime
     }
 
     [DataContract]
@@ -93,11 +87,8 @@ namespace Telnoren.CMS.Content.Models
     {
         public TextFolder(Repository repository, string name)
         {
-            Repository = repository;
             Name = name;
         }
-
-        public Repository Repository { get; set; }
 
         [DataMember]
         public string Name { get; set; }
@@ -117,12 +108,6 @@ namespace Telnoren.CMS.Content.Models
 
         [DataMember]
         public string SchemaName { get; set; }
-
-        [DataMember]
-        public string UserId { get; set; }
-
-        [DataMember]
-        public DateTime UtcCreationDate { get; set; }
 
         [DataMember]
         public bool Published { get; set; }

@@ -6,7 +6,6 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
-using System.Text;
 using System.Web;
 using Telnoren.CMS.Content.Models;
 
@@ -45,8 +44,8 @@ namespace Telnoren.CMS.Content.Services
         }
 
         /// <summary>
-        /// Writes the default template of each form type asked for: a table for List and Grid, a
-        /// description list for Preview, inputs for the others.
+        /// Writes a plain template of each form type asked for: the fields of the item, or of
+        /// each item for List and Grid.
         /// </summary>
         public void ResetForm(Repository repository, string schemaName, FormType formType)
         {
@@ -54,28 +53,11 @@ namespace Telnoren.CMS.Content.Services
             Schema schema;
             using (var stream = File.OpenRead(Path.Combine(schemaPath, "setting.config")))
                 schema = (Schema)new DataContractSerializer(typeof(Schema)).ReadObject(stream);
-            var columns = schema.Columns.OrderBy(o => o.Order).ToList();
-            foreach (FormType type in Enum.GetValues(typeof(FormType)))
-            {
-                if ((formType & type) != type)
-                    continue;
-                var sb = new StringBuilder();
-                if (type == FormType.List || type == FormType.Grid)
-                {
-                    var shown = columns.Where(o => type == FormType.List || o.ShowInGrid).ToList();
-                    sb.AppendLine("<table><tr>" + string.Concat(shown.Select(o => "<th>" + HttpUtility.HtmlEncode(o.Label) + "</th>")) + "</tr>");
-                    sb.AppendLine("@foreach (var item in Model) {<tr>" + string.Concat(shown.Select(o => "<td>@item[\"" + o.Name + "\"]</td>")) + "</tr>}");
-                    sb.AppendLine("</table>");
-                }
-                else if (type == FormType.Preview)
-                    sb.AppendLine("<dl>" + string.Concat(columns.Select(o => "<dt>" + HttpUtility.HtmlEncode(o.Label) + "</dt><dd>@Model[\"" + o.Name + "\"]</dd>")) + "</dl>");
-                else
-                    foreach (var column in columns)
-                        sb.AppendLine(string.Format("<div><label for=\"{0}\">{1}</label><input name=\"{0}\" type=\"{2}\" value=\"@Model[\"{0}\"]\" /></div>",
-                            column.Name, HttpUtility.HtmlEncode(column.Label), column.ControlType.IgnoreCaseEquals("File") ? "file" : column.ControlType.IgnoreCaseEquals("Date") ? "date" : "text"));
-                Directory.CreateDirectory(Path.Combine(schemaPath, "Templates"));
-                File.WriteAllText(Path.Combine(schemaPath, "Templates", type + ".cshtml"), sb.ToString());
-            }
+            var fields = string.Concat(schema.Columns.OrderBy(o => o.Order).Select(o => "<div>" + HttpUtility.HtmlEncode(o.Label) + ": @item[\"" + o.Name + "\"]</div>"));
+            Directory.CreateDirectory(Path.Combine(schemaPath, "Templates"));
+            foreach (var type in Enum.GetValues(typeof(FormType)).Cast<FormType>().Where(o => (formType & o) == o))
+                File.WriteAllText(Path.Combine(schemaPath, "Templates", type + ".cshtml"), type == FormType.List || type == FormType.Grid
+                    ? "@foreach (var item in Model) {" + fields + "}" : "@{ var item = Model; }" + fields);
         }
     }
 
@@ -100,8 +82,6 @@ namespace Telnoren.CMS.Content.Services
                 UUID = Guid.NewGuid().ToString("N"),
                 FolderName = folder.Name,
                 SchemaName = folder.SchemaName,
-                UserId = userId,
-                UtcCreationDate = DateTime.UtcNow,
                 Values = new Dictionary<string, string>()
             };
             foreach (var key in values.AllKeys)

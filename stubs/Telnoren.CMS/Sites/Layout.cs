@@ -19,7 +19,7 @@ namespace Telnoren.CMS.Sites.Models
 
         public virtual string Body { get; set; }
 
-        public virtual IEnumerable<string> RelativePaths
+        public IEnumerable<string> RelativePaths
         {
             get { return new[] { "Layouts" }; }
         }

@@ -61,7 +61,7 @@ namespace Telnoren.CMS.Sites.Models
             get
             {
                 var parents = new List<string>();
-                for (var parent = Parent; parent != null && !parents.Contains(parent.Name); parent = parent.Parent)
+                for (var parent = Parent; parent != null; parent = parent.Parent)
                     parents.Insert(0, parent.Name);
                 return new[] { "Pages" }.Concat(parents);
             }

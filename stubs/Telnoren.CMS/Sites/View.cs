@@ -30,7 +30,7 @@ namespace Telnoren.CMS.Sites.Models
 
         public string Body { get; set; }
 
-        public virtual IEnumerable<string> RelativePaths
+        public IEnumerable<string> RelativePaths
         {
             get { return new[] { "Views" }; }
         }
