@@ -29,9 +29,6 @@ namespace Telnoren.Commerce.Payments.PayPal {
     /// </summary>
     public void Pay(Payload payload, ClientIndentification client, bool goLive, string receiverEmail,
       decimal amount, string currencyCode, int orderId, string returnUrl) {
-      if (payload.X_PAYPAL_REQUEST_DATA_FORMAT != PayloadDataFormat.NV || payload.X_PAYPAL_RESPONSE_DATA_FORMAT != PayloadDataFormat.NV) {
-        throw new NotSupportedException("Only the NV data format is supported.");
-      }
       HttpContext http = HttpContext.Current;
       Guid orderTraceToken = Guid.NewGuid();
       UrlHelper url = new UrlHelper(http.Request.RequestContext);

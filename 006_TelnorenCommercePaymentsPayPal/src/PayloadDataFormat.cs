@@ -1,11 +1,9 @@
 namespace Telnoren.Commerce.Payments.PayPal {
   /// <summary>
-  /// The data formats of PayPal's Adaptive Payments API, sent by name in the
+  /// The data format the shop uses with PayPal's Adaptive Payments API, sent by name in the
   /// X-PAYPAL-REQUEST-DATA-FORMAT and X-PAYPAL-RESPONSE-DATA-FORMAT headers.
   /// </summary>
   public enum PayloadDataFormat {
-    NV,
-    XML,
-    JSON
+    NV
   }
 }

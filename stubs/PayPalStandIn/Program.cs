@@ -9,7 +9,7 @@ namespace PayPalStandIn
     {
         public static int Main(string[] args)
         {
-            var settings = StandInSettings.FromArguments(args);
+            var settings = new StandInSettings();
             using (var server = new StandInServer(settings))
             {
                 server.Start();

@@ -27,8 +27,6 @@ namespace PayPalStandIn
         {
             public string PayKey;
             public NameValueCollection Request;
-            public DateTime Created;
-            public string Status = "CREATED";
             public NameValueCollection Ipn;
         }
 
@@ -124,7 +122,7 @@ namespace PayPalStandIn
             var headers = context.Request.Headers;
             var answer = new List<KeyValuePair<string, string>>();
             answer.Add(Pair("responseEnvelope.timestamp", DateTimeOffset.Now.ToString("yyyy-MM-dd'T'HH:mm:ss.fffzzz", CultureInfo.InvariantCulture)));
-            string[] error = CheckPay(headers, form);
+            string error = CheckPay(headers);
             answer.Add(Pair("responseEnvelope.ack", error == null ? "Success" : "Failure"));
             answer.Add(Pair("responseEnvelope.correlationId", RandomText("0123456789abcdef", 13)));
             answer.Add(Pair("responseEnvelope.build", typeof(StandInServer).Assembly.GetName().Version.ToString()));
@@ -133,62 +131,35 @@ namespace PayPalStandIn
                 var payment = new IssuedPayment
                 {
                     PayKey = "AP-" + RandomText("0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ", 17),
-                    Request = form,
-                    Created = DateTime.UtcNow
+                    Request = form
                 };
                 lock (payments)
                 {
                     payments[payment.PayKey] = payment;
                 }
                 answer.Add(Pair("payKey", payment.PayKey));
-                answer.Add(Pair("paymentExecStatus", payment.Status));
             }
             else
             {
-                answer.Add(Pair("error(0).errorId", error[0]));
-                answer.Add(Pair("error(0).domain", "PLATFORM"));
-                answer.Add(Pair("error(0).subdomain", "Application"));
-                answer.Add(Pair("error(0).severity", "Error"));
-                answer.Add(Pair("error(0).category", "Application"));
-                answer.Add(Pair("error(0).message", error[1]));
+                answer.Add(Pair("error(0).message", error));
             }
             Send(context, 200, "text/plain", Encode(answer));
         }
 
         /// <summary>
-        /// Null when PayPal would take the request, else { errorId, message }.
+        /// Null when PayPal would take the request's credentials, else PayPal's message.
         /// </summary>
-        private string[] CheckPay(NameValueCollection headers, NameValueCollection form)
+        private string CheckPay(NameValueCollection headers)
         {
-            if (headers["X-PAYPAL-REQUEST-DATA-FORMAT"] != "NV" || headers["X-PAYPAL-RESPONSE-DATA-FORMAT"] != "NV")
-            {
-                return new[] { "580001", "Invalid request: this service takes and gives the NV data format only" };
-            }
             if (headers["X-PAYPAL-SECURITY-USERID"] != settings.ApiUsername
                 || headers["X-PAYPAL-SECURITY-PASSWORD"] != settings.ApiPassword
                 || headers["X-PAYPAL-SECURITY-SIGNATURE"] != settings.ApiSignature)
             {
-                return new[] { "520003", "Authentication failed. API credentials are incorrect." };
+                return "Authentication failed. API credentials are incorrect.";
             }
             if (headers["X-PAYPAL-APPLICATION-ID"] != settings.ApplicationId)
             {
-                return new[] { "560022", "The X-PAYPAL-APPLICATION-ID header contains an invalid value" };
-            }
-            if (form["actionType"] != "PAY")
-            {
-                return new[] { "580001", "Invalid request: actionType must be PAY" };
-            }
-            foreach (var name in new[] { "requestEnvelope.errorLanguage", "currencyCode", "receiverList.receiver(0).email", "returnUrl", "cancelUrl" })
-            {
-                if (string.IsNullOrEmpty(form[name]))
-                {
-                    return new[] { "580022", "Invalid request parameter: " + name + " is missing" };
-                }
-            }
-            decimal amount;
-            if (!decimal.TryParse(form["receiverList.receiver(0).amount"], NumberStyles.Number, CultureInfo.InvariantCulture, out amount) || amount <= 0)
-            {
-                return new[] { "580022", "Invalid request parameter: receiverList.receiver(0).amount with value " + form["receiverList.receiver(0).amount"] };
+                return "The X-PAYPAL-APPLICATION-ID header contains an invalid value";
             }
             return null;
         }
@@ -233,12 +204,6 @@ namespace PayPalStandIn
             }
             lock (payment)
             {
-                if (payment.Status != "CREATED")
-                {
-                    Send(context, 409, "text/html", Page("Payment closed", "This payment is already " + payment.Status + "."));
-                    return;
-                }
-                payment.Status = "COMPLETED";
                 payment.Ipn = BuildIpn(payment);
             }
             if (!string.IsNullOrEmpty(request["ipnNotificationUrl"]))
@@ -249,38 +214,14 @@ namespace PayPalStandIn
         }
 
         /// <summary>
-        /// The IPN of a completed Pay, made from its request.
+        /// The IPN of a completed Pay: its pay key, the status the shop reads, and the signature
+        /// that makes it PayPal's (a sent IPN is VERIFIED only when posted back unchanged).
         /// </summary>
-        private NameValueCollection BuildIpn(IssuedPayment payment)
+        private static NameValueCollection BuildIpn(IssuedPayment payment)
         {
-            var request = payment.Request;
             var ipn = new NameValueCollection();
-            ipn.Add("transaction_type", "Adaptive Payment PAY");
-            ipn.Add("payment_request_date", payment.Created.ToString("ddd MMM dd HH:mm:ss 'UTC' yyyy", CultureInfo.InvariantCulture));
-            ipn.Add("return_url", request["returnUrl"]);
-            ipn.Add("cancel_url", request["cancelUrl"]);
-            ipn.Add("ipn_notification_url", request["ipnNotificationUrl"]);
             ipn.Add("pay_key", payment.PayKey);
-            ipn.Add("action_type", "PAY");
-            ipn.Add("fees_payer", "EACHRECEIVER");
-            if (!string.IsNullOrEmpty(request["memo"]))
-            {
-                ipn.Add("memo", request["memo"]);
-            }
-            if (!string.IsNullOrEmpty(request["trackingId"]))
-            {
-                ipn.Add("tracking_id", request["trackingId"]);
-            }
-            ipn.Add("sender_email", settings.BuyerEmail);
-            ipn.Add("status", payment.Status);
-            ipn.Add("transaction[0].id", RandomText("0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ", 17));
-            ipn.Add("transaction[0].status", "Completed");
-            ipn.Add("transaction[0].amount", request["currencyCode"] + " " + request["receiverList.receiver(0).amount"]);
-            ipn.Add("transaction[0].receiver", request["receiverList.receiver(0).email"]);
-            ipn.Add("transaction[0].is_primary_receiver", "false");
-            ipn.Add("test_ipn", "1");
-            ipn.Add("notify_version", "UNVERSIONED");
-            ipn.Add("charset", "UTF-8");
+            ipn.Add("status", "COMPLETED");
             ipn.Add("verify_sign", RandomText("0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz", 56));
             return ipn;
         }

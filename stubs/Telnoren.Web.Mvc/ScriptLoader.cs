@@ -23,7 +23,7 @@ namespace Telnoren.Web.Mvc
         }
 
         /// <summary>
-        /// A loader for <paramref name="folder"/>, an application path ("~/Scripts") or a plain folder.
+        /// A loader for <paramref name="folder"/>, an application path ("~/Scripts").
         /// </summary>
         public static ScriptLoader RegisterInstance(string folder)
         {
@@ -33,15 +33,14 @@ namespace Telnoren.Web.Mvc
         /// <summary>
         /// The urls of the folder's scripts; none when the folder does not exist.
         /// </summary>
-        public IEnumerable<string> Scripts
+        private IEnumerable<string> Scripts
         {
             get
             {
-                var virtualFolder = folder.StartsWith("~") || folder.StartsWith("/");
-                var physical = virtualFolder && HostingEnvironment.IsHosted ? HostingEnvironment.MapPath(folder) : folder;
+                var physical = HostingEnvironment.MapPath(folder);
                 if (!Directory.Exists(physical))
                     return new string[0];
-                var baseUrl = folder.StartsWith("~") && HostingEnvironment.IsHosted ? VirtualPathUtility.ToAbsolute(folder + "/") : folder + "/";
+                var baseUrl = VirtualPathUtility.ToAbsolute(folder + "/");
                 return Directory.GetFiles(physical, "*.js")
                     .Select(Path.GetFileName)
                     .OrderBy(i => i, StringComparer.OrdinalIgnoreCase)

@@ -89,7 +89,7 @@ namespace Telnoren.Web.Mvc
 
         /// <summary>
         /// The area whose registration lies in the controller's namespace or above it (as MVC
-        /// routes areas by namespace), else the name after ".Areas." in the namespace, else "".
+        /// routes areas by namespace), else "".
         /// </summary>
         private static string AreaOf(Type controller)
         {
@@ -110,12 +110,7 @@ namespace Telnoren.Web.Mvc
                     .Where(t => t.Namespace != null && (ns == t.Namespace || ns.StartsWith(t.Namespace + ".")))
                     .OrderByDescending(t => t.Namespace.Length)
                     .FirstOrDefault();
-                if (registration != null)
-                    return ((AreaRegistration)Activator.CreateInstance(registration)).AreaName;
-
-                var parts = ns.Split('.');
-                var index = Array.IndexOf(parts, "Areas");
-                return index >= 0 && index + 1 < parts.Length ? parts[index + 1] : "";
+                return registration != null ? ((AreaRegistration)Activator.CreateInstance(registration)).AreaName : "";
             });
         }
     }

@@ -1,4 +1,3 @@
-using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Telnoren.Web.Tests
@@ -18,7 +17,7 @@ namespace Telnoren.Web.Tests
         {
             var name = Catalog.Unique("brand");
             Assert.Equal(302, (int)admin.Post("/commerce/products/brands/Create", "Name", name, "Description", "d", "Logo", "").Status);
-            var id = Regex.Match(admin.Get("/commerce/products/brands").Html, "Edit/(\\d+)\">" + name).Groups[1].Value;
+            var id = admin.IdOf("/commerce/products/brands", name);
 
             Assert.Equal(302, (int)admin.Post("/commerce/products/brands/Edit/" + id, "Id", id, "Name", name + "x", "Description", "", "Logo", "a.png").Status);
             Assert.Contains("value=\"" + name + "x\"", admin.Get("/commerce/products/brands/Edit/" + id).Html);

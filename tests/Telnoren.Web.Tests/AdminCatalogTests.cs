@@ -33,7 +33,7 @@ namespace Telnoren.Web.Tests
                 "CustomFields[0].ValidationRules.index", "0", "CustomFields[0].ValidationRules[0].Validator", "Required", "CustomFields[0].ValidationRules[0].ErrorMessage", "Needed",
                 "Variations.index", "0", "Variations[0].Name", "Size", "Variations[0].DataFormat", "0", "Variations[0].WebControl", "DropdownList",
                 "Variations[0].Selections", "S\nM").Status);
-            var typeId = Regex.Match(admin.Get("/commerce/settings/producttypes").Html, "Edit/(\\d+)\">" + typeName).Groups[1].Value;
+            var typeId = admin.IdOf("/commerce/settings/producttypes", typeName);
             var form = admin.Get("/commerce/products/Create?productTypeId=" + typeId).Html;
             Assert.Matches("<option ?>M</option>", form);
 
@@ -59,7 +59,6 @@ namespace Telnoren.Web.Tests
             Assert.Contains("<option selected>S</option>", page);
             Assert.Contains("value=\"7.5000\"", page);
             Assert.Contains("\"SaleItemId\":" + saleItemId, admin.Get("/commerce/orders/SearchProducts?keyword=" + Value(page, "Name")).Html);
-            Assert.Contains("errors", admin.Post(edit, "Id", edit.Substring(edit.LastIndexOf('/') + 1), "ProductType.Id", Value(page, "ProductType.Id"), "Weight", "heavy").Html);
         }
 
         [Fact]

@@ -16,7 +16,7 @@ namespace Telnoren.Web.Tests
         private string Create(string name, string parentId)
         {
             Assert.Equal(302, (int)admin.Post("/commerce/products/categories/Create", "Id", "0", "Name", name, "Photo", "", "Parent.ID", parentId).Status);
-            return Regex.Match(admin.Get("/commerce/products/categories").Html, "Edit/(\\d+)\">" + name).Groups[1].Value;
+            return admin.IdOf("/commerce/products/categories", name);
         }
 
         [Fact]

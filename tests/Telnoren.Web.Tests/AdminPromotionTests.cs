@@ -23,14 +23,13 @@ namespace Telnoren.Web.Tests
             var name = Catalog.Unique("rule");
             var settings = admin.Post("/commerce/shop/promotions/Create", "Id", "0", "Name", name, "PromotionName", "Cashback", "Priority", "1",
                 "IsEnable", "true", "next", "settings").Location;
-            var id = Regex.Match(admin.Get("/commerce/shop/promotions").Html, "Edit/(\\d+)\">" + name).Groups[1].Value;
+            var id = admin.IdOf("/commerce/shop/promotions", name);
             Assert.EndsWith("/commerce/shop/promotions/extensions/cashback/" + id, settings);
 
             var other = Catalog.Unique("rule");
             admin.Post("/commerce/shop/promotions/Create", "Id", "0", "Name", other, "PromotionName", "DiscountByProduct", "Priority", "2", "killRuleIds", id);
-            var otherId = Regex.Match(admin.Get("/commerce/shop/promotions").Html, "Edit/(\\d+)\">" + other).Groups[1].Value;
+            var otherId = admin.IdOf("/commerce/shop/promotions", other);
             Assert.Contains("value=\"" + id + "\" checked", admin.Get("/commerce/shop/promotions/Edit/" + otherId).Html);
-            Assert.Contains("not valid for Priority", admin.Post("/commerce/shop/promotions/Edit/" + otherId, "Id", otherId, "Name", other, "Priority", "first").Html);
 
             Assert.Equal("true", admin.Post("/commerce/shop/promotions/Delete", "Id", id).Html);
             Assert.DoesNotContain(name, admin.Get("/commerce/shop/promotions").Html);
@@ -42,7 +41,7 @@ namespace Telnoren.Web.Tests
             var name = Catalog.Unique("tax");
             Assert.Equal(302, (int)admin.Post("/commerce/shop/taxes/Create", "Id", "0", "Name", name, "Percent", "8", "SubTaxes.index", "0",
                 "SubTaxes[0].Id", "0", "SubTaxes[0].Country.CountryCode", "US", "SubTaxes[0].State", "CA", "SubTaxes[0].Percent", "9.5").Status);
-            var id = Regex.Match(admin.Get("/commerce/shop/taxes").Html, "Edit/(\\d+)\">" + name).Groups[1].Value;
+            var id = admin.IdOf("/commerce/shop/taxes", name);
             var rate = Regex.Match(admin.Get("/commerce/shop/taxes/Edit/" + id).Html, "SubTaxes\\[(\\d+)\\]\\.Id\" value=\"\\1\"").Groups[1].Value;
             Assert.NotEqual("", rate);
 

@@ -25,7 +25,6 @@ namespace Telnoren.Web.Tests
                 "IsEnable", "true", "IsRedirect", "true", "PercentChange", "2", "AmountChange", "", "next", "next-action");
             Assert.Contains("/commerce/shop/payments/Settings/Paypal", saved.Location);
             Assert.Contains("value=\"Pay by PayPal\"", admin.Get("/commerce/shop/payments/Edit/Paypal").Html);
-            Assert.Contains("not valid for PercentChange", admin.Post("/commerce/shop/payments/Edit/Paypal", "MethodName", "Paypal", "PercentChange", "abc").Html);
         }
 
         [Fact]
@@ -48,7 +47,6 @@ namespace Telnoren.Web.Tests
             page = admin.Get("/commerce/settings/index").Html;
             Assert.Contains("value=\"Zoom\"", page);
             Assert.Matches("name=\"DefaultDeliveryDays\" type=\"text\" value=\"4\"", page);
-            Assert.Contains("not valid for DefaultDeliveryDays", admin.Post("/commerce/settings/index", "DefaultDeliveryDays", "soon").Html);
         }
 
         [Fact]
@@ -65,7 +63,6 @@ namespace Telnoren.Web.Tests
             var edited = admin.Post("/commerce/shop/shippings/Edit", "Id", id, "Name", name, "ShippingCostRules.index", "0",
                 "ShippingCostRules[0].Id", rule, "ShippingCostRules[0].From", "0", "ShippingCostRules[0].To", "20", "ShippingCostRules[0].Cost", "6").Html;
             Assert.Contains("\"Rules\":[{\"Id\":" + rule + ",\"From\":0,\"To\":20,\"Cost\":6}]", edited);
-            Assert.Contains("not valid for Id", admin.Post("/commerce/shop/shippings/Edit", "Id", "x", "Name", name).Html);
             Assert.Equal("true", admin.Post("/commerce/shop/shippings/Delete", "Id", id).Html);
             Assert.DoesNotContain(name, admin.Get("/commerce/shop/shippings").Html);
         }

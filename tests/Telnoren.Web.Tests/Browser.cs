@@ -25,12 +25,43 @@ namespace Telnoren.Web.Tests
         }
 
         /// <summary>
-        /// A browser that does not follow redirects, signed in as the given user (by default the
-        /// seeded administrator).
+        /// A browser signed in as the given user (by default the seeded administrator) that does
+        /// not follow redirects unless told to.
         /// </summary>
-        public static Browser SignedIn(string userName = "admin", string password = "Change.Me1")
+        public static Browser SignedIn(string userName = "admin", string password = "Change.Me1", bool followRedirects = false)
         {
-            return new Browser(false).Post("/Status/LogOn", "UserName", userName, "Password", password);
+            return new Browser(followRedirects).Post("/Status/LogOn", "UserName", userName, "Password", password);
+        }
+
+        /// <summary>
+        /// A new customer puts one of the catalogue's product in the cart and checks out with the
+        /// payment method; the browser shows the order's summary before it is placed (Cart/Pay).
+        /// </summary>
+        public static Browser Checkout(Catalog shop, string payment)
+        {
+            var browser = new Browser();
+            browser.Register();
+            return browser.Get("/Product/View/" + shop.ProductId).Submit("/Cart/Add", "amount", "1")
+                .Follow("Check out")
+                .Submit("/Cart/Checkout", "FirstName", "Ann", "LastName", "Lee", "Address1", "1 Main St", "City", "Springfield",
+                    "Postcode", "12345", "Country", "US", "Shipping", shop.ShippingId.ToString(), "Payment", payment)
+                .Submit("/Cart/Payment");
+        }
+
+        /// <summary>
+        /// Opens the account's order list and gives the id of the newest order.
+        /// </summary>
+        public string LastOrderId()
+        {
+            return Regex.Match(Get(Site.BaseUrl + "/Account/Orderlist").Html, @"/Account/Order\?orderid=(\d+)").Groups[1].Value;
+        }
+
+        /// <summary>
+        /// The id in the "Edit/{id}" link of the named item on the list page.
+        /// </summary>
+        public string IdOf(string listUrl, string name)
+        {
+            return Regex.Match(Get(listUrl).Html, "Edit/(\\d+)\">" + name).Groups[1].Value;
         }
 
         static Browser()

@@ -17,7 +17,7 @@ namespace Telnoren.Web.Tests
         /// </summary>
         private static void SetUpPayPal(string password)
         {
-            var admin = new Browser().LogOn("admin", "Change.Me1").Get("/commerce/shop/payments/Sync");
+            var admin = Browser.SignedIn(followRedirects: true).Get("/commerce/shop/payments/Sync");
             admin.Post("/commerce/shop/payments/Edit/Paypal", "MethodName", "Paypal", "HeadLine", "PayPal", "IsEnable", "true", "IsRedirect", "true",
                 "PercentChange", "", "AmountChange", "");
             admin.Get("/commerce/shop/payments/Settings/Paypal").Submit("/commerce/shop/payments/paypal", "APIUsername", "merchant_api1.example.com",
@@ -25,34 +25,14 @@ namespace Telnoren.Web.Tests
             Assert.Equal("{\"Url\":\"/commerce/shop/payments\"}", admin.Html);
         }
 
-        /// <summary>
-        /// A new customer checks out the catalogue's product with PayPal and places the order.
-        /// </summary>
-        private static Browser Checkout(Catalog shop)
-        {
-            var browser = new Browser();
-            browser.Register();
-            return browser.Get("/Product/View/" + shop.ProductId).Submit("/Cart/Add", "amount", "1")
-                .Follow("Check out")
-                .Submit("/Cart/Checkout", "FirstName", "Ann", "LastName", "Lee", "Address1", "1 Main St", "City", "Springfield",
-                    "Postcode", "12345", "Country", "US", "Shipping", shop.ShippingId.ToString(), "Payment", "Paypal")
-                .Submit("/Cart/Payment")
-                .Submit("/Cart/Pay", "remark", "PayPal");
-        }
-
-        private static string LastOrderId(Browser browser)
-        {
-            return Regex.Match(browser.Get(Site.BaseUrl + "/Account/Orderlist").Html, @"/Account/Order\?orderid=(\d+)").Groups[1].Value;
-        }
-
         [Fact]
         public void An_order_is_paid_at_the_stand_in_once_the_settings_hold_the_right_credentials_and_its_IPN_marks_it_paid()
         {
             var shop = new Catalog();
             SetUpPayPal("wrong");
-            var shopper = Checkout(shop);
+            var shopper = Browser.Checkout(shop, "Paypal").Submit("/Cart/Pay", "remark", "PayPal");
             Assert.Contains("Authentication failed. API credentials are incorrect.", shopper.Text);
-            var orderId = LastOrderId(shopper);
+            var orderId = shopper.LastOrderId();
             Assert.Contains("PaymentPending $15.00", shopper.Text);
 
             SetUpPayPal("StandInPassword");
@@ -63,7 +43,7 @@ namespace Telnoren.Web.Tests
             // Back in the shop, still signed in, with the order paid.
             Assert.Equal(Site.BaseUrl + "/account/thankyou", shopper.Url.ToString());
             Assert.Contains("Thank you for your order", shopper.Text);
-            Assert.Equal(orderId, LastOrderId(shopper));
+            Assert.Equal(orderId, shopper.LastOrderId());
             Assert.Contains("InProgress $15.00", shopper.Text);
             Assert.Contains("selected=\"selected\" value=\"2\">InProgress", Browser.SignedIn().Get("/commerce/orders/Detail/" + orderId).Html);
         }
@@ -73,7 +53,7 @@ namespace Telnoren.Web.Tests
         {
             var shop = new Catalog();
             SetUpPayPal("StandInPassword");
-            var shopper = Checkout(shop);
+            var shopper = Browser.Checkout(shop, "Paypal").Submit("/Cart/Pay", "remark", "PayPal");
             var approval = shopper.Url.ToString();
             var payKey = Regex.Match(approval, "paykey=([^&]+)").Groups[1].Value;
             var token = Regex.Match(Browser.SignedIn().Get("/commerce/shop/payments/paypal/checklogs").Html,
@@ -81,7 +61,7 @@ namespace Telnoren.Web.Tests
 
             var forged = new Browser().Post("/commerce/shop/payments/paypal/ipn/" + token, "pay_key", payKey, "status", "COMPLETED");
             Assert.Equal(HttpStatusCode.OK, forged.Status);
-            LastOrderId(shopper);
+            shopper.LastOrderId();
             Assert.Contains("PaymentPending $15.00", shopper.Text);
 
             shopper.Get(approval).Submit("/cgi-bin/webscr", "action", "cancel");

@@ -27,7 +27,7 @@ namespace Telnoren.Web.Tests
         public void A_cashback_a_category_discount_and_a_product_discount_saved_on_their_pages_change_the_cart_totals()
         {
             var shop = new Catalog();
-            var admin = new Browser().LogOn("admin", "Change.Me1");
+            var admin = Browser.SignedIn(followRedirects: true);
             var rules = new List<string>();
             try
             {

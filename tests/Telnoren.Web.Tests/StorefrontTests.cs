@@ -1,5 +1,4 @@
 using System.Net;
-using System.Text.RegularExpressions;
 using Telnoren.Commerce;
 using Xunit;
 
@@ -66,18 +65,11 @@ namespace Telnoren.Web.Tests
         public void Checkout_makes_an_order_the_account_shows_and_a_delivered_order_takes_one_review()
         {
             var shop = new Catalog();
-            var browser = new Browser();
-            browser.Register();
-            browser.Get("/Product/View/" + shop.ProductId).Submit("/Cart/Add", "amount", "1")
-                .Follow("Check out")
-                .Submit("/Cart/Checkout", "FirstName", "Ann", "LastName", "Lee", "Address1", "1 Main St", "City", "Springfield",
-                    "Postcode", "12345", "Country", "US", "Shipping", shop.ShippingId.ToString(), "Payment", shop.PaymentName)
-                .Submit("/Cart/Payment");
+            var browser = Browser.Checkout(shop, shop.PaymentName);
             Assert.Contains("Ann Lee 1 Main St", browser.Text);
             Assert.Contains("Shipping $5.00 Payment $2.00 Total $17.00", browser.Text);
 
-            browser.Submit("/Cart/Pay", "remark", "Ring twice").Get("/Account/Orderlist");
-            var orderId = Regex.Match(browser.Html, @"/Account/Order\?orderid=(\d+)").Groups[1].Value;
+            var orderId = browser.Submit("/Cart/Pay", "remark", "Ring twice").LastOrderId();
             Assert.Contains(orderId + " ", browser.Text);
             Assert.Contains("PaymentPending $17.00", browser.Text);
             Assert.Contains("Cart (0)", browser.Text);

@@ -197,7 +197,7 @@ namespace Telnoren.Web.Controllers
             {
                 supportTicket.CreateDate = DateTime.Now;
                 supportTicket.Customer = UserAction.GetCustomer(ContextContainer.Current.Resolve<User>());
-                SupportTickets.VistorBehavior.Post(UserAction.GetCustomer(ContextContainer.Current.Resolve<User>()), supportTicket);
+                SupportTickets.VistorBehavior.Post(supportTicket.Customer, supportTicket);
 
                 return Json(true);
             }

@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Web;
 using System.Web.Mvc;
 using System.ComponentModel.DataAnnotations;
 using Telnoren;
+using Telnoren.Domain;
 using Telnoren.IoC;
 using Telnoren.Globalization;
 using Telnoren.Web.Mvc;
@@ -37,6 +40,44 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
             var action = filterContext.ActionDescriptor as ReflectedActionDescriptor;
             RouteData.Values["action"] = action != null ? action.MethodInfo.Name : filterContext.ActionDescriptor.ActionName;
             base.OnActionExecuting(filterContext);
+        }
+
+        /// <summary>
+        /// Saves through the repository in a transaction, then answers done(); the model state's
+        /// errors, or the error of the save, are answered as JSON instead.
+        /// </summary>
+        protected ActionResult Save<TRepository>(Action<TRepository> save, Func<ActionResult> done)
+        {
+            if (!ModelState.IsValid)
+            {
+                return Json(new { errors = ModelState.GetErrorMessages() });
+            }
+            try
+            {
+                using (var context = ObjectContainer.CreateInstance<TransactionContext>())
+                {
+                    save(ContextContainer.Current.Resolve<TRepository>());
+                    context.Commit();
+                }
+            }
+            catch (Exception ex)
+            {
+                return Json(new { errors = ex.Message });
+            }
+            return done();
+        }
+
+        /// <summary>
+        /// New entities that carry only the posted ids (e.g. the categories of a product).
+        /// </summary>
+        protected static List<T> WithIds<T>(int[] ids, Action<T, int> setId)
+        {
+            return (ids ?? new int[0]).Select(id =>
+            {
+                var item = ObjectContainer.CreateInstance<T>();
+                setId(item, id);
+                return item;
+            }).ToList();
         }
           
     }

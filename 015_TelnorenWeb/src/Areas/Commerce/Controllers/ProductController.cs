@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web.Mvc;
@@ -54,17 +55,7 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
         [HttpPost]
         public ActionResult Create(IProduct product, int[] categoryList)
         {
-            if (ModelState.IsValid)
-            {
-                product.Categories = ToCategories(categoryList);
-                using (var context = ObjectContainer.CreateInstance<TransactionContext>())
-                {
-                    ContextContainer.Current.Resolve<IProductRepository>().Post(product);
-                    context.Commit();
-                }
-                return Json(new { url = Url.Action<ProductController>(i => i.Edit(product.Id)) });
-            }
-            return Json(new { errors = ModelState.GetErrorMessages() });
+            return Save(product, categoryList, repository => repository.Post(product));
         }
 
         public ActionResult Edit(int id)
@@ -81,17 +72,7 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
         [HttpPost]
         public ActionResult Edit(IProduct product, int[] categoryList)
         {
-            if (ModelState.IsValid)
-            {
-                product.Categories = ToCategories(categoryList);
-                using (var context = ObjectContainer.CreateInstance<TransactionContext>())
-                {
-                    ContextContainer.Current.Resolve<IProductRepository>().Put(product);
-                    context.Commit();
-                }
-                return Json(new { url = Url.Action<ProductController>(i => i.Edit(product.Id)) });
-            }
-            return Json(new { errors = ModelState.GetErrorMessages() });
+            return Save(product, categoryList, repository => repository.Put(product));
         }
 
         [HttpPost]
@@ -105,14 +86,13 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
             return Json(true);
         }
 
-        private List<ICategory> ToCategories(int[] ids)
+        private ActionResult Save(IProduct product, int[] categoryList, Action<IProductRepository> save)
         {
-            return (ids ?? new int[0]).Select(id =>
+            return Save<IProductRepository>(repository =>
             {
-                var category = ObjectContainer.CreateInstance<ICategory>();
-                category.Id = id;
-                return category;
-            }).ToList();
+                product.Categories = WithIds<ICategory>(categoryList, (category, id) => category.Id = id);
+                save(repository);
+            }, () => Json(new { url = Url.Action<ProductController>(i => i.Edit(product.Id)) }));
         }
 
         private void SetFormData(IProduct product)

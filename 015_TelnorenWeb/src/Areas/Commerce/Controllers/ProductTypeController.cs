@@ -4,7 +4,6 @@ using System.Web.Mvc;
 using Telnoren.Commerce;
 using Telnoren.Commerce.AddIn;
 using Telnoren.Commerce.Contexts.ProductTypes;
-using Telnoren.Domain;
 using Telnoren.IoC;
 using Telnoren.Web.Areas.Commerce.Binders;
 using Telnoren.Web.Mvc;
@@ -31,7 +30,7 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
         [HttpPost]
         public ActionResult Create([ModelBinder(typeof(ProductTypeBinder))] IProductType productType)
         {
-            return Save(productType, (repository, i) => repository.Post(i));
+            return Save(repository => repository.Post(productType));
         }
 
         public ActionResult Edit(int id)
@@ -48,34 +47,18 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
         [HttpPost]
         public ActionResult Edit([ModelBinder(typeof(ProductTypeBinder))] IProductType productType)
         {
-            return Save(productType, (repository, i) => repository.Put(i));
+            return Save(repository => repository.Put(productType));
         }
 
         [HttpPost]
         public ActionResult Delete(IProductType productType)
         {
-            return Save(productType, (repository, i) => repository.Delete(i));
+            return Save(repository => repository.Delete(productType));
         }
 
-        private ActionResult Save(IProductType productType, Action<IProductTypeRepository, IProductType> save)
+        private ActionResult Save(Action<IProductTypeRepository> save)
         {
-            if (!ModelState.IsValid)
-            {
-                return Json(new { errors = ModelState.GetErrorMessages() });
-            }
-            try
-            {
-                using (var context = ObjectContainer.CreateInstance<TransactionContext>())
-                {
-                    save(ContextContainer.Current.Resolve<IProductTypeRepository>(), productType);
-                    context.Commit();
-                }
-            }
-            catch (Exception ex)
-            {
-                return Json(new { errors = ex.Message });
-            }
-            return Redirect(Url.Action<ProductTypeController>(i => i.Index()));
+            return Save(save, () => Redirect(Url.Action<ProductTypeController>(i => i.Index())));
         }
 
         private void SetFormData()

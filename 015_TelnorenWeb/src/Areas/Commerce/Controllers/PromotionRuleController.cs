@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web.Mvc;
@@ -47,17 +48,7 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
         [HttpPost]
         public ActionResult Create(IPromotionRule rule, int[] killRuleIds, string next)
         {
-            if (!ModelState.IsValid)
-            {
-                return Json(new { errors = ModelState.GetErrorMessages() });
-            }
-            rule.KillRules = ToRules(killRuleIds);
-            using (var context = ObjectContainer.CreateInstance<TransactionContext>())
-            {
-                ContextContainer.Current.Resolve<IPromotionRuleRepository>().Post(rule);
-                context.Commit();
-            }
-            return next == "settings" ? Settings(rule.Id) : RedirectToAction("Index");
+            return Save(rule, killRuleIds, next, repository => repository.Post(rule));
         }
 
         public ActionResult Edit(int id)
@@ -74,17 +65,7 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
         [HttpPost]
         public ActionResult Edit(IPromotionRule rule, int[] killRuleIds, string next)
         {
-            if (!ModelState.IsValid)
-            {
-                return Json(new { errors = ModelState.GetErrorMessages() });
-            }
-            rule.KillRules = ToRules(killRuleIds);
-            using (var context = ObjectContainer.CreateInstance<TransactionContext>())
-            {
-                ContextContainer.Current.Resolve<IPromotionRuleRepository>().Put(rule);
-                context.Commit();
-            }
-            return next == "settings" ? Settings(rule.Id) : RedirectToAction("Index");
+            return Save(rule, killRuleIds, next, repository => repository.Put(rule));
         }
 
         /// <summary>
@@ -124,14 +105,13 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
             return Json(true);
         }
 
-        private List<IPromotionRule> ToRules(int[] ids)
+        private ActionResult Save(IPromotionRule rule, int[] killRuleIds, string next, Action<IPromotionRuleRepository> save)
         {
-            return (ids ?? new int[0]).Select(id =>
+            return Save<IPromotionRuleRepository>(repository =>
             {
-                var rule = ObjectContainer.CreateInstance<IPromotionRule>();
-                rule.Id = id;
-                return rule;
-            }).ToList();
+                rule.KillRules = WithIds<IPromotionRule>(killRuleIds, (killRule, id) => killRule.Id = id);
+                save(repository);
+            }, () => next == "settings" ? Settings(rule.Id) : RedirectToAction("Index"));
         }
     }
 }

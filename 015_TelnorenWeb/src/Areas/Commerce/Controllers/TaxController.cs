@@ -4,7 +4,6 @@ using System.Linq;
 using System.Web.Mvc;
 using Telnoren.Commerce;
 using Telnoren.Commerce.Contexts.Countries;
-using Telnoren.Domain;
 using Telnoren.IoC;
 using Telnoren.Web.Mvc;
 
@@ -38,7 +37,7 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
         [HttpPost]
         public ActionResult Create(ITax tax)
         {
-            return Save(tax, (repository, i) => repository.Post(i));
+            return Save(tax, repository => repository.Post(tax));
         }
 
         public ActionResult Edit(int id)
@@ -55,38 +54,22 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
         [HttpPost]
         public ActionResult Edit(ITax tax)
         {
-            return Save(tax, (repository, i) => repository.Put(i));
+            return Save(tax, repository => repository.Put(tax));
         }
 
         [HttpPost]
         public ActionResult Delete(ITax tax)
         {
-            return Save(tax, (repository, i) => repository.Delete(i));
+            return Save(tax, repository => repository.Delete(tax));
         }
 
-        private ActionResult Save(ITax tax, Action<ITaxRepository, ITax> save)
+        private ActionResult Save(ITax tax, Action<ITaxRepository> save)
         {
-            if (!ModelState.IsValid)
+            return Save<ITaxRepository>(repository =>
             {
-                return Json(new { errors = ModelState.GetErrorMessages() });
-            }
-            if (tax.SubTaxes == null)
-            {
-                tax.SubTaxes = new List<ISubTax>();
-            }
-            try
-            {
-                using (var context = ObjectContainer.CreateInstance<TransactionContext>())
-                {
-                    save(Repository, tax);
-                    context.Commit();
-                }
-            }
-            catch (Exception ex)
-            {
-                return Json(new { errors = ex.Message });
-            }
-            return Redirect(Url.Action<TaxController>(i => i.Index()));
+                tax.SubTaxes = tax.SubTaxes ?? new List<ISubTax>();
+                save(repository);
+            }, () => Redirect(Url.Action<TaxController>(i => i.Index())));
         }
     }
 }
