@@ -28,7 +28,9 @@ namespace Telnoren.Commerce
         {
             get
             {
-                var path = Setting("AppRootPath", HttpRuntime.AppDomainAppVirtualPath ?? "/");
+                // Only an ASP.NET application domain has ".appPath"; outside one, HttpRuntime is not
+                // touched (it would make Mono's System.Web take over ConfigurationManager).
+                var path = Setting("AppRootPath", (AppDomain.CurrentDomain.GetData(".appPath") != null ? HttpRuntime.AppDomainAppVirtualPath : null) ?? "/");
                 return path.EndsWith("/") ? path : path + "/";
             }
         }

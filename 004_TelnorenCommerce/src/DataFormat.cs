@@ -7,7 +7,7 @@ namespace Telnoren.Commerce
     {
         Text = 0,
         Number = 1,
-        Date = 2,
-        DateTime = 3
+        DateTime = 2,
+        Date = DateTime
     }
 }

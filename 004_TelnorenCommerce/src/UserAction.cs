@@ -36,9 +36,7 @@ namespace Telnoren.Commerce
             {
                 return Enumerable.Empty<IOrder>().AsQueryable();
             }
-            var customerId = customer.Id;
-            return Telnoren.Commerce.Contexts.Orders.VistorBehavior.QueryOrders(new ServiceHost())
-                .Where(i => i.Customer.Id == customerId);
+            return customer.Orders;
         }
 
         /// <summary>

@@ -263,8 +263,9 @@ namespace Telnoren.Commerce.Repositories
         }
 
         /// <summary>
-        /// Inserts the tax and its sub-taxes in one submit. Each sub-tax is linked through the Tax
-        /// navigation property, so the parent key is filled in at submit time.
+        /// Inserts the tax and its sub-taxes, submitting after each sub-tax so its Id can be copied
+        /// back. Each sub-tax is linked through the Tax navigation property, so the parent key is
+        /// filled in at submit time.
         /// </summary>
         public void Post(ITax tax)
         {

@@ -32,9 +32,9 @@ namespace Telnoren.Commerce.Repositories
         }
 
         /// <summary>
-        /// Deletes the validation rules of the types' attributes first, then the attributes (custom
-        /// fields and variations, both ProductAttribute rows), and the ProductType rows last, so
-        /// the rows that point at a type are gone before the type itself.
+        /// Deletes the ProductAttribute rows (custom fields and variations, with their validation
+        /// rules) that reference the product types first, and the ProductType rows last, so the
+        /// rows that point at a type are gone before the type itself.
         /// </summary>
         public override void Execute()
         {
@@ -43,12 +43,9 @@ namespace Telnoren.Commerce.Repositories
 
             // Replacing "Id" in the condition gives " ProductTypeId in (3, 7) " for Ids 3 and 7.
             // The empty-set condition " 1=2 " passes through unchanged, so nothing is deleted.
-            var sql = " DELETE FROM ValidationRule WHERE ProductAttributeId IN (SELECT Id FROM ProductAttribute WHERE " + condition.Replace("Id" ,"ProductTypeId") + ")";
+            var sql = " DELETE FROM ProductAttribute WHERE " + condition.Replace("Id" ,"ProductTypeId");
             
             var context = ContextContainer.Current.Resolve<DataWriterContext>();
-            context.ExecuteCommand(sql);
-
-            sql = " DELETE FROM ProductAttribute WHERE " + condition.Replace("Id", "ProductTypeId");
             context.ExecuteCommand(sql);
 
 

@@ -172,7 +172,7 @@ namespace Telnoren.Commerce.Services
                             Description = i.Description,
                             SkuAlias = i.ProductType.SkuAlias ?? "SKU",
                             BrandName = i.Brand.Name,
-                            BrandId = i.Brand.Id,
+                            BrandId = (int?)i.Brand.Id ?? 0,
                             Images = i.ProductImages.Select(m => ProductImageCommand.DetailUrl(m, Telnoren.Commerce.Configuration.ProductImageFolder)).ToArray(),
                             Sales = i.SaleItems.Select(m => new SaleInfo
                             {

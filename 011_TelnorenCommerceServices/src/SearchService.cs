@@ -46,6 +46,7 @@ namespace Telnoren.Commerce.Services
                 products = products.Where(i => i.Name.Contains(query));
             }
 
+            bool? priceAscending = null;
             if (!string.IsNullOrWhiteSpace(sort))
             {
                 // Lower-cased first, so "NameAZ" and "nameaz" both match. Unrecognised values
@@ -60,8 +61,10 @@ namespace Telnoren.Commerce.Services
                         products = products.OrderByDescending(i => i.Name);
                         break;
                     case "pricelh":
+                        priceAscending = true;
                         break;
                     case "pricehl":
+                        priceAscending = false;
                         break;
                 }
             }
@@ -78,14 +81,9 @@ namespace Telnoren.Commerce.Services
                             .Select(m => m.Name)
                             .FirstOrDefault(),
                     });
-            switch ((sort ?? "").ToLower())
+            if (priceAscending.HasValue)
             {
-                case "pricelh":
-                    rows = rows.OrderBy(i => i.Price);
-                    break;
-                case "pricehl":
-                    rows = rows.OrderByDescending(i => i.Price);
-                    break;
+                rows = priceAscending.Value ? rows.OrderBy(i => i.Price) : rows.OrderByDescending(i => i.Price);
             }
             return rows.AsEnumerable();
         }

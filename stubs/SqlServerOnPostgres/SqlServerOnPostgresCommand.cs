@@ -86,8 +86,6 @@ namespace SqlServerOnPostgres
             if (connection == null) throw new InvalidOperationException("The command has no connection.");
             connection.ReleaseActiveReader();
             string sql = TSqlRewriter.Rewrite(CommandText);
-            if (Environment.GetEnvironmentVariable("SQLSERVERONPOSTGRES_LOG") != null)
-                Console.Error.WriteLine("-- SqlServerOnPostgres:\n" + sql);
             var cmd = connection.Inner.CreateCommand();
             cmd.CommandText = sql;
             cmd.CommandTimeout = CommandTimeout;

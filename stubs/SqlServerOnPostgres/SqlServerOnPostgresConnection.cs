@@ -20,11 +20,6 @@ namespace SqlServerOnPostgres
             inner.StateChange += (sender, e) => OnStateChange(e);
         }
 
-        public SqlServerOnPostgresConnection(string connectionString) : this()
-        {
-            ConnectionString = connectionString;
-        }
-
         internal NpgsqlConnection Inner
         {
             get { return inner; }
@@ -91,11 +86,6 @@ namespace SqlServerOnPostgres
         {
             ReleaseActiveReader();
             inner.Close();
-        }
-
-        public override void EnlistTransaction(System.Transactions.Transaction transaction)
-        {
-            inner.EnlistTransaction(transaction);
         }
 
         protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)

@@ -96,16 +96,6 @@ namespace SqlServerOnPostgres
             return v;
         }
 
-        // SQL Server gives whole numbers where PostgreSQL gives fractions (AVG of an int column):
-        // drop the fraction as SQL Server does.
-        private static object Whole(object v)
-        {
-            if (v is decimal) return decimal.Truncate((decimal)v);
-            if (v is double) return Math.Truncate((double)v);
-            if (v is float) return Math.Truncate((float)v);
-            return v;
-        }
-
         public override bool Read()
         {
             if (inner != null) return onRow = inner.Read();
@@ -234,22 +224,22 @@ namespace SqlServerOnPostgres
 
         public override byte GetByte(int ordinal)
         {
-            return Convert.ToByte(Whole(Value(ordinal)), CultureInfo.InvariantCulture);
+            return Convert.ToByte(Value(ordinal), CultureInfo.InvariantCulture);
         }
 
         public override short GetInt16(int ordinal)
         {
-            return Convert.ToInt16(Whole(Value(ordinal)), CultureInfo.InvariantCulture);
+            return Convert.ToInt16(Value(ordinal), CultureInfo.InvariantCulture);
         }
 
         public override int GetInt32(int ordinal)
         {
-            return Convert.ToInt32(Whole(Value(ordinal)), CultureInfo.InvariantCulture);
+            return Convert.ToInt32(Value(ordinal), CultureInfo.InvariantCulture);
         }
 
         public override long GetInt64(int ordinal)
         {
-            return Convert.ToInt64(Whole(Value(ordinal)), CultureInfo.InvariantCulture);
+            return Convert.ToInt64(Value(ordinal), CultureInfo.InvariantCulture);
         }
 
         public override decimal GetDecimal(int ordinal)

@@ -167,11 +167,6 @@ namespace SqlServerOnPostgres
             return t.Count - 1;
         }
 
-        private static List<Tok> Toks(string s)
-        {
-            return Tokenize(s);
-        }
-
         // A blank line between two statements of one batch ends the first one.
         private static void SplitBatch(List<Tok> t)
         {
@@ -203,13 +198,6 @@ namespace SqlServerOnPostgres
             for (int i = 0; i < t.Count; i++)
             {
                 var x = t[i];
-                if (x.K == Kind.Param)
-                {
-                    string p = x.T.ToUpperInvariant();
-                    if (p == "@@IDENTITY") x.T = "lastval()";
-                    else if (p == "@@DATEFIRST") x.T = "7";
-                    continue;
-                }
                 if (x.K != Kind.Word) continue;
                 string u = x.T.ToUpperInvariant();
                 int nx = Next(t, i);
@@ -223,8 +211,8 @@ namespace SqlServerOnPostgres
                         case "COUNT":
                             // SQL Server's COUNT is an int, PostgreSQL's a bigint.
                             int close = Close(t, nx);
-                            t.InsertRange(close + 1, Toks(" AS integer)"));
-                            t.InsertRange(i, Toks("CAST("));
+                            t.InsertRange(close + 1, Tokenize(" AS integer)"));
+                            t.InsertRange(i, Tokenize("CAST("));
                             i += 2;
                             break;
                         case "COUNT_BIG": x.T = "COUNT"; break;
@@ -236,17 +224,6 @@ namespace SqlServerOnPostgres
                                 t[unit] = new Tok(Kind.Str, "'" + t[unit].T.ToLowerInvariant() + "'");
                             break;
                         case "SCOPE_IDENTITY": x.T = "lastval"; break;
-                        case "ISNULL": x.T = "COALESCE"; break;
-                        case "LOG": x.T = "ln"; break;
-                        case "LOG10": x.T = "log"; break;
-                        case "ATN2": x.T = "atan2"; break;
-                        case "STDEV": x.T = "stddev_samp"; break;
-                        case "STDEVP": x.T = "stddev_pop"; break;
-                        case "NCHAR":
-                        case "CHAR":
-                            int p = Prev(t, i);
-                            if (p < 0 || !IsWord(t[p], "AS")) x.T = "chr";
-                            break;
                     }
                     continue;
                 }
@@ -265,7 +242,7 @@ namespace SqlServerOnPostgres
                             x.T = "LEFT";
                             t[nx].T = IsJoinTree(t, nx) ? "JOIN" : "JOIN LATERAL";
                             int end = SourceEnd(t, nx);
-                            t.InsertRange(end + 1, Toks(" ON TRUE"));
+                            t.InsertRange(end + 1, Tokenize(" ON TRUE"));
                         }
                         break;
                 }
@@ -291,9 +268,9 @@ namespace SqlServerOnPostgres
             int from = args[1] + 1, to = args[2];
             while (from < to && IsGap(t[from])) from++;
             while (to > from && IsGap(t[to - 1])) to--;
-            var repl = Toks("CAST(");
+            var repl = Tokenize("CAST(");
             repl.AddRange(t.GetRange(from, to - from));
-            repl.AddRange(Toks(" AS " + PgType(type.ToString()) + ")"));
+            repl.AddRange(Tokenize(" AS " + PgType(type.ToString()) + ")"));
             t.RemoveRange(i, close - i + 1);
             t.InsertRange(i, repl);
         }
@@ -398,7 +375,7 @@ namespace SqlServerOnPostgres
                 int a = Next(t, k);
                 if (a < 0) continue;
                 int last = IsSym(t[a], "(") ? Close(t, a) : a;
-                var limit = Toks(" LIMIT ");
+                var limit = Tokenize(" LIMIT ");
                 limit.AddRange(t.GetRange(a, last - a + 1));
 
                 int end = ScopeEnd(t, last);
@@ -448,7 +425,7 @@ namespace SqlServerOnPostgres
                     {
                         if (lastSig >= 0 && !(IsWord(t[lastSig], "FIRST") || IsWord(t[lastSig], "LAST")))
                         {
-                            var nulls = Toks(IsWord(t[lastSig], "DESC") ? " NULLS LAST" : " NULLS FIRST");
+                            var nulls = Tokenize(IsWord(t[lastSig], "DESC") ? " NULLS LAST" : " NULLS FIRST");
                             t.InsertRange(lastSig + 1, nulls);
                             j += nulls.Count;
                         }

@@ -33,32 +33,10 @@ CREATE OR REPLACE FUNCTION public.charindex(find text, s text, start integer) RE
     FROM (SELECT greatest(start, 1) AS st) x,
          LATERAL (SELECT strpos(lower(substr(s, x.st)), lower(find)) AS p) y$$;
 
--- STUFF(s, start, length, insert): NULL when start is outside s, as in SQL Server.
-CREATE OR REPLACE FUNCTION public.stuff(s text, start integer, len integer, ins text) RETURNS text
-    LANGUAGE sql IMMUTABLE PARALLEL SAFE AS $$
-    SELECT CASE WHEN s IS NULL OR start IS NULL OR len IS NULL OR start < 1 OR len < 0
-                     OR start > length(s) THEN NULL
-                ELSE left(s, start - 1) || coalesce(ins, '') || substr(s, start + len) END$$;
-
-CREATE OR REPLACE FUNCTION public.space(n integer) RETURNS text
-    LANGUAGE sql IMMUTABLE STRICT PARALLEL SAFE AS $$SELECT repeat(' ', n)$$;
-CREATE OR REPLACE FUNCTION public.replicate(s text, n integer) RETURNS text
-    LANGUAGE sql IMMUTABLE STRICT PARALLEL SAFE AS 'SELECT repeat(s, n)';
-CREATE OR REPLACE FUNCTION public.unicode(s text) RETURNS integer
-    LANGUAGE sql IMMUTABLE STRICT PARALLEL SAFE AS $$SELECT CASE WHEN s = '' THEN NULL ELSE ascii(s) END$$;
-
--- ROUND on float, and ROUND(x, n, 1), which truncates.
-CREATE OR REPLACE FUNCTION public.round(x double precision, n integer) RETURNS double precision
-    LANGUAGE sql IMMUTABLE STRICT PARALLEL SAFE AS 'SELECT round(x::numeric, n)::double precision';
-CREATE OR REPLACE FUNCTION public.round(x numeric, n integer, f integer) RETURNS numeric
-    LANGUAGE sql IMMUTABLE STRICT PARALLEL SAFE AS 'SELECT CASE WHEN f = 0 THEN round(x, n) ELSE trunc(x, n) END';
-
 CREATE OR REPLACE FUNCTION public.getdate() RETURNS timestamp
     LANGUAGE sql STABLE PARALLEL SAFE AS 'SELECT statement_timestamp()::timestamp';
 CREATE OR REPLACE FUNCTION public.getutcdate() RETURNS timestamp
     LANGUAGE sql STABLE PARALLEL SAFE AS $$SELECT statement_timestamp() AT TIME ZONE 'UTC'$$;
-CREATE OR REPLACE FUNCTION public.sysdatetime() RETURNS timestamp
-    LANGUAGE sql STABLE PARALLEL SAFE AS 'SELECT statement_timestamp()::timestamp';
 CREATE OR REPLACE FUNCTION public.newid() RETURNS uuid
     LANGUAGE sql VOLATILE PARALLEL SAFE AS 'SELECT gen_random_uuid()';
 

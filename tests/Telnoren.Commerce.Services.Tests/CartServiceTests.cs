@@ -1,4 +1,5 @@
 using System.Linq;
+using Telnoren.Commerce.Tests;
 using Xunit;
 
 namespace Telnoren.Commerce.Services.Tests
@@ -94,16 +95,16 @@ namespace Telnoren.Commerce.Services.Tests
             Assert.Empty(next.Items);
 
             // The order can be reviewed only once delivered, by its customer, for its products.
-            var customerId = Catalog.Scope(host => Contexts.Customers.VistorBehavior.QueryCustomers(host).Single(i => i.UserName == shop.Customer).Id);
-            Assert.Null(Catalog.Scope(host => new OrderService().GetOrderForReview(order.Id, customerId, shop.Products["Banana"], OrderStatus.DeliveryCompleted)));
-            Catalog.Scope(host =>
+            var customerId = Shop.Scope(host => Contexts.Customers.VistorBehavior.QueryCustomers(host).Single(i => i.UserName == shop.Customer).Id);
+            Assert.Null(Shop.Scope(host => new OrderService().GetOrderForReview(order.Id, customerId, shop.Products["Banana"], OrderStatus.DeliveryCompleted)));
+            Shop.Scope(host =>
             {
                 var placed = Contexts.Orders.VistorBehavior.QueryOrders(host).Single(i => i.Id == order.Id);
                 OrderCommand.ChangeStatus(placed, OrderStatus.DeliveryCompleted);
             });
-            Assert.Equal(order.Id, Catalog.Scope(host => new OrderService().GetOrderForReview(order.Id, customerId, shop.Products["Banana"], OrderStatus.DeliveryCompleted)).Id);
-            Assert.Null(Catalog.Scope(host => new OrderService().GetOrderForReview(order.Id, customerId, shop.Products["Apple"], OrderStatus.DeliveryCompleted)));
-            Assert.Null(Catalog.Scope(host => new OrderService().GetOrderForReview(order.Id, customerId + 1, shop.Products["Banana"], OrderStatus.DeliveryCompleted)));
+            Assert.Equal(order.Id, Shop.Scope(host => new OrderService().GetOrderForReview(order.Id, customerId, shop.Products["Banana"], OrderStatus.DeliveryCompleted)).Id);
+            Assert.Null(Shop.Scope(host => new OrderService().GetOrderForReview(order.Id, customerId, shop.Products["Apple"], OrderStatus.DeliveryCompleted)));
+            Assert.Null(Shop.Scope(host => new OrderService().GetOrderForReview(order.Id, customerId + 1, shop.Products["Banana"], OrderStatus.DeliveryCompleted)));
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Telnoren.Commerce.Tests;
 using Xunit;
 
 namespace Telnoren.Commerce.Services.Tests
@@ -19,7 +20,7 @@ namespace Telnoren.Commerce.Services.Tests
         /// </summary>
         private string Rows(Func<IEnumerable<SaleProduct>> listing, bool byPrice)
         {
-            return Catalog.Scope(host => string.Join(",", listing().ToList()
+            return Shop.Scope(host => string.Join(",", listing().ToList()
                 .Select(i => byPrice ? i.Price.ToString("0") : i.Name.Substring(shop.Token.Length + 1))));
         }
 
@@ -58,13 +59,13 @@ namespace Telnoren.Commerce.Services.Tests
         public void Search_within_a_category_ignores_the_case_of_the_query()
         {
             Assert.Equal("Banana", Rows(() => new SearchService().Search(shop.CategoryId, "ANAN", null), false));
-            Assert.Equal(4, Catalog.Scope(host => new SearchService().Search(shop.CategoryId, " ", null).Count()));
+            Assert.Equal(4, Shop.Scope(host => new SearchService().Search(shop.CategoryId, " ", null).Count()));
         }
 
         [Fact]
         public void A_product_comes_with_its_sale_items_variations_specification_and_images()
         {
-            var apple = Catalog.Scope(host => new ProductService().GetProductById(shop.Products["Apple"]));
+            var apple = Shop.Scope(host => new ProductService().GetProductById(shop.Products["Apple"]));
             Assert.Equal(shop.Token + " Apple", apple.Name);
             Assert.Equal(new[] { "M 30 Size", "S 5 Size" }, apple.Sales
                 .Select(i => i.Name + " " + i.Price.ToString("0") + " " + i.Items.Single().Name).OrderBy(i => i));
@@ -72,9 +73,12 @@ namespace Telnoren.Commerce.Services.Tests
             Assert.Equal(shop.BrandId, apple.BrandId);
             Assert.Empty(apple.Images);
 
-            var cherry = Catalog.Scope(host => new ProductService().GetProductById(shop.Products["Cherry"]));
+            var cherry = Shop.Scope(host => new ProductService().GetProductById(shop.Products["Cherry"]));
             Assert.Equal(new[] { "/images/product/Detail/cherry.png" }, cherry.Images);
-            Assert.Null(Catalog.Scope(host => new ProductService().GetProductById(-1)));
+            Assert.Null(Shop.Scope(host => new ProductService().GetProductById(-1)));
+            // A product may have no brand.
+            var brandless = Shop.Product(Shop.ProductType());
+            Assert.Equal(0, Shop.Scope(host => new ProductService().GetProductById(brandless)).BrandId);
         }
     }
 }

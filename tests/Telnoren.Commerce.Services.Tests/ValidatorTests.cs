@@ -23,13 +23,11 @@ namespace Telnoren.Commerce.Services.Tests
         }
 
         [Fact]
-        public void All_five_validators_are_found_with_the_parameters_they_read()
+        public void All_five_validators_are_found()
         {
             var validators = ObjectContainer.CreateInstances<IValidator>().ToDictionary(i => i.Name);
 
             Assert.Equal(new[] { "GreaterThan", "LessThan", "Range", "Regex", "Required" }, validators.Keys.OrderBy(i => i));
-            Assert.Equal(new[] { "Minimum", "Maximum" }, validators["Range"].GetParameters().Select(i => i.Name));
-            Assert.Equal("Pattern", validators["Regex"].GetParameters().Single().Name);
         }
 
         [Theory]

@@ -83,7 +83,7 @@ namespace Telnoren.Commerce.Tests
                 Assert.Throws<InvalidOperationException>(() => root.MoveTo(child));
                 child.MoveTo(null);
 
-                ContextContainerCategories(host).Exclude(child, Shop.FindProduct(host, productId));
+                Telnoren.IoC.ContextContainer.Current.Resolve<ICategoryRepository>().Exclude(child, Shop.FindProduct(host, productId));
                 BrandEditor.Delete(host, host.QueryBrands().Single(i => i.Name == brandName));
                 CategoryEditor.Delete(host, root);
             });
@@ -97,11 +97,6 @@ namespace Telnoren.Commerce.Tests
                 Assert.False(host.QueryBrands().Any(i => i.Name == brandName));
                 Assert.Null(Shop.FindProduct(host, productId).Brand);
             });
-        }
-
-        private static ICategoryRepository ContextContainerCategories(ServiceHost host)
-        {
-            return Telnoren.IoC.ContextContainer.Current.Resolve<ICategoryRepository>();
         }
     }
 }

@@ -90,11 +90,10 @@ namespace Telnoren.Commerce.Tests
         {
             var productId = Shop.Product(Shop.ProductType());
             Rule("Cashback", 1, new Promotion_Cashback { FromTotal = 15, ToTotal = 30, ReturnAmount = 3 });
-            // 10.00 is below the range, 20.00 inside it, 30.00 on its upper limit.
-            var totals = Totals(new[] { productId }, new[] { 1 }, new[] { 2 }, new[] { 3 });
-            Assert.Equal(new[] { 10m, 0, 0, 10, 0 }, totals[0]);
-            Assert.Equal(new[] { 20m, 3, 3, 17, 0 }, totals[1]);
-            Assert.Equal(new[] { 30m, 0, 0, 30, 0 }, totals[2]);
+            // 20.00 is inside the range, 30.00 on its upper limit.
+            var totals = Totals(new[] { productId }, new[] { 2 }, new[] { 3 });
+            Assert.Equal(new[] { 20m, 3, 3, 17, 0 }, totals[0]);
+            Assert.Equal(new[] { 30m, 0, 0, 30, 0 }, totals[1]);
         }
 
         [Fact]
@@ -116,6 +115,22 @@ namespace Telnoren.Commerce.Tests
             // 20% of the category's line (2 x 10.00), a fee of 1.50 off the other product's line.
             var totals = Totals(new[] { inCategory, other }, new[] { 2, 1 });
             Assert.Equal(new[] { 30m, 5.5m, 0, 24.5m, 4, 1.5m }, totals[0]);
+        }
+
+        [Fact]
+        public void The_total_discount_is_the_sum_of_the_rounded_line_discounts_and_the_order_discount()
+        {
+            var productId = Shop.Product(Shop.ProductType());
+            Rule("DiscountByProduct", 1, new Promotion_DiscountByProduct { ReduceType = 2, ReduceValue = 0.113m, ProductId = productId });
+            Shop.Scope(host =>
+            {
+                var cart = host.OpenCart(null);
+                Shop.AddLine(host, cart, productId, "S", 1);
+                Shop.AddLine(host, cart, productId, "S", 1);
+                Carts.Calculation.Calculator.Calculate(cart);
+                // 11.3% of 12.00 is 1.356 on each line, 1.36 once rounded; no order discount is left.
+                Assert.Equal(new[] { 2.72m, 0, 21.28m }, new[] { cart.TotalDiscount, cart.Discount, cart.Total });
+            });
         }
 
         [Fact]

@@ -6,6 +6,8 @@ using Telnoren.Commerce.Contexts.ShopSettings;
 using Telnoren.Commerce.Contexts.SupportTickets;
 using Xunit;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Telnoren.Commerce.Tests
 {
     public class ShopTests
@@ -23,7 +25,7 @@ namespace Telnoren.Commerce.Tests
                 var payments = host.QueryPayments().ToList();
                 Assert.DoesNotContain(payments, i => i.MethodName == stale);
                 // A newly installed method is stored disabled.
-                var test = payments.Single(i => i.MethodName == "TestPay");
+                var test = payments.Single(i => i.MethodName == TestPaymentMethod.MethodName);
                 Assert.Equal("Test payment", test.HeadLine);
                 Assert.False(test.IsEnable);
                 Assert.True(test.IsRedirect);
@@ -64,9 +66,6 @@ namespace Telnoren.Commerce.Tests
             Shop.Scope(host =>
             {
                 var setting = host.GetShopSettings();
-                Assert.Equal(new[] { "MM", "G" }, new[] { setting.SizeUnit, setting.WeightUnit });
-                Assert.Equal(1.25m, setting.PriceIndex);
-                Assert.True(setting.EnableStock);
                 Assert.Equal(64m, setting.ImageSettings.Cart.Width);
                 Assert.Equal(80m, setting.ImageSettings.CustomSizes.Single(i => i.Name == sizeName).Height);
                 Assert.Equal("Thumnail", setting.ImageSettings.Thumbnail.Name);

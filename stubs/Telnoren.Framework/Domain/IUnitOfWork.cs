@@ -7,8 +7,7 @@ namespace Telnoren.Domain
     /// <summary>
     /// A data context with its own connection. System.Data.Linq.DataContext has exactly these
     /// members, so a LINQ to SQL context implements this by declaring it. ContextContainer.Resolve
-    /// enlists every IUnitOfWork it creates; TransactionContext.Enlist does it for one made
-    /// otherwise.
+    /// enlists every IUnitOfWork it creates.
     /// </summary>
     public interface IUnitOfWork
     {

@@ -53,15 +53,6 @@ namespace Telnoren.Domain
         }
 
         /// <summary>
-        /// Lets a unit of work made without ContextContainer.Resolve take part in the
-        /// transactions of the current scope.
-        /// </summary>
-        public static void Enlist(IUnitOfWork unitOfWork)
-        {
-            ContextContainer.Current.Transactions.Enlist(unitOfWork);
-        }
-
-        /// <summary>
         /// Submits the pending changes of every unit of work enlisted in the current scope.
         /// </summary>
         public static void SubmitChanges()

@@ -239,8 +239,8 @@ namespace Telnoren.Commerce.Carts.Calculation
                 {
                     Lines[i].Discount = Money(Lines[i].SubTotal - context.Items[i].SubTotal);
                 }
-                TotalDiscount = Money(context.Discount);
-                Discount = TotalDiscount - Lines.Sum(i => i.Discount);
+                Discount = Money(context.Discount - (SubTotal - context.Items.Sum(i => i.SubTotal)));
+                TotalDiscount = Lines.Sum(i => i.Discount) + Discount;
 
                 foreach (var line in Lines)
                 {

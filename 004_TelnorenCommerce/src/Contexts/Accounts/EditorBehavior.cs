@@ -1,4 +1,3 @@
-using System.Data;
 using System.Linq;
 
 namespace Telnoren.Commerce.Contexts.Accounts
@@ -15,8 +14,8 @@ namespace Telnoren.Commerce.Contexts.Accounts
         }
 
         /// <summary>
-        /// Makes a login name an administrator. A name that already is one throws
-        /// DuplicateNameException, so it never gets a second row.
+        /// Makes a login name an administrator. The database's unique index refuses a second row
+        /// for a name that already is one.
         /// </summary>
         public static void Post(this IEditor actor, IAdministrator administrator)
         {
@@ -25,10 +24,6 @@ namespace Telnoren.Commerce.Contexts.Accounts
                 try
                 {
                     var repo = Telnoren.IoC.ContextContainer.Current.Resolve<IAccountRepository>();
-                    if (repo.Administrators.Any(i => i.UserName == administrator.UserName))
-                    {
-                        throw new DuplicateNameException(administrator.UserName);
-                    }
                     repo.Post(administrator);
                     context.Commit();
                 }

@@ -9,13 +9,12 @@ using Telnoren.Domain;
 using Telnoren.IoC;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Telnoren.Commerce.Tests
 {
     /// <summary>
     /// Builds what a test needs through the shop's own behaviours and repositories, each call in
-    /// its own scope (as one web request), under names no other test uses.
+    /// its own scope (as one web request), under names no other test uses. Shared by the test
+    /// projects (linked into each).
     /// </summary>
     public static class Shop
     {
@@ -79,9 +78,9 @@ namespace Telnoren.Commerce.Tests
             return Contexts.Countries.VistorBehavior.QueryCountries(host).Single(i => i.CountryCode == "US");
         }
 
-        public static string Customer()
+        public static string Customer(string name = null)
         {
-            var name = Unique("cust");
+            name = name ?? Unique("cust");
             Scope(host =>
             {
                 var customer = New<ICustomer>();
@@ -114,9 +113,10 @@ namespace Telnoren.Commerce.Tests
         }
 
         /// <summary>
-        /// A product type with the custom field Material and the variation Size.
+        /// A product type with the custom field Material and the variation Size, or with no
+        /// attributes.
         /// </summary>
-        public static string ProductType()
+        public static string ProductType(bool attributes = true)
         {
             var name = Unique("type");
             Scope(host =>
@@ -125,8 +125,8 @@ namespace Telnoren.Commerce.Tests
                 type.Name = name;
                 type.IsEnable = true;
                 type.HasWeight = true;
-                type.CustomFields = new List<ICustomField> { (ICustomField)Attribute(New<ICustomField>(), "Material") };
-                type.Variations = new List<IVariation> { (IVariation)Attribute(New<IVariation>(), "Size", "S", "M") };
+                type.CustomFields = attributes ? new List<ICustomField> { (ICustomField)Attribute(New<ICustomField>(), "Material") } : new List<ICustomField>();
+                type.Variations = attributes ? new List<IVariation> { (IVariation)Attribute(New<IVariation>(), "Size", "S", "M") } : new List<IVariation>();
                 Save<IProductTypeRepository>(repo => repo.Post(type));
             });
             return name;
@@ -138,33 +138,50 @@ namespace Telnoren.Commerce.Tests
         }
 
         /// <summary>
-        /// A product of the type, 1.5 kg, made of wool, sold as size M at 10.00 and size S at
-        /// 12.00, taxed by the given tax. Gives the product's Id.
+        /// A product of the type, sold as size M at 10.00 and size S at 12.00, taxed by the given
+        /// tax. Gives the product's Id.
         /// </summary>
         public static int Product(string typeName, int? taxId = null, IBrand brand = null, ICategory category = null)
         {
-            return Scope(host =>
+            return Scope(host => Product(FindProductType(host, typeName), Unique("product"), brand, category, taxId, null,
+                Tuple.Create("M", 10m), Tuple.Create("S", 12m)));
+        }
+
+        /// <summary>
+        /// A product of the type, 1.5 kg, made of wool (if the type has the custom field), with the
+        /// image (not as cover) if one is given, and a sale item for each size (of the variation,
+        /// if the type has it) at its price. Gives the product's Id.
+        /// </summary>
+        public static int Product(IProductType type, string name, IBrand brand, ICategory category, int? taxId, string image, params Tuple<string, decimal>[] sizes)
+        {
+            var product = New<IProduct>();
+            product.Name = name;
+            product.ProductType = type;
+            product.Brand = brand;
+            product.Weight = 1.5m;
+            if (taxId.HasValue)
             {
-                var type = FindProductType(host, typeName);
-                var product = New<IProduct>();
-                product.Name = Unique("product");
-                product.ProductType = type;
-                product.Brand = brand;
-                product.Weight = 1.5m;
-                if (taxId.HasValue)
-                {
-                    product.Tax = FindTax(taxId.Value);
-                }
+                product.Tax = FindTax(taxId.Value);
+            }
+            product.ProductCustomFields = type.CustomFields.Select(i =>
+            {
                 var field = New<IProductCustomField>();
-                field.CustomField = type.CustomFields.Single();
+                field.CustomField = i;
                 field.Value = "Wool";
-                product.ProductCustomFields = new List<IProductCustomField> { field };
-                product.SaleItems = new List<ISaleItem> { SaleItem(type, "M", 10m), SaleItem(type, "S", 12m) };
-                product.ProductImages = new List<IProductImage>();
-                product.Categories = category == null ? new List<ICategory>() : new List<ICategory> { category };
-                Save<IProductRepository>(repo => repo.Post(product));
-                return product.Id;
-            });
+                return field;
+            }).ToList();
+            product.SaleItems = sizes.Select(i => SaleItem(type, i.Item1, i.Item2)).ToList();
+            product.ProductImages = new List<IProductImage>();
+            if (image != null)
+            {
+                var productImage = New<IProductImage>();
+                productImage.Name = image;
+                productImage.CoverImage = false;
+                product.ProductImages.Add(productImage);
+            }
+            product.Categories = category == null ? new List<ICategory>() : new List<ICategory> { category };
+            Save<IProductRepository>(repo => repo.Post(product));
+            return product.Id;
         }
 
         private static ITax FindTax(int taxId)
@@ -179,10 +196,13 @@ namespace Telnoren.Commerce.Tests
             item.RetailPrice = price;
             item.PurchasePrice = price / 2;
             item.Stock = 5;
-            var variation = New<IProductVariation>();
-            variation.Variation = type.Variations.Single();
-            variation.Value = size;
-            item.ProductVariations = new List<IProductVariation> { variation };
+            item.ProductVariations = type.Variations.Select(i =>
+            {
+                var variation = New<IProductVariation>();
+                variation.Variation = i;
+                variation.Value = size;
+                return variation;
+            }).ToList();
             return item;
         }
 
@@ -213,7 +233,7 @@ namespace Telnoren.Commerce.Tests
         }
 
         /// <summary>
-        /// A shipping method charging 5.00 up to 10 kg and 9.00 up to 50 kg.
+        /// A shipping method charging 5.00 up to 10 kg and 9.00 up to 50 kg. Gives its Id.
         /// </summary>
         public static int Shipping()
         {
@@ -237,19 +257,19 @@ namespace Telnoren.Commerce.Tests
         }
 
         /// <summary>
-        /// A payment method with a surcharge of 2.00.
+        /// A payment method with a surcharge (2.00 unless given). Gives its name.
         /// </summary>
-        public static string Payment()
+        public static string Payment(string name = null, bool enabled = true, decimal surcharge = 2)
         {
-            var name = Unique("pay");
+            name = name ?? Unique("pay");
             Scope(host =>
             {
                 var payment = New<IPayment>();
                 payment.MethodName = name;
                 payment.HeadLine = "Pay on delivery";
-                payment.AmountChange = 2;
+                payment.AmountChange = surcharge;
                 payment.PercentChange = 0;
-                payment.IsEnable = true;
+                payment.IsEnable = enabled;
                 Contexts.Payments.EditorBehavior.Post(host, payment);
             });
             return name;
@@ -297,12 +317,16 @@ namespace Telnoren.Commerce.Tests
     }
 
     /// <summary>
-    /// An installed payment add-in, for the payment sync.
+    /// An installed payment add-in, named after the test assembly (so that each test project has
+    /// its own); it remembers the orders it was asked to take payment for.
     /// </summary>
     [Export(typeof(IPaymentMethod))]
     public class TestPaymentMethod : IPaymentMethod
     {
-        public string Name { get { return "TestPay"; } }
+        public static readonly string MethodName = typeof(TestPaymentMethod).Assembly.GetName().Name;
+        public static readonly List<Tuple<int, string, string>> Payments = new List<Tuple<int, string, string>>();
+
+        public string Name { get { return MethodName; } }
 
         public string HeadLine { get { return "Test payment"; } }
 
@@ -310,6 +334,9 @@ namespace Telnoren.Commerce.Tests
 
         public string ThankYouPageUrl { get; set; }
 
-        public void TryToPay(IOrder order, string currencyCode) { }
+        public void TryToPay(IOrder order, string currencyCode)
+        {
+            Payments.Add(Tuple.Create(order.Id, currencyCode, ThankYouPageUrl));
+        }
     }
 }
