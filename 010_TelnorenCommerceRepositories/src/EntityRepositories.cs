@@ -285,7 +285,8 @@ namespace Telnoren.Commerce.Repositories
                     // A sub-tax with no Country is stored with a null CountryCode.
                     dataSubTax.CountryCode = subTax.Country == null ? null : subTax.Country.CountryCode;
                     dataSubTax.Percent = subTax.Percent;
-                    dataSubTax.State = subTax.State;
+                    // An empty State (a rate for the whole country) is stored as "".
+                    dataSubTax.State = subTax.State ?? "";
 
                     DataWriterContext.SubTaxes.InsertOnSubmit(dataSubTax);
                     DataWriterContext.SubmitChanges();
@@ -316,7 +317,7 @@ namespace Telnoren.Commerce.Repositories
             var compare = DataWriterContext.SubTaxes.Where(i => i.TaxId == findItem.Id).Compare(tax.SubTaxes, (i1, i2) => i1.Id == i2.Id, (i1, i2) =>
                                                                                                                                                     {
                                                                                                                                                         i1.Country = i2.Country;
-                                                                                                                                                        i1.State = i2.State;
+                                                                                                                                                        i1.State = i2.State ?? "";
                                                                                                                                                         i1.Percent = i2.Percent;
                                                                                                                                                     });
             foreach (var added in compare.Added)
@@ -326,7 +327,7 @@ namespace Telnoren.Commerce.Repositories
                 data.Tax = findItem;
                 data.CountryCode = obj.Country == null ? null : obj.Country.CountryCode;
                 data.Percent = obj.Percent;
-                data.State = obj.State;
+                data.State = obj.State ?? "";
 
                 DataWriterContext.SubTaxes.InsertOnSubmit(data);
                 // Each new sub-tax is submitted on its own so its generated Id can be written back
@@ -794,8 +795,7 @@ namespace Telnoren.Commerce.Repositories
             var item = DataWriterContext.Brands.Where(i => i.Id == brand.Id).FirstOrDefault();
             item.Name = brand.Name;
             item.Description = brand.Description;
-            // Brand.Logo is dereferenced, so it must not be null.
-            if (brand.Logo.Contains("-upload"))
+            if (brand.Logo != null && brand.Logo.Contains("-upload"))
             {
                 // A brand without a logo yet takes the staged name without "-upload".
                 if (string.IsNullOrEmpty(item.Logo)) item.Logo = brand.Logo.Replace("-upload", "");

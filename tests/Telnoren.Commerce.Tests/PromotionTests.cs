@@ -134,6 +134,20 @@ namespace Telnoren.Commerce.Tests
         }
 
         [Fact]
+        public void A_rule_runs_through_its_last_day_and_not_after_it()
+        {
+            var productId = Shop.Product(Shop.ProductType());
+            var endsToday = Rule("DiscountByProduct", 1, new Promotion_DiscountByProduct { ReduceType = 1, ReduceValue = 1, ProductId = productId });
+            var ended = Rule("DiscountByProduct", 2, new Promotion_DiscountByProduct { ReduceType = 1, ReduceValue = 2, ProductId = productId });
+            endsToday.StartDate = endsToday.EndDate = DateTime.Today;
+            ended.StartDate = ended.EndDate = DateTime.Today.AddDays(-1);
+            Shop.Scope(host => Shop.Save<IPromotionRuleRepository>(repo => { repo.Put(endsToday); repo.Put(ended); }));
+
+            // Only the fee of 1.00 of the rule dated today.
+            Assert.Equal(new[] { 10m, 1, 0, 9, 1 }, Totals(new[] { productId }, new[] { 1 })[0]);
+        }
+
+        [Fact]
         public void A_rule_that_applies_stops_the_rules_it_kills_and_one_that_does_not_stops_none()
         {
             var productId = Shop.Product(Shop.ProductType());

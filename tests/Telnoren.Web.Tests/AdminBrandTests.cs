@@ -19,7 +19,8 @@ namespace Telnoren.Web.Tests
             Assert.Equal(302, (int)admin.Post("/commerce/products/brands/Create", "Name", name, "Description", "d", "Logo", "").Status);
             var id = admin.IdOf("/commerce/products/brands", name);
 
-            Assert.Equal(302, (int)admin.Post("/commerce/products/brands/Edit/" + id, "Id", id, "Name", name + "x", "Description", "", "Logo", "a.png").Status);
+            // A brand without a logo posts an empty Logo.
+            Assert.Equal(302, (int)admin.Post("/commerce/products/brands/Edit/" + id, "Id", id, "Name", name + "x", "Description", "", "Logo", "").Status);
             Assert.Contains("value=\"" + name + "x\"", admin.Get("/commerce/products/brands/Edit/" + id).Html);
             Assert.Equal("true", admin.Post("/commerce/products/brands/Delete", "Id", id).Html);
             Assert.Equal(404, (int)admin.Get("/commerce/products/brands/Edit/" + id).Status);

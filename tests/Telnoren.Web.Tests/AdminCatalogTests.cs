@@ -62,6 +62,15 @@ namespace Telnoren.Web.Tests
         }
 
         [Fact]
+        public void BlankRequiredCustomFieldIsRefusedAndTheValueKept()
+        {
+            string saleItemId;
+            var edit = CreateProduct(admin, out saleItemId);
+            Assert.Contains("Needed", admin.Get(edit).Submit(edit, "CustomFields[0].Name", "").Html);
+            Assert.Contains("value=\"Clay\"", admin.Get(edit).Html);
+        }
+
+        [Fact]
         public void ProductTypeWithoutNameIsRefused()
         {
             Assert.Contains("errors", admin.Post("/commerce/settings/producttypes/Create", "Id", "0", "IsEnable", "true").Html);

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -30,7 +32,12 @@ namespace Telnoren.Web.Tests
             var address = Regex.Match(admin.Post("/commerce/customers/AddAddress", "customerId", id, "FirstName", "Anna", "LastName", "Lee",
                 "Address1", "Main St 1", "City", "Oslo", "Country.CountryCode", "US").Html, "\"id\":(\\d+)").Groups[1].Value;
             Assert.Contains("value=\"Main St 1\"", admin.Get("/commerce/customers/Edit/" + id).Html);
-            Assert.Equal("true", admin.Post("/commerce/customers/RemoveAddress", "customerId", id, "Id", address).Html);
+            // The address forms of the customer's page post the address's own id.
+            Assert.Equal("{\"id\":" + address + "}", admin.Submit("/commerce/customers/UpdateAddress", "City", "Bergen").Html);
+            var form = admin.Get("/commerce/customers/Edit/" + id).Form("/commerce/customers/UpdateAddress");
+            Assert.Contains(new KeyValuePair<string, string>("City", "Bergen"), form);
+            Assert.Equal("true", admin.Post("/commerce/customers/RemoveAddress", form.SelectMany(i => new[] { i.Key, i.Value }).ToArray()).Html);
+            Assert.DoesNotContain("Main St 1", admin.Get("/commerce/customers/Edit/" + id).Html);
 
             Assert.Equal("true", admin.Post("/commerce/customers/ChangePassword/" + id, "newPassword", "Second.Pass1", "reNewPassword", "Second.Pass1").Html);
             Assert.Equal(302, (int)new Browser(false).Post("/Status/LogOn", "UserName", userName, "Password", "Second.Pass1").Status);

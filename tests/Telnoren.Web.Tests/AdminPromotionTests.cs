@@ -38,9 +38,10 @@ namespace Telnoren.Web.Tests
         [Fact]
         public void TaxIsCreatedWithARateEditedAndDeleted()
         {
+            // The rate for the whole country (no state) is edited into one for New York.
             var name = Catalog.Unique("tax");
             Assert.Equal(302, (int)admin.Post("/commerce/shop/taxes/Create", "Id", "0", "Name", name, "Percent", "8", "SubTaxes.index", "0",
-                "SubTaxes[0].Id", "0", "SubTaxes[0].Country.CountryCode", "US", "SubTaxes[0].State", "CA", "SubTaxes[0].Percent", "9.5").Status);
+                "SubTaxes[0].Id", "0", "SubTaxes[0].Country.CountryCode", "US", "SubTaxes[0].State", "", "SubTaxes[0].Percent", "9.5").Status);
             var id = admin.IdOf("/commerce/shop/taxes", name);
             var rate = Regex.Match(admin.Get("/commerce/shop/taxes/Edit/" + id).Html, "SubTaxes\\[(\\d+)\\]\\.Id\" value=\"\\1\"").Groups[1].Value;
             Assert.NotEqual("", rate);

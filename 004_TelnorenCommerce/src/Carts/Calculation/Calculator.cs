@@ -151,11 +151,12 @@ namespace Telnoren.Commerce.Carts.Calculation
         /// </summary>
         private static void Promote(PromotionContext context)
         {
-            var now = DateTime.Now;
+            // The dates are whole days: a rule runs through the whole of its end date.
+            var today = DateTime.Today;
             var rules = ContextContainer.Current.Resolve<IPromotionRuleRepository>().PromotionRules
                 .Where(i => i.IsEnable
-                    && (i.StartDate == null || i.StartDate <= now)
-                    && (i.EndDate == null || i.EndDate >= now))
+                    && (i.StartDate == null || i.StartDate <= today)
+                    && (i.EndDate == null || i.EndDate >= today))
                 .OrderBy(i => i.Priority)
                 .ToList();
             if (rules.Count == 0)

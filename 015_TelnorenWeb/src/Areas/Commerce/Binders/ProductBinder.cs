@@ -68,19 +68,19 @@ namespace Telnoren.Web.Areas.Commerce.Binders
 
             ret.ProductCustomFields = new List<IProductCustomField>();
             var i = 0;
-            // Rows are read in order from index 0 until the first row with a blank Name, so a gap
-            // or blank name drops every later row.
+            // Rows are read in order from index 0 while a row posts its Id; a blank Name is handed
+            // on to the field's rules.
             while (i != int.MaxValue)
             {
                 var prefix = "CustomFields[" + i.ToString() + "]";
                 var fieldNameKey = prefix + ".Name";
                 var fieldValue = context[fieldNameKey];
-                if (string.IsNullOrWhiteSpace(fieldValue))
+                var existingFieldId = context[prefix + ".Id"];
+                if (existingFieldId == null)
                 {
                     break;
                 }
 
-                var existingFieldId = context[prefix + ".Id"];
                 var fieldValueEntity = Telnoren.IoC.ObjectContainer.CreateInstance<IProductCustomField>();
                 // Each custom field row must post a numeric Id and CustomField.Id, or int.Parse
                 // throws.

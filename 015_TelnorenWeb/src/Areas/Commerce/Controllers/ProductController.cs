@@ -53,6 +53,7 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
         /// Answers the url of the product's page, or the errors.
         /// </summary>
         [HttpPost]
+        [ValidateInput(false)]
         public ActionResult Create(IProduct product, int[] categoryList)
         {
             return Save(product, categoryList, repository => repository.Post(product));
@@ -70,6 +71,7 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
         }
 
         [HttpPost]
+        [ValidateInput(false)]
         public ActionResult Edit(IProduct product, int[] categoryList)
         {
             return Save(product, categoryList, repository => repository.Put(product));
