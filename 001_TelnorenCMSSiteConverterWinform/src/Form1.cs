@@ -211,7 +211,7 @@ namespace Telnoren.CMS.SiteConverter.Winform
             switch (encodingName)
             {
                 case "ANSI":
-                    return Encoding.ASCII;
+                    return Encoding.GetEncoding(System.Globalization.CultureInfo.CurrentCulture.TextInfo.ANSICodePage);
                 case "Unicode":
                     return Encoding.Unicode;
                 case "Unicode big endian":

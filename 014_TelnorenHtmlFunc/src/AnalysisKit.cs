@@ -231,7 +231,7 @@ namespace Telnoren.HtmlFunc
                 return;
             // Item, Field, Link and LinkText have no meaning outside their container.
             if (container == null)
-                throw new FuncNotSupportException(marker.Type);
+                throw new FuncCommentNodeException(fileName, marker.Node);
             throw new FuncNestingErrorException(fileName, marker.Node, container.Open.Node);
         }
 
@@ -286,7 +286,11 @@ namespace Telnoren.HtmlFunc
             {
                 case FuncType.Position:
                     var name = Required(fileName, marker, "Name");
-                    if (result.Positions.Any(o => o.Name.Equals(name, StringComparison.OrdinalIgnoreCase)))
+                    // Names are unique within the page and within each inner page, so a position
+                    // inside another inner page may share the name.
+                    var page = container == null ? null : container.Open.Node;
+                    if (result.Positions.Any(o => o.Name.Equals(name, StringComparison.OrdinalIgnoreCase) && !innerPages.Any(p => p.StartNode != page
+                        && p.StartNode.StreamPosition < o.StartNode.StreamPosition && o.StartNode.StreamPosition < p.EndNode.StreamPosition)))
                         throw new ParameterValueExistingException(fileName, marker.Node, "Name", name);
                     var newPosition = New<IPosition>();
                     newPosition.Name = name;

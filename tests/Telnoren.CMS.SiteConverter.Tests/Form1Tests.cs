@@ -52,7 +52,7 @@ namespace Telnoren.CMS.SiteConverter.Tests
         /// <summary>
         /// Clicks Parse and returns "caption: text" of the message box it shows.
         /// </summary>
-        private static string Parse(string input, string output, string parserType = "Razor", string encoding = "UTF-8", bool throwExceptions = false)
+        private static string Parse(string input, string output, string parserType = "Razor", string encoding = "UTF-8", bool throwExceptions = false, bool removeMarkers = true)
         {
             using (var form = new Form1())
             using (var timer = new Timer() { Interval = 50 })
@@ -63,6 +63,7 @@ namespace Telnoren.CMS.SiteConverter.Tests
                 Set(form, "cmbParserType", parserType);
                 Set(form, "cmbEncoding", encoding);
                 Set(form, "chkExceptions", throwExceptions);
+                Set(form, "chkRemoveMarkers", removeMarkers);
                 string message = null;
                 timer.Tick += (s, e) =>
                 {
@@ -75,6 +76,7 @@ namespace Telnoren.CMS.SiteConverter.Tests
                 timer.Start();
                 typeof(Form1).GetMethod("btnParse_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { form, EventArgs.Empty });
                 AnalysisSetting.ThrowAnalysisExceptions = true;
+                ParserSetting.RemoveFuncMarkers = true;
                 return message;
             }
         }
@@ -95,13 +97,17 @@ namespace Telnoren.CMS.SiteConverter.Tests
         [Fact]
         public void Parse_converts_a_folder_in_the_chosen_encoding()
         {
-            var site = SampleSite.Write(SampleSite.TempDirectory(), Encoding.Unicode);
+            // ANSI is the system's code page, Windows-1252 here.
+            var ansi = Encoding.GetEncoding(1252);
+            var site = SampleSite.Write(SampleSite.TempDirectory(), ansi);
+            File.WriteAllText(Path.Combine(site, "index.html"), SampleSite.Files["index.html"].Replace("&copy; Acme", "© Café Straße"), ansi);
             var output = Path.Combine(SampleSite.TempDirectory(), "OutputSite.zip");
 
-            Assert.Equal("Information: Parse complete!", Parse(site + Path.DirectorySeparatorChar, output, "Razor", "Unicode"));
+            Assert.Equal("Information: Parse complete!", Parse(site + Path.DirectorySeparatorChar, output, "Razor", "ANSI"));
 
-            var entries = ParserUtilityTests.ReadZip(File.ReadAllBytes(output), Encoding.Unicode);
+            var entries = ParserUtilityTests.ReadZip(File.ReadAllBytes(output), ansi);
             Assert.Contains("<title>@Html.PageTitle()</title>", entries["Layouts/main/template.cshtml"]);
+            Assert.Contains("© Café Straße", entries["Layouts/main/template.cshtml"]);
             Assert.False(Directory.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Cms_Data")));
         }
 
@@ -115,6 +121,21 @@ namespace Telnoren.CMS.SiteConverter.Tests
             Assert.Equal("Information: Parse complete!", Parse(input, output, "WebForm"));
 
             Assert.Contains("<%= Html.RenderPosition(\"main\") %>", ParserUtilityTests.ReadZip(File.ReadAllBytes(output))["Layouts/main/template.aspx"]);
+        }
+
+        [Fact]
+        public void Parse_removes_the_markers_from_the_templates_only_when_told_to()
+        {
+            var input = Path.Combine(SampleSite.TempDirectory(), "site.zip");
+            File.WriteAllBytes(input, SampleSite.Zip().ToArray());
+            var kept = Path.Combine(SampleSite.TempDirectory(), "Kept.zip");
+            var removed = Path.Combine(SampleSite.TempDirectory(), "Removed.zip");
+
+            Assert.Equal("Information: Parse complete!", Parse(input, kept, removeMarkers: false));
+            Assert.Equal("Information: Parse complete!", Parse(input, removed, removeMarkers: true));
+
+            Assert.Contains("<!--#Position Name=\"main\"-->", ParserUtilityTests.ReadZip(File.ReadAllBytes(kept))["Layouts/main/template.cshtml"]);
+            Assert.DoesNotContain("<!--", ParserUtilityTests.ReadZip(File.ReadAllBytes(removed))["Layouts/main/template.cshtml"]);
         }
 
         [Fact]

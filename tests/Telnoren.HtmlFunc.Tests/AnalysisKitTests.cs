@@ -83,11 +83,12 @@ namespace Telnoren.HtmlFunc.Tests
         {
             var html = "<html><body><!--#ShowMenu Value=\"true\" /-->\n<!--#Position Name=\"a\"--><!--/#Position-->\n"
                 + "<!--#InnerPage Name=\"about\"--><!--#Layout Name=\"main\" /--><!--#ShowMenu Value=\"false\" /--><!--#Position Name=\"b\"--><!--/#Position--><!--/#InnerPage-->\n"
-                + "<!--#InnerPage Name=\"contact\"--><!--#Position Name=\"c\"--><!--/#Position--><!--/#InnerPage--></body></html>";
+                + "<!--#InnerPage Name=\"contact\"--><!--#Position Name=\"b\"--><!--/#Position--><!--/#InnerPage--></body></html>";
 
             var results = AnalysisKit.AnalysePage("index.html", html, false).ToList();
 
-            Assert.Equal(new[] { "index:a:True", "about:a,b:False", "contact:a,c:True" },
+            // A position name may repeat in another inner page.
+            Assert.Equal(new[] { "index:a:True", "about:a,b:False", "contact:a,b:True" },
                 results.Select(o => o.PageSetting.Name + ":" + string.Join(",", o.Positions.Select(p => p.Name)) + ":" + o.PageSetting.ShowMenu));
             // Without a Layout marker each page is its own layout.
             Assert.Equal(new[] { "index", "main", "contact" }, results.Select(o => o.Layout.Name));
@@ -99,8 +100,8 @@ namespace Telnoren.HtmlFunc.Tests
         [InlineData("<!--#Html--><!--#Position Name=\"a\"--><!--/#Position--><!--/#Html-->", typeof(FuncNestingErrorException), "Can not nest <!--#Position Name=\"a\"--> in <!--#Html-->")]
         [InlineData("<p>x</p><!--/#Html-->", typeof(FuncCommentNodeException), "Exception Description: \r")]
         [InlineData("<!--#Html Order=\"x\"--><!--/#Html-->", typeof(FuncCommentNodeException), "Exception Description: \r")]
-        [InlineData("<!--#Position Name=\"a\" /-->", typeof(FuncNotSupportException), "FuncType \"Position\" is not support.")]
-        [InlineData("<!--#Field Column=\"a\"--><!--/#Field-->", typeof(FuncNotSupportException), "FuncType \"Field\" is not support.")]
+        [InlineData("<!--#HomePage Value=\"true\"-->", typeof(FuncCommentNodeException), "Exception Description: \r")]
+        [InlineData("<!--#Field Column=\"a\"--><!--/#Field-->", typeof(FuncCommentNodeException), "Exception Description: \r")]
         [InlineData("<!--#Position--><!--/#Position-->", typeof(ParameterEmptyException), "Can not find the parameter key \"Name\" in <!--#Position-->.")]
         [InlineData("<!--#Position Name=\"a\"--><!--/#Position--><!--#Position Name=\"A\"--><!--/#Position-->", typeof(ParameterValueExistingException), "The parameter value \"A\"")]
         [InlineData("<!--#Detail Folder=\"f\"--><!--#Field Column=\"a\" Control=\"Color\"--><!--/#Field--><!--/#Detail-->", typeof(ControlNotSupportException), "Control type:Color is not support.")]

@@ -56,7 +56,7 @@ namespace Telnoren.HtmlFunc.Function
                 throw new FuncCommentNodeException(fileName, node);
             // A page setting has no region, and every other kind has one.
             if (SingleTypes.Contains(type) != marker.IsSingle)
-                throw new FuncNotSupportException(type);
+                throw new FuncCommentNodeException(fileName, node);
             return marker;
         }
 
