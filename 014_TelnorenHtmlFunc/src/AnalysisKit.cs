@@ -265,16 +265,6 @@ namespace Telnoren.HtmlFunc
             return value;
         }
 
-        /// <summary>
-        /// Nearest enclosing region of the given kind.
-        /// </summary>
-        private static FuncRegion Owner(FuncRegion region, FuncType type)
-        {
-            while (region != null && region.Open.Type != type)
-                region = region.Container;
-            return region;
-        }
-
         private static void Build(string fileName, FuncRegion region, FuncRegion container, IAnalyseResult result, IList<IInnerPage> innerPages)
         {
             var marker = region.Open;

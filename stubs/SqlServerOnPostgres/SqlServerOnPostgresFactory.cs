@@ -30,20 +30,5 @@ namespace SqlServerOnPostgres
         {
             return new SqlServerOnPostgresConnection();
         }
-
-        public override DbCommand CreateCommand()
-        {
-            return new SqlServerOnPostgresCommand();
-        }
-
-        public override DbParameter CreateParameter()
-        {
-            return new SqlServerOnPostgresParameter();
-        }
-
-        public override DbConnectionStringBuilder CreateConnectionStringBuilder()
-        {
-            return new DbConnectionStringBuilder();
-        }
     }
 }

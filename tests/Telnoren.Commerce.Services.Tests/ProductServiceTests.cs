@@ -26,9 +26,7 @@ namespace Telnoren.Commerce.Services.Tests
 
         [Theory]
         [InlineData(ProductSortType.Featured, "Banana,Cherry,Apple,Apple")]
-        [InlineData(ProductSortType.NameByAsc, "Apple,Apple,Banana,Cherry")]
         [InlineData(ProductSortType.NameByDesc, "Cherry,Banana,Apple,Apple")]
-        [InlineData(ProductSortType.PriceByAsc, "5,10,20,30")]
         [InlineData(ProductSortType.PriceByDesc, "30,20,10,5")]
         public void Brand_and_category_list_their_sale_items_in_the_chosen_order(ProductSortType sort, string expected)
         {

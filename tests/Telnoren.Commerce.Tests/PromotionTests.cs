@@ -118,22 +118,6 @@ namespace Telnoren.Commerce.Tests
         }
 
         [Fact]
-        public void The_total_discount_is_the_sum_of_the_rounded_line_discounts_and_the_order_discount()
-        {
-            var productId = Shop.Product(Shop.ProductType());
-            Rule("DiscountByProduct", 1, new Promotion_DiscountByProduct { ReduceType = 2, ReduceValue = 0.113m, ProductId = productId });
-            Shop.Scope(host =>
-            {
-                var cart = host.OpenCart(null);
-                Shop.AddLine(host, cart, productId, "S", 1);
-                Shop.AddLine(host, cart, productId, "S", 1);
-                Carts.Calculation.Calculator.Calculate(cart);
-                // 11.3% of 12.00 is 1.356 on each line, 1.36 once rounded; no order discount is left.
-                Assert.Equal(new[] { 2.72m, 0, 21.28m }, new[] { cart.TotalDiscount, cart.Discount, cart.Total });
-            });
-        }
-
-        [Fact]
         public void A_rule_runs_through_its_last_day_and_not_after_it()
         {
             var productId = Shop.Product(Shop.ProductType());

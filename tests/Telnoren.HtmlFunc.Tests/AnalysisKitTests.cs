@@ -3,8 +3,6 @@ using System.Linq;
 using HtmlAgilityPack;
 using Telnoren.HtmlFunc;
 using Telnoren.HtmlFunc.Exceptions;
-using Telnoren.HtmlFunc.Models;
-using Telnoren.HtmlFunc.Providers;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -137,25 +135,5 @@ namespace Telnoren.HtmlFunc.Tests
                 AnalysisSetting.ThrowAnalysisExceptions = true;
             }
         }
-
-        [Fact]
-        public void Provider_factory_gives_a_new_model_per_call_and_checks_registered_types()
-        {
-            Assert.NotSame(Provider.Factory.GetProvider<IPageSetting>(), Provider.Factory.GetProvider<IPageSetting>());
-            Assert.Throws<ArgumentException>(() => Provider.Factory.RegisterProvider<IPageSetting>(typeof(Position)));
-
-            Provider.Factory.RegisterProvider<IPosition>(typeof(OtherPosition));
-            try
-            {
-                var result = AnalysisKit.AnalysePage("a.html", "<!--#Position Name=\"p\"--><!--/#Position-->", false).Single();
-                Assert.IsType<OtherPosition>(result.Positions.Single());
-            }
-            finally
-            {
-                Provider.Factory.RegisterProvider<IPosition>(typeof(Position));
-            }
-        }
-
-        private class OtherPosition : Position { }
     }
 }

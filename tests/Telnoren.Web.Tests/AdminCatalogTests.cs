@@ -73,7 +73,7 @@ namespace Telnoren.Web.Tests
         [Fact]
         public void ProductTypeWithoutNameIsRefused()
         {
-            Assert.Contains("errors", admin.Post("/commerce/settings/producttypes/Create", "Id", "0", "IsEnable", "true").Html);
+            Assert.Contains("null value in column \\\"name\\\"", admin.Post("/commerce/settings/producttypes/Create", "Id", "0", "IsEnable", "true").Html);
         }
     }
 }

@@ -57,7 +57,7 @@ namespace Telnoren.Web.Tests
 
             Assert.Equal("true", admin.Post(answer, "answer", "It is 10 cm").Html);
             Assert.Contains("It is 10 cm</textarea>", admin.Get("/commerce/services/questions").Html);
-            Assert.Contains("cannot be found", admin.Post("/commerce/services/questions/Answer/999999", "answer", "x").Html);
+            Assert.Contains("The question cannot be found.", admin.Post("/commerce/services/questions/Answer/999999", "answer", "x").Html);
             Assert.Equal("true", admin.Post(answer.Replace("Answer", "Delete"), "x", "").Html);
             Assert.DoesNotContain(question, admin.Get("/commerce/services/questions").Html);
         }

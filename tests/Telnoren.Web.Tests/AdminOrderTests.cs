@@ -50,7 +50,7 @@ namespace Telnoren.Web.Tests
         [Fact]
         public void UnknownOrderIsRefused()
         {
-            Assert.Contains("cannot be found", admin.Post("/commerce/orders/ChangeStatus", "Id", "999999", "status", "3").Html);
+            Assert.Contains("The order id cannot be found.", admin.Post("/commerce/orders/ChangeStatus", "Id", "999999", "status", "3").Html);
         }
     }
 }

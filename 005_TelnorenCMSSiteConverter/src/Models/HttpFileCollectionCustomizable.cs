@@ -85,14 +85,6 @@ namespace Telnoren.CMS.SiteConverter.Models
             }
         }
 
-        /// <summary>
-        /// Enumerates the keys, as a posted file collection does.
-        /// </summary>
-        public override System.Collections.IEnumerator GetEnumerator()
-        {
-            return AllKeys.GetEnumerator();
-        }
-
         public void Remove(string key)
         {
             BaseRemove(key);

@@ -98,7 +98,7 @@ namespace Telnoren.IoC
             return (T)Resolve(typeof(T));
         }
 
-        public object Resolve(Type type)
+        private object Resolve(Type type)
         {
             object value;
             if (instances.TryGetValue(type, out value))

@@ -8,7 +8,6 @@ using Telnoren.Commerce.Contexts.Categories;
 using Telnoren.Commerce.Contexts.Products;
 using Telnoren.Commerce.Contexts.ProductTypes;
 using Telnoren.Commerce.Contexts.ShopSettings;
-using Telnoren.Domain;
 using Telnoren.IoC;
 using Telnoren.Web.Mvc;
 using Telnoren.Web.Mvc.Paging;
@@ -80,12 +79,7 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
         [HttpPost]
         public ActionResult Delete(IProduct product)
         {
-            using (var context = ObjectContainer.CreateInstance<TransactionContext>())
-            {
-                ContextContainer.Current.Resolve<IProductRepository>().Delete(product);
-                context.Commit();
-            }
-            return Json(true);
+            return Save<IProductRepository>(repository => repository.Delete(product), () => Json(true));
         }
 
         private ActionResult Save(IProduct product, int[] categoryList, Action<IProductRepository> save)

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Web.Mvc;
 using Telnoren.Commerce;
-using Telnoren.Domain;
 using Telnoren.IoC;
 using Telnoren.Web.Mvc.Paging;
 
@@ -35,23 +34,13 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
             question.Answer = answer;
             question.AnsweredBy = Actor.UserName;
             question.AnswerDate = DateTime.Now;
-            using (var context = ObjectContainer.CreateInstance<TransactionContext>())
-            {
-                Repository.Put(question);
-                context.Commit();
-            }
-            return Json(true);
+            return Save<IProductQuestionRepository>(repository => repository.Put(question), () => Json(true));
         }
 
         [HttpPost]
         public ActionResult Delete(IProductQuestion question)
         {
-            using (var context = ObjectContainer.CreateInstance<TransactionContext>())
-            {
-                Repository.Delete(question);
-                context.Commit();
-            }
-            return Json(true);
+            return Save<IProductQuestionRepository>(repository => repository.Delete(question), () => Json(true));
         }
     }
 }

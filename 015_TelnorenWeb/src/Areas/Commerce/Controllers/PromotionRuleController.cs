@@ -4,7 +4,6 @@ using System.Linq;
 using System.Web.Mvc;
 using Telnoren.Commerce;
 using Telnoren.Commerce.AddIn;
-using Telnoren.Domain;
 using Telnoren.IoC;
 using Telnoren.Web.Mvc;
 
@@ -96,11 +95,7 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
                 {
                     promotion.RemoveSettings(stored, ContextContainer.Current.Resolve<Telnoren.Connect.User>());
                 }
-                using (var context = ObjectContainer.CreateInstance<TransactionContext>())
-                {
-                    ContextContainer.Current.Resolve<IPromotionRuleRepository>().Delete(stored);
-                    context.Commit();
-                }
+                return Save<IPromotionRuleRepository>(repository => repository.Delete(stored), () => Json(true));
             }
             return Json(true);
         }

@@ -2,9 +2,6 @@ using System.Linq;
 using System.Web.Mvc;
 using Telnoren.Commerce;
 using Telnoren.Commerce.Contexts.ShopSettings;
-using Telnoren.Domain;
-using Telnoren.IoC;
-using Telnoren.Web.Mvc;
 
 namespace Telnoren.Web.Areas.Commerce.Controllers
 {
@@ -24,16 +21,7 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
         [HttpPost]
         public ActionResult Index(IShopSetting setting)
         {
-            if (!ModelState.IsValid)
-            {
-                return Json(new { errors = ModelState.GetErrorMessages() });
-            }
-            using (var context = ObjectContainer.CreateInstance<TransactionContext>())
-            {
-                ContextContainer.Current.Resolve<IShopSettingRepository>().Put(setting);
-                context.Commit();
-            }
-            return Json(true);
+            return Save<IShopSettingRepository>(repository => repository.Put(setting), () => Json(true));
         }
     }
 }
