@@ -276,11 +276,11 @@ namespace Telnoren.HtmlFunc
             {
                 case FuncType.Position:
                     var name = Required(fileName, marker, "Name");
-                    // Names are unique within the page and within each inner page, so a position
-                    // inside another inner page may share the name.
+                    // Names are unique within the page and within each inner page (which holds the
+                    // page around it too), so only a position inside another inner page may share it.
                     var page = container == null ? null : container.Open.Node;
-                    if (result.Positions.Any(o => o.Name.Equals(name, StringComparison.OrdinalIgnoreCase) && !innerPages.Any(p => p.StartNode != page
-                        && p.StartNode.StreamPosition < o.StartNode.StreamPosition && o.StartNode.StreamPosition < p.EndNode.StreamPosition)))
+                    if (result.Positions.Any(o => o.Name.Equals(name, StringComparison.OrdinalIgnoreCase) && !(page != null && innerPages.Any(p => p.StartNode != page
+                        && p.StartNode.StreamPosition < o.StartNode.StreamPosition && o.StartNode.StreamPosition < p.EndNode.StreamPosition))))
                         throw new ParameterValueExistingException(fileName, marker.Node, "Name", name);
                     var newPosition = New<IPosition>();
                     newPosition.Name = name;

@@ -101,7 +101,7 @@ namespace Telnoren.HtmlFunc.Tests
         [InlineData("<!--#HomePage Value=\"true\"-->", typeof(FuncCommentNodeException), "Exception Description: \r")]
         [InlineData("<!--#Field Column=\"a\"--><!--/#Field-->", typeof(FuncCommentNodeException), "Exception Description: \r")]
         [InlineData("<!--#Position--><!--/#Position-->", typeof(ParameterEmptyException), "Can not find the parameter key \"Name\" in <!--#Position-->.")]
-        [InlineData("<!--#Position Name=\"a\"--><!--/#Position--><!--#Position Name=\"A\"--><!--/#Position-->", typeof(ParameterValueExistingException), "The parameter value \"A\"")]
+        [InlineData("<!--#InnerPage Name=\"x\"--><!--#Position Name=\"a\"--><!--/#Position--><!--/#InnerPage--><!--#Position Name=\"A\"--><!--/#Position-->", typeof(ParameterValueExistingException), "The parameter value \"A\"")]
         [InlineData("<!--#Detail Folder=\"f\"--><!--#Field Column=\"a\" Control=\"Color\"--><!--/#Field--><!--/#Detail-->", typeof(ControlNotSupportException), "Control type:Color is not support.")]
         public void A_bad_marker_raises_its_exception_with_file_and_line(string body, Type exceptionType, string description)
         {
