@@ -23,20 +23,24 @@ namespace Telnoren.Commerce
         {
             try
             {
-                MailMessage message = new MailMessage();
-                foreach (string address in Receivers)
+                using (MailMessage message = new MailMessage())
                 {
-                    message.To.Add(address);
-                }
-                message.Subject = Subject;
-                message.Body = Body;
-                message.IsBodyHtml = HtmlEmail;
+                    foreach (string address in Receivers)
+                    {
+                        message.To.Add(address);
+                    }
+                    message.Subject = Subject;
+                    message.Body = Body;
+                    message.IsBodyHtml = HtmlEmail;
 
-                // With no arguments, host and port come from the application's mailSettings
-                // configuration.
-                SmtpClient smtp = new SmtpClient();
-                smtp.Send(message);
-                return true;
+                    // With no arguments, host and port come from the application's mailSettings
+                    // configuration.
+                    using (SmtpClient smtp = new SmtpClient())
+                    {
+                        smtp.Send(message);
+                    }
+                    return true;
+                }
             }
             catch(Exception ex)
             {

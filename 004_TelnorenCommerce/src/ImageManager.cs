@@ -4,6 +4,8 @@ using System.IO;
 using System.Media;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
+using System.Linq;
 
 using Telnoren.Commerce.Contexts;
 using Telnoren.Globalization;
@@ -68,6 +70,12 @@ namespace Telnoren.Commerce {
             try {
                 var extension = Path.GetExtension(file.FileName);
                 myImg = Image.FromStream(file.InputStream);
+                // The stored name keeps an extension of the image's own format, so nothing but an
+                // image is served from the folder.
+                var formatExtensions = ImageCodecInfo.GetImageDecoders().First(c => c.FormatID == myImg.RawFormat.Guid).FilenameExtension;
+                if ((formatExtensions + ";").IndexOf("*" + extension + ";", StringComparison.OrdinalIgnoreCase) < 0) {
+                    extension = formatExtensions.Split(';')[0].Substring(1).ToLowerInvariant();
+                }
                 var originalDirPath = HttpContext.Current.Server.MapPath(originalDir);
                 // A free name must be chosen before the original is saved, so no existing file is
                 // overwritten.
