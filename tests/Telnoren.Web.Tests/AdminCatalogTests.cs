@@ -68,6 +68,8 @@ namespace Telnoren.Web.Tests
             var edit = CreateProduct(admin, out saleItemId);
             Assert.Contains("Needed", admin.Get(edit).Submit(edit, "CustomFields[0].Name", "").Html);
             Assert.Contains("value=\"Clay\"", admin.Get(edit).Html);
+            // A field that is no longer of the product's type is refused.
+            Assert.Contains("The custom field cannot be found.", admin.Get(edit).Submit(edit, "CustomFields[0].CustomField.Id", "0").Html);
         }
 
         [Fact]

@@ -51,6 +51,7 @@ namespace Telnoren.Web.Tests
         public void UnknownOrderIsRefused()
         {
             Assert.Contains("The order id cannot be found.", admin.Post("/commerce/orders/ChangeStatus", "Id", "999999", "status", "3").Html);
+            Assert.Equal(404, (int)admin.Get("/commerce/orders/Detail/999999").Status);
         }
     }
 }

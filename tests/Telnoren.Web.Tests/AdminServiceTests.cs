@@ -36,6 +36,11 @@ namespace Telnoren.Web.Tests
             Assert.Contains("Sent today", page);
             Assert.Equal("true", admin.Post("/commerce/services/supports/Delete", "Id", id).Html);
             Assert.DoesNotContain(subject, admin.Get("/commerce/services/supports").Html);
+
+            // The deleted ticket's page and actions are refused.
+            Assert.Equal(404, (int)admin.Get(edit).Status);
+            Assert.Contains("The support ticket cannot be found.", admin.Post("/commerce/services/supports/ChangeStatus/" + id, "status", "1").Html);
+            Assert.Contains("The support ticket cannot be found.", admin.Post("/commerce/services/supports/AddReply?supportId=" + id, "Subject", "Re", "Email", "shop@example.com", "Body", "Again").Html);
         }
 
         [Fact]
@@ -52,6 +57,11 @@ namespace Telnoren.Web.Tests
             Assert.EndsWith("/images/brand/" + thumbnail.Split('/')[3] + "/" + name + ".png", thumbnail);
             Assert.True(File.Exists(Path.Combine(Site.Root, "015_TelnorenWeb", "images", "brand", name + ".png")));
             Assert.True(File.Exists(Path.Combine(Site.Root, "015_TelnorenWeb" + thumbnail.Replace('/', Path.DirectorySeparatorChar))));
+
+            // A file named otherwise is stored under its image format's extension.
+            var named = admin.Post("/commerce/Image/Upload?folder=brand&isOverwrite=false",
+                new MultipartFormDataContent { { new ByteArrayContent(png), "Filedata", "a.txt" }, { new StringContent(name + "-txt"), "Name" } }).Html;
+            Assert.Contains("/" + name + "-txt.png\"", named);
         }
     }
 }

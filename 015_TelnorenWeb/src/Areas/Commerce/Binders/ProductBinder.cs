@@ -89,11 +89,16 @@ namespace Telnoren.Web.Areas.Commerce.Binders
                 fieldValueEntity.Product = ret;
 
                 var customFieldId = int.Parse(context[prefix + ".CustomField.Id"]);
-                // Needs ProductType set and its CustomFields loaded; a type stub created above has
-                // only an Id, and an unmatched id gives a null element, which then fails at the
-                // DataFormat check below.
-                var element = ret.ProductType.CustomFields.Where(n => n.Id == customFieldId).FirstOrDefault();
+                // The type stub created above loads its CustomFields by its Id; a row whose field
+                // is not of the posted type is refused.
+                var element = ret.ProductType == null ? null : ret.ProductType.CustomFields.Where(n => n.Id == customFieldId).FirstOrDefault();
                 fieldValueEntity.CustomField = element;
+                if (element == null)
+                {
+                    bindingContext.ModelState.AddModelError(fieldNameKey, "The custom field cannot be found.".Localize());
+                    i++;
+                    continue;
+                }
 
                 // Validation errors go under the ".Name" key so they show against the field the
                 // user typed into.

@@ -79,6 +79,10 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
             SetValidators();
             ViewData["ReturnUrl"] = LocalReturnUrl(Request["ReturnUrl"]);
             var customer = Customers.VistorBehavior.QueryCustomers(Actor).Where(i => i.Id == id).FirstOrDefault();
+            if (customer == null)
+            {
+                return this.HttpNotFound();
+            }
             ViewData["Countries"] = Telnoren.Commerce.Contexts.Countries.VistorBehavior.QueryCountries(Actor).ToSelectableList(customer.Country);
             // UrlParameter<int>.Empty leaves the customer id out of these urls, so the page script
             // can fill it in.

@@ -8,6 +8,7 @@ using System.Web.Mvc;
 using System.Security.Permissions;
 using System.Web.Configuration;
 using System.Drawing;
+using System.Drawing.Imaging;
 
 using Telnoren.Commerce;
 
@@ -23,10 +24,18 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
 
         public virtual ActionResult Upload(string folder, bool isOverwrite)
         {
+            Image defaultImage = null;
             try
             {
-                var defaultImage = ReadImage(Request.Files["Filedata"]);
+                defaultImage = ReadImage(Request.Files["Filedata"]);
                 var extension = Path.GetExtension(Request.Files["Filedata"].FileName);
+                // The files keep an extension of the image's own format, so nothing but an image is
+                // served from the folder.
+                var formatExtensions = ImageCodecInfo.GetImageDecoders().First(c => c.FormatID == defaultImage.RawFormat.Guid).FilenameExtension;
+                if ((formatExtensions + ";").IndexOf("*" + extension + ";", StringComparison.OrdinalIgnoreCase) < 0)
+                {
+                    extension = formatExtensions.Split(';')[0].Substring(1).ToLowerInvariant();
+                }
                 var name = Request.Form["Name"];
 
                 var serviceHost = new ServiceHost();
@@ -46,24 +55,28 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
                 var thumbnailImageHeight = (int)shopSetting.ImageSettings.Thumbnail.Height;
                 var thumbnailImage = ScaleImage(defaultImage, thumbnailImageWidth, thumbnailImageHeight);
                 var thumbnailImagePath = SaveImage(thumbnailImage, name, extension, Path.Combine(destinationFolderPath, shopSetting.ImageSettings.Thumbnail.Name), isOverwrite);
+                thumbnailImage.Dispose();
 
                 // Save detail image
                 var detailImageWidth = (int)shopSetting.ImageSettings.Detail.Width;
                 var detailImageHeight = (int)shopSetting.ImageSettings.Detail.Height;
                 var detailImage = ScaleImage(defaultImage, detailImageWidth, detailImageHeight);
                 var detailImagePath = SaveImage(detailImage, name, extension, Path.Combine(destinationFolderPath, shopSetting.ImageSettings.Detail.Name), isOverwrite);
+                detailImage.Dispose();
 
                 // Save list image
                 var listImageWidth = (int)shopSetting.ImageSettings.List.Width;
                 var listImageHeight = (int)shopSetting.ImageSettings.List.Height;
                 var listImage = ScaleImage(defaultImage, listImageWidth, listImageHeight);
                 var listImagePath = SaveImage(listImage, name, extension, Path.Combine(destinationFolderPath, shopSetting.ImageSettings.List.Name), isOverwrite);
+                listImage.Dispose();
 
                 // Save cart image
                 var cartImageWidth = (int)shopSetting.ImageSettings.Cart.Width;
                 var cartImageHeight = (int)shopSetting.ImageSettings.Cart.Height;
                 var cartImage = ScaleImage(defaultImage, cartImageWidth, cartImageHeight);
                 var cartImagePath = SaveImage(cartImage, name, extension, Path.Combine(destinationFolderPath, shopSetting.ImageSettings.Cart.Name), isOverwrite);
+                cartImage.Dispose();
 
                 // Save custom sizes images
                 var customSizes = shopSetting.ImageSettings.CustomSizes;
@@ -72,6 +85,7 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
                 {
                     var image = ScaleImage(defaultImage, (int)size.Width, (int)size.Height);
                     SaveImage(image, name, extension, Path.Combine(destinationFolderPath, size.Name), isOverwrite);
+                    image.Dispose();
                 }
 
                 Response.StatusCode = 200;
@@ -85,6 +99,13 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
             {
                 Response.StatusCode = 500;
                 return Content("An error occured");
+            }
+            finally
+            {
+                if (defaultImage != null)
+                {
+                    defaultImage.Dispose();
+                }
             }
         }
 
@@ -134,6 +155,7 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
             canvas.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
             canvas.Clear(Color.Transparent);
             canvas.DrawImage(source, x, y, resizedWidth, resizedHeight);
+            canvas.Dispose();
 
             return (Image)result;
         }

@@ -80,6 +80,10 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
                 .QueryOrders(Actor)
                 .Where(i => i.Id == id)
                 .FirstOrDefault();
+            if (order == null)
+            {
+                return this.HttpNotFound();
+            }
 
             ViewData["ReturnUrl"] = Request["ReturnUrl"];
             ViewData["OrderStatus"] = BuildOrderStatus(order.OrderStatus);

@@ -53,11 +53,14 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
         [HttpGet]
         public ActionResult Edit(int id)
         {
-            // Only tickets visible to this actor are found; an unknown or hidden id gives null,
-            // and reading Status on it throws.
+            // Only tickets visible to this actor are found; an unknown or hidden id is not found.
             var t = Telnoren.Commerce.Contexts.SupportTickets.VistorBehavior
                 .QuerySupportTickets(Actor).Where(i => i.Id == id)
                 .FirstOrDefault();
+            if (t == null)
+            {
+                return this.HttpNotFound();
+            }
             // The status argument is left empty so the page can supply the chosen status itself.
             ViewData["changestatus_action"] = Url.Action<SupportTicketController>(i => i.ChangeStatus(id, UrlParameter<SupportStatus>.Empty));
             ViewData["reply_add_action"] = Url.Action<SupportTicketController>(i => i.AddReply(id, null));
@@ -74,6 +77,10 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
             var t = Telnoren.Commerce.Contexts.SupportTickets.VistorBehavior
                 .QuerySupportTickets(Actor).Where(i => i.Id == id)
                 .FirstOrDefault();
+            if (t == null)
+            {
+                return Json(new { Errors = "The support ticket cannot be found.".Localize() });
+            }
             // Saves only when the status really changes, so posting the same status writes
             // nothing.
             if (t.Status != status)
@@ -95,6 +102,10 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
                 .QuerySupportTickets(Actor)
                 .Where(i => i.Id == supportId)
                 .FirstOrDefault();
+                if (t == null)
+                {
+                    return Json(new { Errors = "The support ticket cannot be found.".Localize() });
+                }
                 // Author, admin flag and time are set on the server, overriding whatever the
                 // posted reply carried.
                 reply.IsAdminReply = true;

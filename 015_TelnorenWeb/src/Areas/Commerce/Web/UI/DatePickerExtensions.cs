@@ -7,12 +7,12 @@ namespace Telnoren.Web.Areas.Commerce.Web.UI
     public static class DatePickerExtensions
     {
         /// <summary>
-        /// The text box and the script use the same value for name and id, so the jQuery UI
-        /// datepicker attaches by the name given.
+        /// The script finds the text box by the id the helper makes of the name (a dot becomes
+        /// "_"), so the jQuery UI datepicker attaches to it.
         /// </summary>
         public static MvcHtmlString DatePicker(this HtmlHelper html, string name, object value)
         {
-            var id = name;
+            var id = TagBuilder.CreateSanitizedId(name);
             // Braces are doubled because String.Format would otherwise read them as placeholders.
             var script = String.Format("<script type='text/javascript'>$(document).ready(function () {{$('#{0}').datepicker();}});</script>", id);
             return MvcHtmlString.Create(html.TextBox(name, value).ToString() + script);
