@@ -256,9 +256,10 @@ namespace Telnoren.CMS.SiteConverter
                 var analyseResult = analyseResults.Where(o => o.PageSetting.Name.IgnoreCaseEquals(parsedResult.Page.Name)).First();
                 var parentName = analyseResult.PageSetting.Parent;
                 // Parents are assigned only after all pages are parsed, so a page can name a
-                // parent that appears later in the file order.
+                // parent that appears later in the file order. A parent that is no page leaves the
+                // page without one.
                 if (!string.IsNullOrEmpty(parentName))
-                    parsedResult.Page.Parent = parsedResults.Where(o => o.Page.Name.IgnoreCaseEquals(parentName)).Select(o => o.Page).First();
+                    parsedResult.Page.Parent = parsedResults.Where(o => o.Page.Name.IgnoreCaseEquals(parentName)).Select(o => o.Page).FirstOrDefault();
             }
 
             //Create repository
@@ -445,15 +446,19 @@ namespace Telnoren.CMS.SiteConverter
 
         public static void ParseZip(Stream input, Stream output, Encoding encoding, ParserType type = ParserType.Razor)
         {
-            // The input ZipFile is not disposed here, and neither is the file stream opened by the
-            // string overload.
-            ZipFile templateInput = ZipFile.Read(input);
-            ParseZip(templateInput, output, encoding, type);
+            // Disposing the input ZipFile leaves the caller's stream open.
+            using (ZipFile templateInput = ZipFile.Read(input))
+            {
+                ParseZip(templateInput, output, encoding, type);
+            }
         }
 
         public static void ParseZip(string input, Stream output, Encoding encoding, ParserType type = ParserType.Razor)
         {
-            ParseZip(File.OpenRead(input), output, encoding, type);
+            using (var stream = File.OpenRead(input))
+            {
+                ParseZip(stream, output, encoding, type);
+            }
         }
 
         internal static bool IsHtmlFile(string fileName)
@@ -492,9 +497,9 @@ namespace Telnoren.CMS.SiteConverter
         private static void MergeStringList(IList<string> mergeFrom, IList<string> mergeTo)
         {
             // MergeStringList keeps mergeTo free of duplicates and places each new name just after
-            // the last name it shares with mergeFrom. Example: mergeTo is [a.js, c.js] and
-            // mergeFrom is [a.js, b.js, c.js]. a.js matches at index 0, so b.js is inserted at 0 +
-            // 1 = 1, giving [a.js, b.js, c.js].
+            // the last name it shares with mergeFrom, or at the start before any shared name.
+            // Example: mergeTo is [a.js, c.js] and mergeFrom is [a.js, b.js, c.js]. a.js matches at
+            // index 0, so b.js is inserted at 0 + 1 = 1, giving [a.js, b.js, c.js].
             int space = 0; //Unmatched position index.
             int matchIndex = -1; //Last matched from the values in the mergeFrom, -1 before any match.
             for (int i = 0; i < mergeFrom.Count; i++)

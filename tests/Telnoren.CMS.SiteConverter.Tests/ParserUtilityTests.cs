@@ -31,10 +31,10 @@ namespace Telnoren.CMS.SiteConverter.Tests
             }
         }
 
-        private static Dictionary<string, string> ParseZip(ParserType type)
+        private static Dictionary<string, string> ParseZip(ParserType type, params KeyValuePair<string, string>[] more)
         {
             var output = new MemoryStream();
-            ParserUtility.ParseZip(SampleSite.Zip(), output, Encoding.UTF8, type);
+            ParserUtility.ParseZip(SampleSite.Zip(more), output, Encoding.UTF8, type);
             return ReadZip(output.ToArray());
         }
 
@@ -100,6 +100,14 @@ namespace Telnoren.CMS.SiteConverter.Tests
             Assert.Contains("Folders/News/setting.config", files);
             Assert.Equal(5, files.Count(o => o.StartsWith("Folders/News/Contents/")));
             Assert.Equal(5, files.Count(o => o.StartsWith("Folders/News/~files/") && o.EndsWith("/news1.jpg")));
+        }
+
+        [Fact]
+        public void ParseZip_keeps_a_page_whose_parent_is_not_in_the_zip_at_the_top()
+        {
+            var entries = ParseZip(ParserType.Razor, new KeyValuePair<string, string>("about.html", "<html><body><!--#Layout Name=\"main\" /--><!--#Parent Name=\"company\" /--></body></html>"));
+
+            Assert.Contains("<ParentName i:nil=\"true\"/>", entries["Pages/about/setting.config"]);
         }
     }
 }
