@@ -793,6 +793,8 @@ namespace Telnoren.Commerce.Repositories
         public void Put(IBrand brand)
         {
             var item = DataWriterContext.Brands.Where(i => i.Id == brand.Id).FirstOrDefault();
+            if (item == null)
+                throw new System.Collections.Generic.KeyNotFoundException("Brand: " + brand.Id);
             item.Name = brand.Name;
             item.Description = brand.Description;
             if (brand.Logo != null && brand.Logo.Contains("-upload"))
@@ -895,12 +897,13 @@ namespace Telnoren.Commerce.Repositories
         }
 
         /// <summary>
-        /// Removes the single link between this brand and this product type.
+        /// Removes the single link between this brand and this product type, if there is one.
         /// </summary>
         public void Exclude(IBrand brand, IProductType productType)
         {
             var entity = DataWriterContext.BrandProductTypes.Where(i => i.BrandId == brand.Id && i.ProductTypeId == productType.Id).FirstOrDefault();
-            DataWriterContext.BrandProductTypes.DeleteOnSubmit(entity);
+            if (entity != null)
+                DataWriterContext.BrandProductTypes.DeleteOnSubmit(entity);
             DataWriterContext.SubmitChanges();
         }
 

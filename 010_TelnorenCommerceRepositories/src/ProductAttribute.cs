@@ -48,14 +48,14 @@ namespace Telnoren.Commerce.Repositories
         private EntityRef<ProductType> _ProductType;
 
         /// <summary>
-        /// On first read this loads the product type by ProductTypeId and then caches it. Later
-        /// changes to ProductTypeId do not refresh the cache.
+        /// On first read this loads the product type by ProductTypeId and then caches it, until
+        /// ProductTypeId changes.
         /// </summary>
         IProductType IProductAttribute.ProductType
         {
             get
             {
-                if (this._ProductType_For_Entity == null)
+                if (this._ProductType_For_Entity == null || this._ProductType_For_Entity.Id != this.ProductTypeId)
                 {
                     this._ProductType_For_Entity = DataContext.ProductTypes.Where(i => i.Id == this.ProductTypeId).FirstOrDefault();
                 }
@@ -63,11 +63,14 @@ namespace Telnoren.Commerce.Repositories
             }
             set
             {
+                // Once the mapped ProductType reference is loaded or assigned, the key changes
+                // through it (the ProductTypeId setter would throw
+                // ForeignKeyReferenceAlreadyHasValueException).
+                if (this._ProductType.HasLoadedOrAssignedValue)
+                    this.ProductType = DataContext.ProductTypes.Where(i => i.Id == value.Id).FirstOrDefault();
+                else
+                    this.ProductTypeId = value.Id;
                 this._ProductType_For_Entity = value;
-                // This goes through the ProductTypeId setter, so it throws
-                // ForeignKeyReferenceAlreadyHasValueException when the mapped ProductType
-                // reference is already loaded or assigned.
-                this.ProductTypeId = value.Id;
             }
         }
         private IProductType _ProductType_For_Entity;

@@ -47,18 +47,21 @@ namespace Telnoren.Commerce.Repositories
             get
             {
                 // A null result is not cached, so every read with no matching country queries
-                // again.
-                if (country == null)
+                // again; so does a read after CountryCode changed.
+                if (country == null || country.CountryCode != this.CountryCode)
                     this.country = this.DataContext.Countries.Where(i => i.CountryCode == this.CountryCode).OfType<ICountry>().FirstOrDefault();
                 return this.country;
             }
             set
             {
-                this.country = value;
                 // Setting null clears CountryCode; that column is NOT NULL, so the row cannot be
-                // submitted in that state. This setter throws if the mapped Country reference was
-                // already loaded or assigned and the code differs.
-                this.CountryCode = value == null ? null : value.CountryCode;
+                // submitted in that state. Once the mapped Country reference is loaded or
+                // assigned, the code changes through it (the CountryCode setter would throw).
+                if (this._Country.HasLoadedOrAssignedValue)
+                    this.Country = value == null ? null : this.DataContext.Countries.Where(i => i.CountryCode == value.CountryCode).FirstOrDefault();
+                else
+                    this.CountryCode = value == null ? null : value.CountryCode;
+                this.country = value;
             }
         }
         public SubTax()

@@ -59,6 +59,17 @@ namespace Telnoren.Commerce.Tests
                 host.Delete(cart);
                 Assert.False(host.QueryCarts().Any(i => i.Id == cartId));
             });
+
+            // A new cart posted with its lines keeps them.
+            var postedId = Shop.Scope(host =>
+            {
+                var cart = Shop.New<ICart>();
+                cart.Shipping = Contexts.Shippings.VistorBehavior.QueryShippings(host).Single(i => i.Id == shippingId);
+                Shop.AddLine(host, cart, productId, "S", 3);
+                host.Post(cart);
+                return cart.Id;
+            });
+            Shop.Scope(host => Assert.Equal(3, Shop.FindCart(host, postedId).CartItems.Single().Quantity));
         }
     }
 }
