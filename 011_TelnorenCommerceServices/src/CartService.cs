@@ -114,7 +114,7 @@ namespace Telnoren.Commerce.Services
 
         public ShippingInfo GetShippingInfo()
         {
-            var cart = Contexts.Carts.VistorBehavior.QueryCarts(Actor).Where(i => i.Id == GetCartId()).FirstOrDefault();
+            var cart = Contexts.Carts.VistorBehavior.OpenCart(Actor, GetCartId());
 
             return new ShippingInfo
             {
@@ -134,7 +134,7 @@ namespace Telnoren.Commerce.Services
 
         public void Update(ShippingInfo info)
         {
-            var cart = Contexts.Carts.VistorBehavior.QueryCarts(Actor).Where(i => i.Id == GetCartId()).FirstOrDefault();
+            var cart = Contexts.Carts.VistorBehavior.OpenCart(Actor, GetCartId());
 
             cart.FirstName = info.FirstName;
             cart.LastName = info.LastName;
@@ -159,6 +159,10 @@ namespace Telnoren.Commerce.Services
             var cart = Contexts.Carts.VistorBehavior.OpenCart(Actor, GetCartId());
 
             ISaleItem saleItem = Contexts.Products.VistorBehavior.QueryProducts(Actor).SelectMany(i => i.SaleItems).Where(i => i.Id == saleItemId).FirstOrDefault();
+            if (saleItem == null)
+            {
+                return;
+            }
             ICartItem cartItem = cart.CartItems.Where(i => i.SaleItem.Id == saleItemId).FirstOrDefault();
             if (cartItem == null)
             {
@@ -206,6 +210,10 @@ namespace Telnoren.Commerce.Services
             var cart = Contexts.Carts.VistorBehavior.OpenCart(Actor, GetCartId());
 
             ISaleItem saleItem = Contexts.Products.VistorBehavior.QueryProducts(Actor).SelectMany(i => i.SaleItems).Where(i => i.Id == saleItemId).FirstOrDefault();
+            if (saleItem == null && quantity > 0)
+            {
+                return;
+            }
             ICartItem cartItem = cart.CartItems.Where(i => i.SaleItem.Id == saleItemId).FirstOrDefault();
             if (cartItem == null)
             {
@@ -245,7 +253,7 @@ namespace Telnoren.Commerce.Services
 
         public PaymentInfo GetPaymentInfo()
         {
-            var cart = Contexts.Carts.VistorBehavior.QueryCarts(Actor).Where(i => i.Id == GetCartId()).FirstOrDefault();
+            var cart = Contexts.Carts.VistorBehavior.OpenCart(Actor, GetCartId());
 
             return new PaymentInfo
             {
@@ -266,7 +274,7 @@ namespace Telnoren.Commerce.Services
 
         public void Update(PaymentInfo info)
         {
-            var cart = Contexts.Carts.VistorBehavior.QueryCarts(Actor).Where(i => i.Id == GetCartId()).FirstOrDefault();
+            var cart = Contexts.Carts.VistorBehavior.OpenCart(Actor, GetCartId());
 
             cart.UseInvoiceAddress = info.UseInvoiceAddress;
             cart.InvoiceFirstName = info.InvoiceFirstName;
@@ -291,7 +299,7 @@ namespace Telnoren.Commerce.Services
 
         public void UpdateShippingAndPaymentMethod(int shippingMethod, string payment, string couponCode)
         {
-            var cart = Contexts.Carts.VistorBehavior.QueryCarts(Actor).Where(i => i.Id == GetCartId()).FirstOrDefault();
+            var cart = Contexts.Carts.VistorBehavior.OpenCart(Actor, GetCartId());
 
             cart.Shipping = Contexts.Shippings.VistorBehavior.QueryShippings(Actor).Where(i => i.Id == shippingMethod).FirstOrDefault();
             cart.Payment = Contexts.Payments.VistorBehavior.QueryPayments(Actor).Where(i => i.MethodName == payment && i.IsEnable).FirstOrDefault();
@@ -302,7 +310,7 @@ namespace Telnoren.Commerce.Services
 
         public IOrder Purchase(string remark, string thankYouPage)
         {
-            var cart = Contexts.Carts.VistorBehavior.QueryCarts(Actor).Where(i => i.Id == GetCartId()).FirstOrDefault();
+            var cart = Contexts.Carts.VistorBehavior.OpenCart(Actor, GetCartId());
             cart.Remark = remark;
             var order = Contexts.Carts.VistorBehavior.Order(Actor, cart);
             if (order != null)
@@ -310,8 +318,12 @@ namespace Telnoren.Commerce.Services
                 Close();
                 var setting = Contexts.ShopSettings.VistorBehavior.GetShopSettings(Actor);
                 var paymentMethod = ObjectContainer.CreateInstances<Commerce.AddIn.IPaymentMethod>().Where(i => i.Name == order.PaymentName).FirstOrDefault();
-                paymentMethod.ThankYouPageUrl = thankYouPage;
-                paymentMethod.TryToPay(order, setting.CurrencyISOCode);
+                // Without a payment add-in of the order's payment, the order waits for payment.
+                if (paymentMethod != null)
+                {
+                    paymentMethod.ThankYouPageUrl = thankYouPage;
+                    paymentMethod.TryToPay(order, setting.CurrencyISOCode);
+                }
             }
 
             return order;

@@ -23,12 +23,13 @@ namespace Telnoren.Commerce.Services
 
         /// <summary>
         /// Uses the first product visible to the actor whose Id matches, and returns that product's
-        /// categories.
+        /// categories, or none when no such product is visible.
         /// </summary>
         public IEnumerable<ICategory> GetCategoriesByProductId(int id)
         {
-            return Telnoren.Commerce.Contexts.Products.VistorBehavior
-                               .QueryProducts((IVistor)Actor).Where(i=>i.Id == id).FirstOrDefault().Categories;
+            var product = Telnoren.Commerce.Contexts.Products.VistorBehavior
+                               .QueryProducts((IVistor)Actor).Where(i=>i.Id == id).FirstOrDefault();
+            return product == null ? Enumerable.Empty<ICategory>() : product.Categories;
         }
 
     }

@@ -41,8 +41,13 @@ namespace Telnoren.Commerce.Services
 
             // The category is looked up by id, and its products are flattened into one row per
             // sale item. A product with several sale items therefore appears once per item, each
-            // with that item's retail price.
-            var query = from i in Telnoren.Commerce.Contexts.Categories.VistorBehavior.QueryCategories(Actor).Where(i => i.Id == id).FirstOrDefault().Products.SelectMany(i => i.SaleItems)
+            // with that item's retail price. An unknown category lists nothing.
+            var category = Telnoren.Commerce.Contexts.Categories.VistorBehavior.QueryCategories(Actor).Where(i => i.Id == id).FirstOrDefault();
+            if (category == null)
+            {
+                return Enumerable.Empty<SaleProduct>();
+            }
+            var query = from i in category.Products.SelectMany(i => i.SaleItems)
                         select new SaleProduct
                         {
                             ProductId = i.Product.Id,
@@ -105,7 +110,12 @@ namespace Telnoren.Commerce.Services
 
             // Same pipeline as the category listing, but the products come from the brand with the
             // given id.
-            var query = from i in Telnoren.Commerce.Contexts.Brands.VistorBehavior.QueryBrands(Actor).Where(i => i.Id == id).FirstOrDefault().Products.SelectMany(i => i.SaleItems)
+            var brand = Telnoren.Commerce.Contexts.Brands.VistorBehavior.QueryBrands(Actor).Where(i => i.Id == id).FirstOrDefault();
+            if (brand == null)
+            {
+                return Enumerable.Empty<SaleProduct>();
+            }
+            var query = from i in brand.Products.SelectMany(i => i.SaleItems)
                         select new SaleProduct
                         {
                             ProductId = i.Product.Id,

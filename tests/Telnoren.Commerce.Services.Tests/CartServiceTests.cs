@@ -94,6 +94,14 @@ namespace Telnoren.Commerce.Services.Tests
             Assert.NotEqual(cart.Id, next.Id);
             Assert.Empty(next.Items);
 
+            // A visit without the cookie checks out the customer's open cart; an order whose payment
+            // has no add-in here is placed and waits for payment.
+            var cash = Shop.Payment(shop.Token + "cash");
+            browser.Request(() => new CartService().AddItem(shop.SaleItems["Cherry M"], 1));
+            var revisit = new Browser { UserName = shop.Customer };
+            revisit.Request(() => new CartService().UpdateShippingAndPaymentMethod(shop.ShippingId, cash, null));
+            Assert.Equal(cash, revisit.Request(() => new CartService().Purchase(null, "http://127.0.0.1/account/thankyou").PaymentName));
+
             // The order can be reviewed only once delivered, by its customer, for its products.
             var customerId = Shop.Scope(host => Contexts.Customers.VistorBehavior.QueryCustomers(host).Single(i => i.UserName == shop.Customer).Id);
             Assert.Null(Shop.Scope(host => new OrderService().GetOrderForReview(order.Id, customerId, shop.Products["Banana"], OrderStatus.DeliveryCompleted)));

@@ -41,6 +41,10 @@ namespace Telnoren.Commerce.Services.Tests
             Assert.Equal("30", Rows(() => new ProductService().GetProductsByBrandId(shop.BrandId, ProductSortType.PriceByAsc, 2, 3), true));
             Assert.Equal("20,30", Rows(() => new ProductService().GetProductsByCategoryId(shop.CategoryId, ProductSortType.PriceByAsc, 2, 2), true));
             Assert.Equal("5,10,20,30", Rows(() => new ProductService().GetProductsByCategoryId(shop.CategoryId, ProductSortType.PriceByAsc, 0, 2), true));
+            // An unknown brand, category or product lists nothing.
+            Assert.Equal("", Rows(() => new ProductService().GetProductsByBrandId(0, ProductSortType.PriceByAsc, 1, 2), true));
+            Assert.Equal("", Rows(() => new ProductService().GetProductsByCategoryId(0, ProductSortType.PriceByAsc, 1, 2), true));
+            Assert.Empty(Shop.Scope(host => new CategoryService().GetCategoriesByProductId(0).ToList()));
         }
 
         [Theory]
