@@ -54,5 +54,22 @@ namespace Telnoren.Web.Tests
                 }
             }
         }
+
+        [Fact]
+        public void A_product_discount_whose_product_was_deleted_shows_no_product()
+        {
+            var shop = new Catalog();
+            var admin = Browser.SignedIn(followRedirects: true);
+            var rule = Rule(admin, "DiscountByProduct", 3, "ReduceType", "1", "ReduceValue", "2", "ProductId", shop.ProductId.ToString());
+            try
+            {
+                Assert.Equal("true", admin.Post("/commerce/products/Delete", "Id", shop.ProductId.ToString()).Html);
+                Assert.Contains("each cart line of the product Not Selected", admin.Get("/commerce/shop/promotions/extensions/discountbyproduct/" + rule).Text);
+            }
+            finally
+            {
+                admin.Post("/commerce/shop/promotions/Delete", "Id", rule);
+            }
+        }
     }
 }

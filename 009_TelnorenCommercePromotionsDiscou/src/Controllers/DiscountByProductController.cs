@@ -33,9 +33,13 @@ namespace Telnoren.Commerce.Promotions.DiscountByProduct.Controllers
                 reduceType = promotion.ReduceType;
                 selectedProduct = promotion.ProductId;
             }
+            // A saved product that no longer exists in the repository shows as not selected.
+            if (selectedProduct.HasValue && !ContextContainer.Current.Resolve<IProductRepository>().Products.Any(p => p.Id == selectedProduct.Value))
+            {
+                selectedProduct = null;
+            }
             if (selectedProduct.HasValue)
             {
-                // First() throws if the saved product no longer exists in the repository.
                 ViewData["SelectedProductName"] = ContextContainer.Current.Resolve<IProductRepository>().Products.Where(p => p.Id == selectedProduct.Value).First().Name;
                 ViewData["SelectedProduct"] = selectedProduct.Value;
             }
