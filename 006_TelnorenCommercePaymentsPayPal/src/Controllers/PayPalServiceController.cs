@@ -100,9 +100,10 @@ namespace Telnoren.Commerce.Payments.PayPal.Controllers
                 byte[] param = Encoding.UTF8.GetBytes(strRequestForm.ToString());
                 req.ContentLength = param.Length;
                 //Write the request back IPN strictly does this 
-                Stream stream = req.GetRequestStream();
-                stream.Write(param, 0, param.Length);
-                stream.Close();
+                using (Stream stream = req.GetRequestStream())
+                {
+                    stream.Write(param, 0, param.Length);
+                }
                 //Send the request to PayPal and get the response  
                 string response = string.Empty;
                 WebResponse resp = req.GetResponse();
