@@ -68,14 +68,8 @@ namespace Telnoren.Commerce {
             MemoryStream mStream = null;
 
             try {
-                var extension = Path.GetExtension(file.FileName);
                 myImg = Image.FromStream(file.InputStream);
-                // The stored name keeps an extension of the image's own format, so nothing but an
-                // image is served from the folder.
-                var formatExtensions = ImageCodecInfo.GetImageDecoders().First(c => c.FormatID == myImg.RawFormat.Guid).FilenameExtension;
-                if ((formatExtensions + ";").IndexOf("*" + extension + ";", StringComparison.OrdinalIgnoreCase) < 0) {
-                    extension = formatExtensions.Split(';')[0].Substring(1).ToLowerInvariant();
-                }
+                var extension = GetExtension(myImg, file.FileName);
                 var originalDirPath = HttpContext.Current.Server.MapPath(originalDir);
                 // A free name must be chosen before the original is saved, so no existing file is
                 // overwritten.
@@ -144,6 +138,20 @@ namespace Telnoren.Commerce {
                     mStream.Close();
                 }
             }
+        }
+
+
+        /// <summary>
+        /// The file name's extension when it is one of the image's own format, else that format's
+        /// first, so nothing but an image is stored in an image folder.
+        /// </summary>
+        public static string GetExtension(Image image, string fileName) {
+            var extension = Path.GetExtension(fileName);
+            var formatExtensions = ImageCodecInfo.GetImageDecoders().First(c => c.FormatID == image.RawFormat.Guid).FilenameExtension;
+            if ((formatExtensions + ";").IndexOf("*" + extension + ";", StringComparison.OrdinalIgnoreCase) < 0) {
+                extension = formatExtensions.Split(';')[0].Substring(1).ToLowerInvariant();
+            }
+            return extension;
         }
 
 

@@ -8,7 +8,6 @@ using System.Web.Mvc;
 using System.Security.Permissions;
 using System.Web.Configuration;
 using System.Drawing;
-using System.Drawing.Imaging;
 
 using Telnoren.Commerce;
 
@@ -28,14 +27,7 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
             try
             {
                 defaultImage = ReadImage(Request.Files["Filedata"]);
-                var extension = Path.GetExtension(Request.Files["Filedata"].FileName);
-                // The files keep an extension of the image's own format, so nothing but an image is
-                // served from the folder.
-                var formatExtensions = ImageCodecInfo.GetImageDecoders().First(c => c.FormatID == defaultImage.RawFormat.Guid).FilenameExtension;
-                if ((formatExtensions + ";").IndexOf("*" + extension + ";", StringComparison.OrdinalIgnoreCase) < 0)
-                {
-                    extension = formatExtensions.Split(';')[0].Substring(1).ToLowerInvariant();
-                }
+                var extension = ImageManager.GetExtension(defaultImage, Request.Files["Filedata"].FileName);
                 var name = Request.Form["Name"];
 
                 var serviceHost = new ServiceHost();
