@@ -5,7 +5,6 @@ using Ionic.Zip;
 using Telnoren.CMS.SiteConverter.Parser;
 using Telnoren.HtmlFunc;
 using System.IO;
-using System.Text;
 
 namespace Telnoren.CMS.SiteConverter.Winform
 {

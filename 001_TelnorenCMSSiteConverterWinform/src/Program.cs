@@ -22,18 +22,18 @@ namespace Telnoren.CMS.SiteConverter.Winform
         /// Console variant that zips the project's test folder and parses it with UTF-8 and Razor
         /// fixed.
         /// </summary>
-        static void Main1(string[] args)
+        static void ConsoleMain(string[] args)
         {
             string path = AppDomain.CurrentDomain.BaseDirectory;
             // Assumes the base path ends in bin\Debug\. For example, "C:\proj\bin\Debug\" gives
             // "C:\proj\test\".
-            string directorypath2 = Path.Combine(path.Substring(0, path.Length - @"bin\Debug\".Length), "test\\");
+            string testDirectory = Path.Combine(path.Substring(0, path.Length - @"bin\Debug\".Length), "test\\");
 
             MemoryStream memoryStream = new MemoryStream();
 
             using (var zipFile = new Ionic.Zip.ZipFile(System.Text.Encoding.UTF8))
             {
-                zipFile.AddFiles(Directory.GetFiles(directorypath2, "*", SearchOption.AllDirectories));
+                zipFile.AddFiles(Directory.GetFiles(testDirectory, "*", SearchOption.AllDirectories));
                 zipFile.Save(memoryStream);
             }
 
