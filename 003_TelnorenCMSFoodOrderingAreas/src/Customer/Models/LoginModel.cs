@@ -19,7 +19,7 @@ namespace Telnoren.CMS.FoodOrdering.Areas.Customer.Models
             get
             {
                 // Needs a live HttpContext with session state, or this throws.
-                var model = (Models.LoginModel)System.Web.HttpContext.Current.Session["Customer_LoginModel"];
+                var model = (LoginModel)System.Web.HttpContext.Current.Session["Customer_LoginModel"];
                 if (model == null)
                 {
                     // Not stored: changes to this fresh model are lost unless assigned back
