@@ -8,17 +8,17 @@ namespace Telnoren.HtmlFunc.Models
     /// </summary>
     public class ScriptTag : IScriptTag
     {
-        private HtmlNode nod;
+        private HtmlNode node;
         public HtmlNode Node
         {
             get
             {
-                return this.nod;
+                return this.node;
             }
 
             set
             {
-                this.nod = value;
+                this.node = value;
             }
         }
     }
