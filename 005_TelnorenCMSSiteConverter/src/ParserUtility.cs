@@ -40,22 +40,20 @@ namespace Telnoren.CMS.SiteConverter
             {
                 directoryMap = RuntimeKit.XmlDeserialize<List<Models.DirectoryMap>>(ParserSetting.ResDirectoryPath);
 
-                foreach (var dM in directoryMap)
+                foreach (var map in directoryMap)
                 {
-                    var dm = dM;
-                    DirectoryMap.Add(dm);
+                    DirectoryMap.Add(map);
                 }
             }
             else
             {
-                var embededResource = RuntimeKit.LoadEmbeddedResource("DirectoryMap.xml");
+                var embeddedResource = RuntimeKit.LoadEmbeddedResource("DirectoryMap.xml");
 
-                directoryMap = RuntimeKit.XmlDeserialize<List<Models.DirectoryMap>>(embededResource);
+                directoryMap = RuntimeKit.XmlDeserialize<List<Models.DirectoryMap>>(embeddedResource);
 
-                foreach (var dM in directoryMap)
+                foreach (var map in directoryMap)
                 {
-                    var dm = dM;
-                    DirectoryMap.Add(dm);
+                    DirectoryMap.Add(map);
                 }
             }
         }
@@ -208,9 +206,8 @@ namespace Telnoren.CMS.SiteConverter
 
             List<IAnalyseResult> analyseResults = new List<IAnalyseResult>();
             //Analyse all html file
-            foreach (var item in htmlFiles)
+            foreach (var entry in htmlFiles)
             {
-                var entry = item;
                 MemoryStream htmlStream = new MemoryStream();
                 entry.OpenReader().CopyTo(htmlStream);
                 // The caller's encoding is used to decode every page. Pages saved in another
@@ -384,10 +381,8 @@ namespace Telnoren.CMS.SiteConverter
 
             #region Copy other resources, include css, js, images, or other files to the output zip.
             var otherFiles = input.Entries.Where(o => !o.IsDirectory && !IsHtmlFile(o.FileName));
-            foreach (var item in otherFiles)
+            foreach (var entry in otherFiles)
             {
-                var entry = item;
-
                 // Each resource goes to the first map whose From folder prefixes its path. The
                 // break stops a file from being copied twice. Files matching no map are dropped.
                 foreach (var map in DirectoryMap)
