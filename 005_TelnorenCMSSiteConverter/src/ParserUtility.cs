@@ -587,7 +587,7 @@ namespace Telnoren.CMS.SiteConverter
                     // For a File column, DefaultValue holds a path relative to the zip base. If it
                     // is found and not empty, the file is uploaded. Otherwise the column is left
                     // out.
-                    if ("File".IgnoreCaseEquals(column.ControlType))
+                    if (ParserSetting.ControlType_File.IgnoreCaseEquals(column.ControlType))
                     {
                         var filePath = ZipPathCombine(zipBaseDirectory, column.DefaultValue);
 
