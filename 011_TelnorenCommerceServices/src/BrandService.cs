@@ -14,7 +14,7 @@ namespace Telnoren.Commerce.Services
         /// </summary>
         public IQueryable<IBrand> GetAllBrands()
         {           
-            return Telnoren.Commerce.Contexts.Brands.VistorBehavior.QueryBrands((IVistor)Actor);
+            return Telnoren.Commerce.Contexts.Brands.VistorBehavior.QueryBrands(Actor);
         }
     }
 }

@@ -12,12 +12,12 @@ namespace Telnoren.Commerce.Services
     {
         
         /// <summary>
-        /// Categories visible to the current actor, as cast to IVistor.
+        /// Categories visible to the current actor.
         /// </summary>
         public IEnumerable<ICategory> GetAllCategories()
         {
             return Telnoren.Commerce.Contexts.Categories.VistorBehavior
-                               .QueryCategories((IVistor)Actor);
+                               .QueryCategories(Actor);
         }
 
 
@@ -28,7 +28,7 @@ namespace Telnoren.Commerce.Services
         public IEnumerable<ICategory> GetCategoriesByProductId(int id)
         {
             var product = Telnoren.Commerce.Contexts.Products.VistorBehavior
-                               .QueryProducts((IVistor)Actor).Where(i=>i.Id == id).FirstOrDefault();
+                               .QueryProducts(Actor).Where(i=>i.Id == id).FirstOrDefault();
             return product == null ? Enumerable.Empty<ICategory>() : product.Categories;
         }
 

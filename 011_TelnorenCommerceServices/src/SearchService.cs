@@ -18,17 +18,17 @@ namespace Telnoren.Commerce.Services
         /// Returns one entry per sale item, not per product, so a product with three variants
         /// yields three rows.
         /// </summary>
-        public IEnumerable<Services.SaleProduct> Search(int? category, string query, string sort)
+        public IEnumerable<SaleProduct> Search(int? category, string query, string sort)
         {
             var products = Telnoren.Commerce.Contexts.Products.VistorBehavior
-                               .QueryProducts((IVistor)Actor);
+                               .QueryProducts(Actor);
 
             // An unknown category id leaves the full product set in place instead of returning
             // nothing.
             if (category.HasValue)
             {
                 IQueryable<ICategory> categories = Telnoren.Commerce.Contexts.Categories.VistorBehavior
-                                     .QueryCategories((IVistor)Actor);
+                                     .QueryCategories(Actor);
 
                 var selectedCategory = categories.Where(i => i.Id == category.Value)
                                                  .FirstOrDefault();
@@ -51,8 +51,7 @@ namespace Telnoren.Commerce.Services
             {
                 // Lower-cased first, so "NameAZ" and "nameaz" both match. Unrecognised values
                 // leave the order unchanged.
-                var s = sort.ToLower();
-                switch (s)
+                switch (sort.ToLower())
                 {
                     case "nameaz":
                         products = products.OrderBy(i => i.Name);
