@@ -331,18 +331,18 @@ namespace Telnoren.Commerce.Services
 
         string GetCartItemImageUrl(List<IProductImage> productImages)
         {
-            string Image = string.Empty;
+            string image = string.Empty;
             if (productImages != null && productImages.Count >= 0)
             {
-                Image = productImages.OrderByDescending(n => n.CoverImage).Select(n => ProductImageCommand.CartUrl(n, Configuration.ProductImageFolder)).FirstOrDefault();
+                image = productImages.OrderByDescending(n => n.CoverImage).Select(n => ProductImageCommand.CartUrl(n, Configuration.ProductImageFolder)).FirstOrDefault();
             }
 
-            if (string.IsNullOrEmpty(Image))
+            if (string.IsNullOrEmpty(image))
             {
                 return Configuration.ImageNotAvailable_Thumbnail;
             }
             else
-                return Image;
+                return image;
         }
     }
 

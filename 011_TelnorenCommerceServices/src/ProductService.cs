@@ -17,7 +17,7 @@ namespace Telnoren.Commerce.Services
         {
             // Rows are sale items, not products, ordered by sale item id with the highest first.
             // The same product can fill several of the top slots.
-            var queryQueryProducts = from i in VistorBehavior.QueryProducts(Actor).SelectMany(i => i.SaleItems)
+            var latestSaleProducts = from i in VistorBehavior.QueryProducts(Actor).SelectMany(i => i.SaleItems)
                                      orderby i.Id descending
                                      select new SaleProduct
                                      {
@@ -29,7 +29,7 @@ namespace Telnoren.Commerce.Services
                                      };
             // Take is applied after ordering, so "top" counts sale items. A value of zero or less
             // yields an empty sequence.
-            return queryQueryProducts.Take(top).AsEnumerable();
+            return latestSaleProducts.Take(top).AsEnumerable();
         }
 
         public IEnumerable<SaleProduct> GetProductsByCategoryId(int id, ProductSortType sort = ProductSortType.NameByAsc, int? pageIndex = null, int? pageSize = null)
