@@ -78,8 +78,7 @@ namespace Telnoren.Commerce.Validators
                     }
 
                     List<String> list = new List<String> { minValueParam, value };
-                    var result = list.OrderBy(i => i);
-                    var ordered = result.ToList();
+                    var ordered = list.OrderBy(i => i).ToList();
 
                     // The bound sorting last means the value is smaller: MinValue "m" with value
                     // "a" fails.

@@ -78,8 +78,7 @@ namespace Telnoren.Commerce.Validators
                         return false;
                     }
                     List<string> list = new List<string> { maxValueParam, value };
-                    var result = list.OrderBy(i => i);
-                    var ordered = result.ToList();
+                    var ordered = list.OrderBy(i => i).ToList();
                     // The bound sorting first means the value is larger: MaxValue "m" with value
                     // "z" fails.
                     if (ordered[0] == maxValueParam)

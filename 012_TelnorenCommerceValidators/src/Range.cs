@@ -85,8 +85,7 @@ namespace Telnoren.Commerce.Validators
                     // Sorting the pair with the default string comparer puts the smaller text
                     // first. If the bound sorts first, the value is above it. For example, Maximum
                     // "m" and value "z" gives ["m","z"], which fails.
-                    var result = list.OrderBy(i => i);
-                    var ordered =  result.ToList();
+                    var ordered = list.OrderBy(i => i).ToList();
                     if (ordered[0] == maxParam)
                     {
                         return false;
@@ -145,8 +144,7 @@ namespace Telnoren.Commerce.Validators
                     }
 
                     List<String> list = new List<string> { minParam, value };
-                    var result = list.OrderBy(i => i);
-                    var ordered = result.ToList();
+                    var ordered = list.OrderBy(i => i).ToList();
 
                     // If the bound sorts last, the value is below it. For example, Minimum "m" and
                     // value "a" gives ["a","m"], which fails.

@@ -20,7 +20,7 @@ namespace Telnoren.Commerce.Validators
         {
 
             // Null, empty and whitespace-only values all fail. Takes no parameters.
-            return value != null && !String.IsNullOrWhiteSpace(value.ToString());
+            return value != null && !String.IsNullOrWhiteSpace(value);
         }
 
         public List<ValidatorParameter> GetParameters()
