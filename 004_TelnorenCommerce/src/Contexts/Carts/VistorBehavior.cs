@@ -20,32 +20,32 @@ namespace Telnoren.Commerce.Contexts.Carts
         /// </summary>
         public static ICart OpenCart(this IVistor actor, int? cartId)
         {
-            ICart rs = null;
+            ICart cart = null;
 
             var connectUser = Telnoren.IoC.ContextContainer.Current.Resolve<Telnoren.Connect.User>();
-            ICustomer current_customer = null;
+            ICustomer customer = null;
             if (connectUser != null)
-                current_customer = connectUser.GetCustomer();
+                customer = connectUser.GetCustomer();
 
-            var services = Telnoren.IoC.ContextContainer.Current.Resolve<ICartRepository>();
+            var repo = Telnoren.IoC.ContextContainer.Current.Resolve<ICartRepository>();
 
-            if (current_customer == null)
+            if (customer == null)
             {
                 if (cartId.HasValue)
                 {
                     // A guest can only reopen an unordered cart that has no owner, so a guest can
                     // never load a customer's cart by id.
-                    rs = QueryCarts(actor)
+                    cart = QueryCarts(actor)
                         .Where(i => i.Id == cartId.Value && i.IsOrdered == false && i.Customer == null)
                         .FirstOrDefault();
                 }
 
-                if (rs == null)
+                if (cart == null)
                 {
-                    rs = Telnoren.IoC.ObjectContainer.CreateInstance<ICart>();
-                    rs.CreateDate = DateTime.Now;
+                    cart = Telnoren.IoC.ObjectContainer.CreateInstance<ICart>();
+                    cart.CreateDate = DateTime.Now;
 
-                    services.Post(rs);
+                    repo.Post(cart);
                 }
             }
             else
@@ -54,40 +54,40 @@ namespace Telnoren.Commerce.Contexts.Carts
                 {
                     // A signed-in customer may reopen their own cart or an unowned guest cart. A
                     // cart owned by a different customer is ignored.
-                    rs = services.Carts
-                      .Where(i => i.Id == cartId.Value && i.IsOrdered == false && (i.Customer == null || i.Customer.Id == current_customer.Id))
+                    cart = repo.Carts
+                      .Where(i => i.Id == cartId.Value && i.IsOrdered == false && (i.Customer == null || i.Customer.Id == customer.Id))
                       .FirstOrDefault();
 
                     // An unowned guest cart is claimed by the customer who signed in, so it
                     // follows them from then on.
-                    if (rs != null && rs.Customer == null)
+                    if (cart != null && cart.Customer == null)
                     {
-                        rs.Customer = current_customer;
-                        services.Put(rs);
+                        cart.Customer = customer;
+                        repo.Put(cart);
                     }
                 }
 
-                if (rs == null)
+                if (cart == null)
                 {
                     // Without a usable id, the customer's newest unordered cart is used, chosen by
                     // CreateDate.
-                    rs = services.Carts
-                       .Where(i => i.Customer != null && i.Customer.Id == current_customer.Id && i.IsOrdered == false)
+                    cart = repo.Carts
+                       .Where(i => i.Customer != null && i.Customer.Id == customer.Id && i.IsOrdered == false)
                        .OrderByDescending(i => i.CreateDate)
                        .FirstOrDefault();
 
-                    if (rs == null)
+                    if (cart == null)
                     {
-                        rs = Telnoren.IoC.ObjectContainer.CreateInstance<ICart>();
-                        rs.Customer = current_customer;
-                        rs.CreateDate = DateTime.Now;
+                        cart = Telnoren.IoC.ObjectContainer.CreateInstance<ICart>();
+                        cart.Customer = customer;
+                        cart.CreateDate = DateTime.Now;
 
-                        services.Post(rs);
+                        repo.Post(cart);
                     }
                 }
             }
 
-            return rs;
+            return cart;
         }
 
         /// <summary>
@@ -213,40 +213,40 @@ namespace Telnoren.Commerce.Contexts.Carts
                     order.TotalDiscount = cart.TotalDiscount;
                     order.TotalTaxCost = cart.TotalTaxCost;
 
-                    foreach (var cart_item in cart.CartItems)
+                    foreach (var cartItem in cart.CartItems)
                     {
-                        var order_item = Telnoren.IoC.ObjectContainer.CreateInstance<IOrderItem>();
-                        order_item.Discount = cart_item.Discount;
-                        order_item.Order = order;
+                        var orderItem = Telnoren.IoC.ObjectContainer.CreateInstance<IOrderItem>();
+                        orderItem.Discount = cartItem.Discount;
+                        orderItem.Order = order;
 
                         // Custom fields and variations are copied as plain name and value text, so
                         // the order keeps them even if the product changes later.
-                        foreach (var product_field in cart_item.Product.ProductCustomFields)
+                        foreach (var productField in cartItem.Product.ProductCustomFields)
                         {
                             var field = Telnoren.IoC.ObjectContainer.CreateInstance<IOrderItemCustomField>();
-                            field.Name = product_field.CustomField.Name;
-                            field.Value = product_field.Value;
-                            order_item.OrderItemCustomFields.Add(field);
+                            field.Name = productField.CustomField.Name;
+                            field.Value = productField.Value;
+                            orderItem.OrderItemCustomFields.Add(field);
                         }
 
-                        foreach (var variation in cart_item.SaleItem.ProductVariations)
+                        foreach (var variation in cartItem.SaleItem.ProductVariations)
                         {
-                            var _variation = Telnoren.IoC.ObjectContainer.CreateInstance<IOrderItemVariation>();
-                            _variation.Name = variation.Variation.Name;
-                            _variation.Value = variation.Value;
-                            order_item.OrderItemVariations.Add(_variation);
+                            var itemVariation = Telnoren.IoC.ObjectContainer.CreateInstance<IOrderItemVariation>();
+                            itemVariation.Name = variation.Variation.Name;
+                            itemVariation.Value = variation.Value;
+                            orderItem.OrderItemVariations.Add(itemVariation);
                         }
 
-                        order_item.ProductId = cart_item.Product.Id;
-                        order_item.ProductName = cart_item.ProductName;
-                        order_item.Quantity = cart_item.Quantity;
-                        order_item.UnitPrice = cart_item.UnitPrice;
-                        order_item.SaleItemId = cart_item.SaleItem.Id;
-                        order_item.SKU = cart_item.SKU;
-                        order_item.SubTotal = cart_item.SubTotal;
-                        order_item.TaxCost = cart_item.TaxCost;
-                        order_item.Total = cart_item.Total;
-                        order.OrderItems.Add(order_item);
+                        orderItem.ProductId = cartItem.Product.Id;
+                        orderItem.ProductName = cartItem.ProductName;
+                        orderItem.Quantity = cartItem.Quantity;
+                        orderItem.UnitPrice = cartItem.UnitPrice;
+                        orderItem.SaleItemId = cartItem.SaleItem.Id;
+                        orderItem.SKU = cartItem.SKU;
+                        orderItem.SubTotal = cartItem.SubTotal;
+                        orderItem.TaxCost = cartItem.TaxCost;
+                        orderItem.Total = cartItem.Total;
+                        order.OrderItems.Add(orderItem);
                     }
 
                     var orders = Telnoren.IoC.ContextContainer.Current.Resolve<IOrderRepository>();
