@@ -16,28 +16,28 @@ namespace Telnoren.Commerce
         /// </summary>
         public void SyncPayments()
         {
-            var current = Telnoren.Commerce.Contexts.Payments.VistorBehavior.QueryPayments(this)
+            var storedPayments = Telnoren.Commerce.Contexts.Payments.VistorBehavior.QueryPayments(this)
                 .Select(i => new
                 {
                     MethodName = i.MethodName,
                     HeadLine = i.HeadLine,
                     IsRedirect = i.IsRedirect
                 });
-            var designated = ObjectContainer.CreateInstances<IPaymentMethod>().Select(i => new
+            var installedMethods = ObjectContainer.CreateInstances<IPaymentMethod>().Select(i => new
             {
                 MethodName = i.Name,
                 HeadLine = i.HeadLine,
                 IsRedirect = !(i is IDirectPaymentMethod)
             });
-            var result = current.Compare(designated, (i1, i2) => i1.MethodName == i2.MethodName
-                , (i1, i2) =>
+            var result = storedPayments.Compare(installedMethods, (stored, installed) => stored.MethodName == installed.MethodName
+                , (stored, installed) =>
                 {
                     // For a method that exists in both lists, only the IsRedirect flag is updated.
                     // HeadLine is left unchanged.
-                    if (i1.IsRedirect != i2.IsRedirect)
+                    if (stored.IsRedirect != installed.IsRedirect)
                     {
-                        var item = Telnoren.Commerce.Contexts.Payments.VistorBehavior.QueryPayments(this).Where(i => i.MethodName == i1.MethodName).FirstOrDefault();
-                        item.IsRedirect = i2.IsRedirect;
+                        var item = Telnoren.Commerce.Contexts.Payments.VistorBehavior.QueryPayments(this).Where(i => i.MethodName == stored.MethodName).FirstOrDefault();
+                        item.IsRedirect = installed.IsRedirect;
                         EditorBehavior.Put(this, item);
                     }
                 });
