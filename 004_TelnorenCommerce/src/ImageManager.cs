@@ -65,7 +65,6 @@ namespace Telnoren.Commerce {
             Image myImg = null;
             Bitmap thumbnail = null;
             Graphics g = null;
-            MemoryStream mStream = null;
 
             try {
                 myImg = Image.FromStream(file.InputStream);
@@ -133,9 +132,6 @@ namespace Telnoren.Commerce {
                 }
                 if (myImg != null) {
                     myImg.Dispose();
-                }
-                if (mStream != null) {
-                    mStream.Close();
                 }
             }
         }
