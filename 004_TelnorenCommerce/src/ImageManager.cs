@@ -62,32 +62,32 @@ namespace Telnoren.Commerce {
         /// or an error text with status 500 on any failure.
         /// </summary>
         public string Upload(HttpPostedFileBase file, string fileName) {
-            Image myImg = null;
+            Image image = null;
             Bitmap thumbnail = null;
             Graphics g = null;
 
             try {
-                myImg = Image.FromStream(file.InputStream);
-                var extension = GetExtension(myImg, file.FileName);
+                image = Image.FromStream(file.InputStream);
+                var extension = GetExtension(image, file.FileName);
                 var originalDirPath = HttpContext.Current.Server.MapPath(originalDir);
                 // A free name must be chosen before the original is saved, so no existing file is
                 // overwritten.
                 fileName = GenerateFileName(fileName, extension);
-                myImg.Save(Path.Combine(originalDirPath, fileName + extension));
+                image.Save(Path.Combine(originalDirPath, fileName + extension));
 
-                var imgWidth = myImg.Width;
-                var imgHeight = myImg.Height;
+                var imgWidth = image.Width;
+                var imgHeight = image.Height;
                 int showWidth, showHeight;
-                float imgScale = (float)thumbnailWidth / (float)thumbnailHeight;
-                float imgScale1 = (float)imgWidth / (float)imgHeight;
+                float boxRatio = (float)thumbnailWidth / (float)thumbnailHeight;
+                float imageRatio = (float)imgWidth / (float)imgHeight;
                 // This fits the image inside the box. For example, with a 100x100 box and an
                 // 800x400 image, the ratios are 1 and 2, so the thumbnail is 100 wide and 50 high.
-                if (imgScale > imgScale1) {
+                if (boxRatio > imageRatio) {
                     showHeight = thumbnailHeight;
-                    showWidth = (int)Math.Floor(imgScale1 * thumbnailHeight);
+                    showWidth = (int)Math.Floor(imageRatio * thumbnailHeight);
                 }
                 else {
-                    showHeight = (int)Math.Floor(thumbnailWidth / imgScale1);
+                    showHeight = (int)Math.Floor(thumbnailWidth / imageRatio);
                     showWidth = thumbnailWidth;
                 }
 
@@ -106,14 +106,14 @@ namespace Telnoren.Commerce {
 
                 g.InterpolationMode = InterpolationMode.HighQualityBicubic;
                 g.Clear(Color.Transparent);
-                g.DrawImage(myImg, newX, newY, showWidth, showHeight);
+                g.DrawImage(image, newX, newY, showWidth, showHeight);
 
-                var thumbnailpath = HttpContext.Current.Server.MapPath(thumbnailDir);
-                if (!Directory.Exists(thumbnailpath)) {
-                    Directory.CreateDirectory(thumbnailpath);
+                var thumbnailDirPath = HttpContext.Current.Server.MapPath(thumbnailDir);
+                if (!Directory.Exists(thumbnailDirPath)) {
+                    Directory.CreateDirectory(thumbnailDirPath);
                 }
-                var thumbnilFilePath = Path.Combine(thumbnailpath, fileName + extension);
-                thumbnail.Save(thumbnilFilePath);
+                var thumbnailFilePath = Path.Combine(thumbnailDirPath, fileName + extension);
+                thumbnail.Save(thumbnailFilePath);
 
                 HttpContext.Current.Response.StatusCode = 200;
 
@@ -130,8 +130,8 @@ namespace Telnoren.Commerce {
                 if (g != null) {
                     g.Dispose();
                 }
-                if (myImg != null) {
-                    myImg.Dispose();
+                if (image != null) {
+                    image.Dispose();
                 }
             }
         }
@@ -179,11 +179,11 @@ namespace Telnoren.Commerce {
             }
 
             int serialNumber = 1;
-            string orginalFileName = fileName;
+            string originalFileName = fileName;
             // Only the originals folder is checked. A stray thumbnail of the same name would be
             // overwritten.
             while (File.Exists(Path.Combine(originalDirPath, fileName + extension))) {
-                fileName = String.Format("{0}-{1}", orginalFileName, serialNumber++);
+                fileName = String.Format("{0}-{1}", originalFileName, serialNumber++);
             }
             return fileName;
         }
@@ -207,9 +207,9 @@ namespace Telnoren.Commerce {
             // Strips a trailing "-N" counter and extension. For example, "shoe-2.jpg" becomes
             // "shoe", so renaming it to "shoe" does nothing.
             Regex regex = new Regex(@"(-\d+)?.[A-Za-z]+$");
-            string tempName = regex.Replace(oldName, "");
+            string baseName = regex.Replace(oldName, "");
 
-            if (tempName == newName) {
+            if (baseName == newName) {
                 return oldName; // No need to rename
             }
 
