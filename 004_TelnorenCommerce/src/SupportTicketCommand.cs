@@ -14,13 +14,13 @@ namespace Telnoren.Commerce {
         /// <summary>
         /// Wraps the single ticket in a list so it shares the batch update and its transaction.
         /// </summary>
-        public static void Close(this ISupportTicket support) {
-            var items = new List<ISupportTicket> { support };
+        public static void Close(this ISupportTicket ticket) {
+            var items = new List<ISupportTicket> { ticket };
             items.Close();
         }
 
-        public static void GivenUp(this ISupportTicket support) {
-            var items = new List<ISupportTicket> { support };
+        public static void GivenUp(this ISupportTicket ticket) {
+            var items = new List<ISupportTicket> { ticket };
             items.GivenUp();
         }
 
@@ -28,10 +28,10 @@ namespace Telnoren.Commerce {
         /// Sets every given ticket to Closed in one update. Any failure rolls back and rethrows,
         /// leaving no ticket half-changed.
         /// </summary>
-        public static void Close(this IEnumerable<ISupportTicket> supports) {
+        public static void Close(this IEnumerable<ISupportTicket> tickets) {
             using (var tran = ObjectContainer.CreateInstance<TransactionContext>()) {
                 try {
-                    supports.ToUpdate()
+                    tickets.ToUpdate()
                         .Set(i => i.Status, SupportStatus.Closed)
                         .Execute();
                     tran.Commit();
@@ -46,10 +46,10 @@ namespace Telnoren.Commerce {
         /// <summary>
         /// Same all-or-nothing pattern as Close, with GivenUp as the target status.
         /// </summary>
-        public static void GivenUp(this IEnumerable<ISupportTicket> supports) {
+        public static void GivenUp(this IEnumerable<ISupportTicket> tickets) {
             using (var tran = ObjectContainer.CreateInstance<TransactionContext>()) {
                 try {
-                    supports.ToUpdate()
+                    tickets.ToUpdate()
                     .Set(i => i.Status, SupportStatus.GivenUp)
                     .Execute();
                     tran.Commit();
@@ -66,10 +66,10 @@ namespace Telnoren.Commerce {
         /// Same pattern with InProgress. Unlike Close and GivenUp, there is no single-ticket
         /// overload.
         /// </summary>
-        public static void InProgress(this IEnumerable<ISupportTicket> supports) {
+        public static void InProgress(this IEnumerable<ISupportTicket> tickets) {
             using (var tran = ObjectContainer.CreateInstance<TransactionContext>()) {
                 try {
-                    supports.ToUpdate()
+                    tickets.ToUpdate()
                     .Set(i => i.Status, SupportStatus.InProgress)
                     .Execute();
                     tran.Commit();
