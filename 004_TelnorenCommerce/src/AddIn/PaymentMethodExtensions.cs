@@ -16,15 +16,15 @@ namespace Telnoren.Commerce.AddIn {
             }
             // A fresh controller context uses the method's own form controller, so its view runs
             // apart from the calling page.
-            var controller = new ControllerContext(viewContext.RequestContext, directMethod.FormController);
+            var controllerContext = new ControllerContext(viewContext.RequestContext, directMethod.FormController);
             // The view path is built from the method name, for example "/Payments/Card/Form.aspx"
             // for a method named Card with view Form.aspx.
             var viewPath = "/Payments/" + method.Name + "/" + directMethod.FormViewName;
-            var view = new WebFormView(controller, viewPath);
+            var view = new WebFormView(controllerContext, viewPath);
             StringBuilder output = new StringBuilder();
             using (var writer = new StringWriter(output)) {
                 // The view gets the method's FormModel as its data but shares the page's TempData.
-                view.Render(new ViewContext(controller
+                view.Render(new ViewContext(controllerContext
                                             , view
                                             , new ViewDataDictionary(directMethod.FormModel)
                                             , viewContext.TempData
