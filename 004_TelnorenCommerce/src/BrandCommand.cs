@@ -13,7 +13,7 @@ namespace Telnoren.Commerce
         {
             // The repository change only takes effect when Commit runs; leaving the using block
             // without a commit discards it.
-            using (var @context = Telnoren.IoC.ContextContainer.Current.Resolve<Telnoren.Domain.TransactionContext>())
+            using (var context = Telnoren.IoC.ContextContainer.Current.Resolve<Telnoren.Domain.TransactionContext>())
             {
                 var repo = Telnoren.IoC.ContextContainer.Current.Resolve<IBrandRepository>();
                 repo.Exclude(brand, productType);
@@ -26,7 +26,7 @@ namespace Telnoren.Commerce
         /// </summary>
         public static void Include(this IBrand brand, IProductType productType)
         {
-            using (var @context = Telnoren.IoC.ContextContainer.Current.Resolve<Telnoren.Domain.TransactionContext>())
+            using (var context = Telnoren.IoC.ContextContainer.Current.Resolve<Telnoren.Domain.TransactionContext>())
             {
                 var repo = Telnoren.IoC.ContextContainer.Current.Resolve<IBrandRepository>();
                 repo.Include(brand, productType);
