@@ -1,6 +1,5 @@
 using System.Linq;
 using Telnoren.IoC;
-using System.Data.Linq;
 using System.Data;
 
 namespace Telnoren.Commerce.Payments.PayPal
@@ -19,9 +18,7 @@ namespace Telnoren.Commerce.Payments.PayPal
 
         internal static Settings FindSettings()
         {
-            Table<Payment_Paypal> Q = Current.DataConext.Payment_Paypals;
-
-            Settings settings = Q
+            return Current.DataConext.Payment_Paypals
                 .Select(i => new Settings()
                 {
                     APIPassword = i.APIPassword,
@@ -30,25 +27,24 @@ namespace Telnoren.Commerce.Payments.PayPal
                     MerchantAccount = i.MerchantAccount,
                     GoLive = i.GoLive
                 }).FirstOrDefault();
-            return settings;
         }
 
         internal static bool Update(Settings settings)
         {
-            PaypalDataContext Context = Current.DataConext;
-            Payment_Paypal Paypal = Context.Payment_Paypals.FirstOrDefault();
-            if (Paypal == null)
+            PaypalDataContext context = Current.DataConext;
+            Payment_Paypal paypal = context.Payment_Paypals.FirstOrDefault();
+            if (paypal == null)
             {
-                Paypal = new Payment_Paypal();
-                Context.Payment_Paypals.InsertOnSubmit(Paypal);
+                paypal = new Payment_Paypal();
+                context.Payment_Paypals.InsertOnSubmit(paypal);
             }
-            Paypal.APIPassword = settings.APIPassword;
-            Paypal.APISignature = settings.APISignature;
-            Paypal.APIUsername = settings.APIUsername;
-            Paypal.MerchantAccount = settings.MerchantAccount;
-            Paypal.GoLive = settings.GoLive;
+            paypal.APIPassword = settings.APIPassword;
+            paypal.APISignature = settings.APISignature;
+            paypal.APIUsername = settings.APIUsername;
+            paypal.MerchantAccount = settings.MerchantAccount;
+            paypal.GoLive = settings.GoLive;
 
-            Context.SubmitChanges();
+            context.SubmitChanges();
 
 
             return true;
