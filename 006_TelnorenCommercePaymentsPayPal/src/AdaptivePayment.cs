@@ -60,7 +60,7 @@ namespace Telnoren.Commerce.Payments.PayPal {
         ExecStatus = (byte)(success ? 1 : 0),
         CreateTime = DateTime.Now
       };
-      PaypalDataContext context = Services.Current.DataConext;
+      PaypalDataContext context = Services.Current.DataContext;
       context.Payment_Paypal_OrderTokens.InsertOnSubmit(orderToken);
       context.SubmitChanges();
 

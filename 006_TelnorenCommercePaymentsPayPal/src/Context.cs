@@ -9,15 +9,15 @@ namespace Telnoren.Commerce.Payments.PayPal {
   /// </summary>
   [Export(typeof(Context))]
   internal class Context {
-    private PaypalDataContext _DataConext;
+    private PaypalDataContext _DataContext;
 
     public Context() {
-      this._DataConext = new PaypalDataContext(Configuration.FindConnection());
+      this._DataContext = new PaypalDataContext(Configuration.FindConnection());
     }
 
-    public PaypalDataContext DataConext {
-      get { return _DataConext; }
-      set { _DataConext = value; }
+    public PaypalDataContext DataContext {
+      get { return _DataContext; }
+      set { _DataContext = value; }
     }
   }
 }

@@ -18,7 +18,7 @@ namespace Telnoren.Commerce.Payments.PayPal
 
         internal static Settings FindSettings()
         {
-            return Current.DataConext.Payment_Paypals
+            return Current.DataContext.Payment_Paypals
                 .Select(i => new Settings()
                 {
                     APIPassword = i.APIPassword,
@@ -31,7 +31,7 @@ namespace Telnoren.Commerce.Payments.PayPal
 
         internal static bool Update(Settings settings)
         {
-            PaypalDataContext context = Current.DataConext;
+            PaypalDataContext context = Current.DataContext;
             Payment_Paypal paypal = context.Payment_Paypals.FirstOrDefault();
             if (paypal == null)
             {

@@ -67,7 +67,7 @@ namespace Telnoren.Commerce.Payments.PayPal.Controllers
         /// </summary>
         public ActionResult CheckLogs(int? id)
         {
-            IQueryable<Payment_Paypal_OrderToken> tokens = Services.Current.DataConext.Payment_Paypal_OrderTokens;
+            IQueryable<Payment_Paypal_OrderToken> tokens = Services.Current.DataContext.Payment_Paypal_OrderTokens;
             if (id.HasValue)
             {
                 tokens = tokens.Where(t => t.OrderID == id.Value);

@@ -118,12 +118,12 @@ namespace Telnoren.Commerce.Payments.PayPal.Controllers
                     PaymentStatus status = (PaymentStatus)Enum.Parse(typeof(PaymentStatus), paymentstatus, true);
                     if (status == PaymentStatus.COMPLETED)
                     {
-                        Payment_Paypal_OrderToken orderToken = Services.Current.DataConext.Payment_Paypal_OrderTokens.
+                        Payment_Paypal_OrderToken orderToken = Services.Current.DataContext.Payment_Paypal_OrderTokens.
                             Where(o => o.OrderTraceToken == token && o.PayKey == strPayKey).FirstOrDefault();
                         if (orderToken != null)
                         {
                             orderToken.ExecStatus = 2; //付款成功
-                            Services.Current.DataConext.SubmitChanges();
+                            Services.Current.DataContext.SubmitChanges();
 
                             //改变订单状态
                             ServiceHost host = new ServiceHost();
