@@ -78,7 +78,7 @@ namespace Telnoren.Commerce.Promotions.Cashback
                     // Only a lower bound is set, so any total above FromTotal qualifies.
                     if (settings.FromTotal != null)
                     {
-                        if (total > settings.FromTotal.GetValueOrDefault() && settings.FromTotal.HasValue)
+                        if (total > settings.FromTotal)
                         {
                             context.Discount += settings.ReturnAmount;
                             context.Total -= settings.ReturnAmount;
