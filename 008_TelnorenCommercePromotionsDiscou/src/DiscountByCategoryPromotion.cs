@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Telnoren.Commerce.AddIn;
+using Telnoren.Commerce.Promotions.DiscountByCategory.Models;
 
 namespace Telnoren.Commerce.Promotions.DiscountByCategory
 {
@@ -32,7 +33,7 @@ namespace Telnoren.Commerce.Promotions.DiscountByCategory
             var promotion = Services.Current.Find(rule);
             if (promotion != null)
             {
-                if (promotion.ReduceType == 1)
+                if (promotion.ReduceType == (int)ReduceType.ByFee)
                 {
                     return DiscountByFee(promotion, context);
                 }

@@ -59,11 +59,11 @@ namespace Telnoren.Commerce.Promotions.DiscountByCategory.Controllers
             }
             // A fee must be above zero, while a percentage is a fraction from 0 to 1, so 0.15
             // means 15%.
-            if (promotion.ReduceType == 1 && promotion.ReduceValue <= 0)
+            if (promotion.ReduceType == (int)ReduceType.ByFee && promotion.ReduceValue <= 0)
             {
                 return Json(new { error = "Please enter a valid discount fee" });
             }
-            else if (promotion.ReduceType == 2 && (promotion.ReduceValue < 0 || promotion.ReduceValue > 1))
+            else if (promotion.ReduceType == (int)ReduceType.ByPercent && (promotion.ReduceValue < 0 || promotion.ReduceValue > 1))
             {
                 return Json(new { error = "Please enter a valid discount fee" });
             }
