@@ -76,22 +76,22 @@ namespace Telnoren.Commerce.Promotions.DiscountByCategory.Controllers
                 // The settings row is looked up again here rather than trusting the posted object,
                 // so an existing row is updated and a missing one is inserted, giving one row per
                 // rule.
-                var p = Services.Current.DataContext.Promotion_DiscountByCategories
+                var settings = Services.Current.DataContext.Promotion_DiscountByCategories
                         .Where(d => d.DiscountRuleId == promotion.DiscountRuleId)
                         .FirstOrDefault();
 
-                if (p == null)
+                if (settings == null)
                 {
-                    p = new Promotion_DiscountByCategory
+                    settings = new Promotion_DiscountByCategory
                     {
                         DiscountRuleId = promotion.DiscountRuleId
                     };
-                    Services.Current.DataContext.Promotion_DiscountByCategories.InsertOnSubmit(p);
+                    Services.Current.DataContext.Promotion_DiscountByCategories.InsertOnSubmit(settings);
                 }
 
-                p.ReduceType = promotion.ReduceType;
-                p.ReduceValue = promotion.ReduceValue;
-                p.CategoryId = promotion.CategoryId;
+                settings.ReduceType = promotion.ReduceType;
+                settings.ReduceValue = promotion.ReduceValue;
+                settings.CategoryId = promotion.CategoryId;
                 // Services.Current resolves its context from the container, so this commit counts
                 // on the row being tracked by that same context.
                 Services.Current.DataContext.SubmitChanges();

@@ -17,9 +17,9 @@ namespace Telnoren.Commerce.Promotions.DiscountByCategory.Models
             var valueItems = ConvertEnumToDictionary<T>();
             if (valueItems != null)
             {
-                foreach (var vaulePair in valueItems)
+                foreach (var valuePair in valueItems)
                 {
-                    list.Add(new SelectListItem { Text = vaulePair.Key, Value = vaulePair.Value.ToString(), Selected = vaulePair.Value == (selected ?? -1) });
+                    list.Add(new SelectListItem { Text = valuePair.Key, Value = valuePair.Value.ToString(), Selected = valuePair.Value == (selected ?? -1) });
                 }
                 return list;
             }
