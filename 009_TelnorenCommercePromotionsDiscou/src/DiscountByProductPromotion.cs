@@ -6,6 +6,7 @@ using Telnoren.Commerce.AddIn;
 using Telnoren.Connect;
 using System.ComponentModel.Composition;
 using Telnoren.Globalization;
+using Telnoren.Commerce.Promotions.DiscountByProduct.Models;
 #endregion
 
 namespace Telnoren.Commerce.Promotions.DiscountByProduct
@@ -37,7 +38,7 @@ namespace Telnoren.Commerce.Promotions.DiscountByProduct
             var discountRule = Services.Current.Find(rule);
             if (discountRule != null)
             {
-                if (discountRule.ReduceType == 1)
+                if (discountRule.ReduceType == (int)ReduceType.ByFee)
                 {
                     return DiscountByFee(discountRule, context);
                 }

@@ -65,11 +65,11 @@ namespace Telnoren.Commerce.Promotions.DiscountByProduct.Controllers
             }
             // A fee must be above zero, and a percentage must be a fraction from 0 to 1 inclusive,
             // so 0 is accepted there.
-            if (promotion.ReduceType == 1 && promotion.ReduceValue <= 0)
+            if (promotion.ReduceType == (int)ReduceType.ByFee && promotion.ReduceValue <= 0)
             {
                 return Json(new { error = "Please enter a valid discount fee" });
             }
-            else if (promotion.ReduceType == 2 && (promotion.ReduceValue < 0 || promotion.ReduceValue > 1))
+            else if (promotion.ReduceType == (int)ReduceType.ByPercent && (promotion.ReduceValue < 0 || promotion.ReduceValue > 1))
                 return Json(new { error = "Please enter a valid discount fee" });
             else
             {
