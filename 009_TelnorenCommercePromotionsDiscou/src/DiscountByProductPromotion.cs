@@ -1,4 +1,4 @@
-#region Telnoren.Commerce.Promotions.DiscountByProduct.DiscountByProductPromotionInfo
+#region Telnoren.Commerce.Promotions.DiscountByProduct.DiscountByProductPromotion
 
 #region using directives
 using System.Collections.Generic;

@@ -80,21 +80,21 @@ namespace Telnoren.Commerce.Promotions.DiscountByProduct.Controllers
 
                 // Reloads the row through the shared context so the change is tracked; saving the
                 // posted object directly would not be.
-                var ddd = (from d in Services.Current.DataContext.Promotion_DiscountByProducts
-                           where d.DiscountRuleId == promotion.DiscountRuleId
-                           select d).FirstOrDefault();
+                var settings = (from d in Services.Current.DataContext.Promotion_DiscountByProducts
+                                where d.DiscountRuleId == promotion.DiscountRuleId
+                                select d).FirstOrDefault();
                 // The first save for a rule inserts the row, and later saves update it in place.
-                if (ddd == null)
+                if (settings == null)
                 {
-                    ddd = new Promotion_DiscountByProduct
+                    settings = new Promotion_DiscountByProduct
                     {
                         DiscountRuleId = promotion.DiscountRuleId
                     };
-                    Services.Current.DataContext.Promotion_DiscountByProducts.InsertOnSubmit(ddd);
+                    Services.Current.DataContext.Promotion_DiscountByProducts.InsertOnSubmit(settings);
                 }
-                ddd.ProductId = promotion.ProductId;
-                ddd.ReduceType = promotion.ReduceType;
-                ddd.ReduceValue = promotion.ReduceValue;
+                settings.ProductId = promotion.ProductId;
+                settings.ReduceType = promotion.ReduceType;
+                settings.ReduceValue = promotion.ReduceValue;
 
                 Services.Current.DataContext.SubmitChanges();
             }
