@@ -1,7 +1,5 @@
 #region
 
-#region
-
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
@@ -14,8 +12,6 @@ using System.Web.Script.Serialization;
 using Telnoren.Collections;
 using Telnoren.Commerce.Common;
 using Telnoren.Commerce.ProductAttributes.Definition;
-
-#endregion
 
 #endregion
 
