@@ -16,7 +16,7 @@ using Telnoren.Commerce.ProductAttributes.Definition;
 #endregion
 
 namespace Telnoren.Commerce.Repositories
-{ using Commerce = Telnoren.Commerce.Repositories;
+{
     [Export(typeof(IShippingRepository))]
     [Export(typeof(ICartItemRepository))]
     [Export(typeof(IOrderRepository))]
@@ -498,7 +498,7 @@ namespace Telnoren.Commerce.Repositories
         public void Post(ICustomer customer)
         {
 
-            var data = new Commerce.Customer()
+            var data = new Customer()
                            {
                                Birthday = customer.Birthday,
                                City = customer.City,
@@ -932,7 +932,7 @@ namespace Telnoren.Commerce.Repositories
                 throw new ArgumentNullException("Post(IAdministrator administrator)");
             }
 
-            var data = new Commerce.Administrator();
+            var data = new Administrator();
             data.UserName = administrator.UserName;
             DataWriterContext.Administrators.InsertOnSubmit(data);
             DataWriterContext.SubmitChanges();
@@ -1166,7 +1166,7 @@ namespace Telnoren.Commerce.Repositories
         /// </summary>
         public void Post(IOrder order)
         {
-            var data = new Commerce.Order();
+            var data = new Order();
             // CopyTo reads order.Customer.Id, so it must run before Customer is cleared on the
             // next line.
             CopyTo(order, data);
@@ -1215,7 +1215,7 @@ namespace Telnoren.Commerce.Repositories
             foreach (var deleted in compare.Deleted)
             {
                 var i = deleted;
-                DataWriterContext.OrderItems.DeleteOnSubmit((Commerce.OrderItem)i);
+                DataWriterContext.OrderItems.DeleteOnSubmit((OrderItem)i);
             }
 
             foreach (var added in compare.Added)
@@ -1251,7 +1251,7 @@ namespace Telnoren.Commerce.Repositories
         /// Copies one order item and replaces all of its custom-field and variation rows. Each new
         /// row is submitted alone so its Id can be written back to the caller's object.
         /// </summary>
-        private void CopyTo(IOrderItem data, Commerce.Order order, OrderItem orderItem)
+        private void CopyTo(IOrderItem data, Order order, OrderItem orderItem)
         {
             orderItem.Discount = data.Discount;
             orderItem.Order = order;
@@ -1273,7 +1273,7 @@ namespace Telnoren.Commerce.Repositories
             DataWriterContext.SubmitChanges();
             foreach (var field in data.OrderItemCustomFields)
             {
-                var entity = new Commerce.OrderItemCustomField();
+                var entity = new OrderItemCustomField();
 
                 entity.Name = field.Name;
                 entity.OrderItem = orderItem;
@@ -1307,7 +1307,7 @@ namespace Telnoren.Commerce.Repositories
         /// Copies the order header. Customer is required because its Id is read without a check,
         /// while a null Cart stores a null CartId.
         /// </summary>
-        private void CopyTo(IOrder order, Commerce.Order item)
+        private void CopyTo(IOrder order, Order item)
         {
 
             item.Address1 = order.Address1;
@@ -1365,7 +1365,7 @@ namespace Telnoren.Commerce.Repositories
         /// </summary>
         public void Post(int customerId, IAddress address)
         {
-            var data = new Commerce.Address();
+            var data = new Address();
             data.CustomerId = customerId;
             data.Address1 = address.Address1;
             data.Address2 = address.Address2;
@@ -1434,7 +1434,7 @@ namespace Telnoren.Commerce.Repositories
         /// </summary>
         public void Post(IProductReview productReview)
         {
-            var data = new Commerce.ProductReview()
+            var data = new ProductReview()
                            {
                                CreateDate = productReview.CreateDate,
                                IsPublished = productReview.IsPublished,
@@ -1498,7 +1498,7 @@ namespace Telnoren.Commerce.Repositories
         /// </summary>
         public void Post(ISupportTicket supportTicket)
         {
-            var data = new Commerce.SupportTicket()
+            var data = new SupportTicket()
                            {
                                Body = supportTicket.Body,
                                CreateDate = supportTicket.CreateDate,
@@ -1512,7 +1512,7 @@ namespace Telnoren.Commerce.Repositories
             supportTicket.Id = data.Id;
             foreach (var reply in supportTicket.SupportReplies)
             {
-                var replyData = new Commerce.SupportReply
+                var replyData = new SupportReply
                                     {
 
                                         Body = reply.Body,
@@ -1562,7 +1562,7 @@ namespace Telnoren.Commerce.Repositories
             foreach (var added in comparedReplies.Added)
             {
                 var entity = added;
-                var replyData = new Commerce.SupportReply
+                var replyData = new SupportReply
                                     {
 
                                         Body = entity.Body,
@@ -1581,7 +1581,7 @@ namespace Telnoren.Commerce.Repositories
             foreach (var deleted in comparedReplies.Deleted)
             {
                 var entity = deleted;
-                DataWriterContext.SupportReplies.DeleteOnSubmit((Commerce.SupportReply)entity);
+                DataWriterContext.SupportReplies.DeleteOnSubmit((SupportReply)entity);
             }
             DataWriterContext.SubmitChanges();
         }
@@ -1617,7 +1617,7 @@ namespace Telnoren.Commerce.Repositories
         /// </summary>
         public void Post(IShipping shipping)
         {
-            var data = new Commerce.Shipping { Name = shipping.Name };
+            var data = new Shipping { Name = shipping.Name };
             DataWriterContext.Shippings.InsertOnSubmit(data);
             DataWriterContext.SubmitChanges();
 
@@ -1625,7 +1625,7 @@ namespace Telnoren.Commerce.Repositories
 
             foreach (var costRule in shipping.ShippingCostRules)
             {
-                var entity = new Commerce.ShippingCostRule { From = costRule.From, To = costRule.To, ShippingId = data.Id, Cost = costRule.Cost };
+                var entity = new ShippingCostRule { From = costRule.From, To = costRule.To, ShippingId = data.Id, Cost = costRule.Cost };
                 DataWriterContext.ShippingCostRules.InsertOnSubmit(entity);
                 DataWriterContext.SubmitChanges();
                 costRule.Id = entity.Id;
@@ -1705,7 +1705,7 @@ namespace Telnoren.Commerce.Repositories
             {
                 throw new System.Data.NoNullAllowedException("Post(IProduct product)");
             }
-            var data = new Commerce.Product();
+            var data = new Product();
             ((IProduct)data).Brand = product.Brand;
             data.Description = product.Description;
             data.Name = product.Name;
@@ -1721,7 +1721,7 @@ namespace Telnoren.Commerce.Repositories
             // resolve when the rows are submitted.
             foreach (var customField in product.ProductCustomFields)
             {
-                var entity = new Commerce.ProductCustomField()
+                var entity = new ProductCustomField()
                                  {
                                      CustomFieldId = customField.CustomField.Id,
                                      DateTimeValue = customField.DateTimeValue,
@@ -1735,7 +1735,7 @@ namespace Telnoren.Commerce.Repositories
 
             foreach (var saleItem in product.SaleItems)
             {
-                var si = new Commerce.SaleItem()
+                var si = new SaleItem()
                              {
                                  DeliveryDays = saleItem.DeliveryDays,
                                  Product = data,
@@ -1749,7 +1749,7 @@ namespace Telnoren.Commerce.Repositories
 
                 foreach (var variation in saleItem.ProductVariations)
                 {
-                    var v = new Commerce.ProductVariation()
+                    var v = new ProductVariation()
                                 {
                                     DateTimeValue = variation.DateTimeValue,
                                     NumberValue = variation.NumberValue,
@@ -1825,7 +1825,7 @@ namespace Telnoren.Commerce.Repositories
             foreach (var entity in compareCustomFields.Added)
             {
                 var mappingEntity = entity;
-                var pcf = new Commerce.ProductCustomField()
+                var pcf = new ProductCustomField()
                               {
                                   CustomFieldId = mappingEntity.CustomField.Id,
                                   DateTimeValue = mappingEntity.DateTimeValue,
@@ -1885,7 +1885,7 @@ namespace Telnoren.Commerce.Repositories
             foreach (var added in comparedSaleItems.Added)
             {
                 var entity = added;
-                var si = new Commerce.SaleItem()
+                var si = new SaleItem()
                              {
                                  DeliveryDays = entity.DeliveryDays,
                                  Product = item,
@@ -1899,7 +1899,7 @@ namespace Telnoren.Commerce.Repositories
 
                 foreach (var variation in entity.ProductVariations)
                 {
-                    var v = new Commerce.ProductVariation()
+                    var v = new ProductVariation()
                                 {
                                     DateTimeValue = variation.DateTimeValue,
                                     NumberValue = variation.NumberValue,
@@ -1918,7 +1918,7 @@ namespace Telnoren.Commerce.Repositories
                 var entity = deleted;
                 var si = (SaleItem)entity;
                 DataWriterContext.ProductVariations.DeleteAllOnSubmit(si.ProductVariations);
-                DataWriterContext.SaleItems.DeleteOnSubmit((Commerce.SaleItem)entity);
+                DataWriterContext.SaleItems.DeleteOnSubmit((SaleItem)entity);
             }
 
             // Images are compared against the product's loaded ProductImages association and
@@ -1931,7 +1931,7 @@ namespace Telnoren.Commerce.Repositories
             foreach (var deleted in compareProductImages.Deleted)
             {
                 var productImage = deleted;
-                DataWriterContext.ProductImages.DeleteOnSubmit((Commerce.ProductImage)productImage);
+                DataWriterContext.ProductImages.DeleteOnSubmit((ProductImage)productImage);
             }
             foreach (var added in compareProductImages.Added)
             {
@@ -2004,7 +2004,7 @@ namespace Telnoren.Commerce.Repositories
 
         public void Post(IProductQuestion productQuestion)
         {
-            var data = new Commerce.ProductQuestion()
+            var data = new ProductQuestion()
                            {
                                Answer = productQuestion.Answer,
                                AnswerDate = productQuestion.AnswerDate,
@@ -2062,7 +2062,7 @@ namespace Telnoren.Commerce.Repositories
 
         public void Post(ICountry country)
         {
-            var data = new Commerce.Country()
+            var data = new Country()
                            {
                                CountryCode = country.CountryCode,
                                CountryName = country.CountryName
@@ -2111,7 +2111,7 @@ namespace Telnoren.Commerce.Repositories
 
         public void Post(ICategory category)
         {
-            var data = new Commerce.Category();
+            var data = new Category();
             data.Name = category.Name;
             // A null Parent makes this a top-level category.
             if (category.Parent != null) data.ParentId = category.Parent.Id;else data.ParentId=default(int?);
@@ -2161,7 +2161,7 @@ namespace Telnoren.Commerce.Repositories
         /// </summary>
         public void Include(ICategory category, IProduct product)
         {
-            var data = new Commerce.CategoryProduct()
+            var data = new CategoryProduct()
                            {
                                CategoryId = category.Id,
                                ProductId = product.Id
@@ -2197,7 +2197,7 @@ namespace Telnoren.Commerce.Repositories
         /// </summary>
         public void Post(IProductType productType)
         {
-            var data = new Commerce.ProductType();
+            var data = new ProductType();
             data.Name = productType.Name;
             data.SkuAlias = productType.SkuAlias;
             data.IsEnable = productType.IsEnable;
@@ -2249,7 +2249,7 @@ namespace Telnoren.Commerce.Repositories
             foreach (var deleted in comparedCfs.Deleted)
             {
                 var entity = deleted;
-                DataWriterContext.ProductAttributes.DeleteOnSubmit(entity as Commerce.ProductAttribute);
+                DataWriterContext.ProductAttributes.DeleteOnSubmit(entity as ProductAttribute);
             }
 
             // The variations are reconciled separately, filtered by their own EntityType.
@@ -2265,7 +2265,7 @@ namespace Telnoren.Commerce.Repositories
             foreach (var deleted in comparedVs.Deleted)
             {
                 var entity = deleted;
-                DataWriterContext.ProductAttributes.DeleteOnSubmit(entity as Commerce.ProductAttribute);
+                DataWriterContext.ProductAttributes.DeleteOnSubmit(entity as ProductAttribute);
             }
 
             DataWriterContext.SubmitChanges();
@@ -2289,7 +2289,7 @@ namespace Telnoren.Commerce.Repositories
         /// ["S","M"] becomes "S\r\nM" on Windows. The parameters of each validation rule are stored
         /// as JSON.
         /// </summary>
-        private void AddVariation(Commerce.ProductType productType, IVariation i)
+        private void AddVariation(ProductType productType, IVariation i)
         {
             var pa = new ProductAttribute()
                          {
@@ -2321,7 +2321,7 @@ namespace Telnoren.Commerce.Repositories
         /// <summary>
         /// Same layout as AddVariation, except that EntityType marks the row as a custom field.
         /// </summary>
-        private void AddCustomField(Commerce.ProductType productType, ICustomField i)
+        private void AddCustomField(ProductType productType, ICustomField i)
         {
             var pa = new ProductAttribute()
                          {
@@ -2404,7 +2404,7 @@ namespace Telnoren.Commerce.Repositories
         /// </summary>
         public void Post(IPayment payment)
         {
-            var data = new Commerce.Payment()
+            var data = new Payment()
                            {
                                AmountChange = payment.AmountChange,
                                HeadLine = payment.HeadLine,
