@@ -10,7 +10,6 @@ using System.Linq.Expressions;
 using System.Web;
 using System.Web.Script.Serialization;
 using Telnoren.Collections;
-using Telnoren.Commerce.Common;
 using Telnoren.Commerce.ProductAttributes.Definition;
 
 #endregion

@@ -1,4 +1,3 @@
-using Telnoren.Commerce.Data;
 using Telnoren.Domain;
 using System.ComponentModel.Composition;
 using System.Linq;

@@ -1,4 +1,3 @@
-using Telnoren.Commerce.Data;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
