@@ -213,11 +213,11 @@ namespace Telnoren.Commerce.Repositories
             // Custom sizes are matched on Id. Stored rows with a match are updated in place by the
             // lambda. Incoming sizes with no stored match come back in Added, and stored rows with
             // no incoming match come back in Deleted.
-            var customSizes = DataWriterContext.ImageSizes.Where(i => i.IsCustom).ToList().Compare(shopSetting.ImageSettings.CustomSizes, (m, n) => m.Id == n.Id, (m, n) =>
+            var customSizes = DataWriterContext.ImageSizes.Where(i => i.IsCustom).ToList().Compare(shopSetting.ImageSettings.CustomSizes, (stored, incoming) => stored.Id == incoming.Id, (stored, incoming) =>
                                                                                                                                                                          {
-                                                                                                                                                                             m.Name = n.Name;
-                                                                                                                                                                             m.Height = n.Height;
-                                                                                                                                                                             m.Width = n.Width;
+                                                                                                                                                                             stored.Name = incoming.Name;
+                                                                                                                                                                             stored.Height = incoming.Height;
+                                                                                                                                                                             stored.Width = incoming.Width;
                                                                                                                                                                          });
             foreach (var added in customSizes.Added)
             {
@@ -309,11 +309,11 @@ namespace Telnoren.Commerce.Repositories
 
             // Stored sub-taxes matched by Id are updated in place. Incoming ones with no match are
             // inserted, and stored ones missing from the input are deleted.
-            var compare = DataWriterContext.SubTaxes.Where(i => i.TaxId == findItem.Id).Compare(tax.SubTaxes, (i1, i2) => i1.Id == i2.Id, (i1, i2) =>
+            var compare = DataWriterContext.SubTaxes.Where(i => i.TaxId == findItem.Id).Compare(tax.SubTaxes, (stored, incoming) => stored.Id == incoming.Id, (stored, incoming) =>
                                                                                                                                                     {
-                                                                                                                                                        i1.Country = i2.Country;
-                                                                                                                                                        i1.State = i2.State ?? "";
-                                                                                                                                                        i1.Percent = i2.Percent;
+                                                                                                                                                        stored.Country = incoming.Country;
+                                                                                                                                                        stored.State = incoming.State ?? "";
+                                                                                                                                                        stored.Percent = incoming.Percent;
                                                                                                                                                     });
             foreach (var added in compare.Added)
             {
@@ -646,7 +646,7 @@ namespace Telnoren.Commerce.Repositories
 
             // This call passes no update callback, so a rule that is kept causes no change. Only
             // links that were added or removed are written.
-            var compare = item.KillRules.Compare(promotionRule.KillRules, (i1, i2) => i1.Id == i2.Id);
+            var compare = item.KillRules.Compare(promotionRule.KillRules, (stored, incoming) => stored.Id == incoming.Id);
 
             foreach (var added in compare.Added)
             {
@@ -1087,18 +1087,18 @@ namespace Telnoren.Commerce.Repositories
 
             // Stored items matched by Id are updated in place. Incoming items with no match are
             // inserted, and stored items missing from the input are deleted.
-            var comparedItems = itemsInCartTable.Compare(cart.CartItems, (i1, i2) => i1.Id == i2.Id, (i1, i2) =>
+            var comparedItems = itemsInCartTable.Compare(cart.CartItems, (stored, incoming) => stored.Id == incoming.Id, (stored, incoming) =>
                                                                                                      {
-                                                                                                         i1.Discount = i2.Discount;
-                                                                                                         i1.Product = i2.Product;
-                                                                                                         i1.ProductName = i2.ProductName;
-                                                                                                         i1.Quantity = i2.Quantity;
-                                                                                                         i1.SaleItem = i2.SaleItem;
-                                                                                                         i1.SKU = i2.SKU;
-                                                                                                         i1.SubTotal = i2.SubTotal;
-                                                                                                         i1.TaxCost = i2.TaxCost;
-                                                                                                         i1.UnitPrice = i2.UnitPrice;
-                                                                                                         i1.Total = i2.Total;
+                                                                                                         stored.Discount = incoming.Discount;
+                                                                                                         stored.Product = incoming.Product;
+                                                                                                         stored.ProductName = incoming.ProductName;
+                                                                                                         stored.Quantity = incoming.Quantity;
+                                                                                                         stored.SaleItem = incoming.SaleItem;
+                                                                                                         stored.SKU = incoming.SKU;
+                                                                                                         stored.SubTotal = incoming.SubTotal;
+                                                                                                         stored.TaxCost = incoming.TaxCost;
+                                                                                                         stored.UnitPrice = incoming.UnitPrice;
+                                                                                                         stored.Total = incoming.Total;
                                                                                                      });
 
             foreach (var deleted in comparedItems.Deleted)
@@ -1209,7 +1209,7 @@ namespace Telnoren.Commerce.Repositories
 
             // Matched items go through the same CopyTo as new ones, so their custom fields and
             // variations are replaced, not merged.
-            var compare = items.Compare(order.OrderItems, (i1, i2) => i1.Id == i2.Id, (i1, i2) => CopyTo(i2, item, (OrderItem)i1));
+            var compare = items.Compare(order.OrderItems, (stored, incoming) => stored.Id == incoming.Id, (stored, incoming) => CopyTo(incoming, item, (OrderItem)stored));
 
             foreach (var deleted in compare.Deleted)
             {
@@ -1548,14 +1548,14 @@ namespace Telnoren.Commerce.Repositories
 
             var replies = DataWriterContext.SupportReplies.Where(i => i.SupportTicketId == item.Id).ToList();
 
-            var comparedReplies = replies.Compare(supportTicket.SupportReplies, (i1, i2) => i1.Id == i2.Id, (i1, i2) =>
+            var comparedReplies = replies.Compare(supportTicket.SupportReplies, (stored, incoming) => stored.Id == incoming.Id, (stored, incoming) =>
                                                                                                                 {
-                                                                                                                    i1.Body = i2.Body;
-                                                                                                                    i1.CreateDate = i2.CreateDate;
-                                                                                                                    i1.Email = i2.Email;
-                                                                                                                    i1.IsAdminReply = i2.IsAdminReply;
-                                                                                                                    i1.Subject = i2.Subject;
-                                                                                                                    i1.UserName = i2.UserName;
+                                                                                                                    stored.Body = incoming.Body;
+                                                                                                                    stored.CreateDate = incoming.CreateDate;
+                                                                                                                    stored.Email = incoming.Email;
+                                                                                                                    stored.IsAdminReply = incoming.IsAdminReply;
+                                                                                                                    stored.Subject = incoming.Subject;
+                                                                                                                    stored.UserName = incoming.UserName;
                                                                                                                 });
 
             foreach (var added in comparedReplies.Added)
@@ -1648,11 +1648,11 @@ namespace Telnoren.Commerce.Repositories
 
             // Matched rules get new From, To and Cost values. The From/To range itself is not
             // checked here.
-            var compare = items.Compare(shipping.ShippingCostRules, (i1, i2) => i1.Id == i2.Id, (i1, i2) =>
+            var compare = items.Compare(shipping.ShippingCostRules, (stored, incoming) => stored.Id == incoming.Id, (stored, incoming) =>
                                                                                                 {
-                                                                                                    i1.From = i2.From;
-                                                                                                    i1.To = i2.To;
-                                                                                                    i1.Cost = i2.Cost;
+                                                                                                    stored.From = incoming.From;
+                                                                                                    stored.To = incoming.To;
+                                                                                                    stored.Cost = incoming.Cost;
                                                                                                 });
             foreach (var deleted in compare.Deleted)
             {
@@ -1813,12 +1813,12 @@ namespace Telnoren.Commerce.Repositories
 
             var customFields = DataWriterContext.ProductCustomFields.Where(i => i.ProductId == item.Id).ToList();
 
-            var compareCustomFields = customFields.Compare(product.ProductCustomFields, (m, n) => m.Id == n.Id, (m, n) =>
+            var compareCustomFields = customFields.Compare(product.ProductCustomFields, (stored, incoming) => stored.Id == incoming.Id, (stored, incoming) =>
                                                                                                                {
-                                                                                                                   m.CustomField = n.CustomField;
-                                                                                                                   m.DateTimeValue = n.DateTimeValue;
-                                                                                                                   m.NumberValue = n.NumberValue;
-                                                                                                                   m.Value = n.Value;
+                                                                                                                   stored.CustomField = incoming.CustomField;
+                                                                                                                   stored.DateTimeValue = incoming.DateTimeValue;
+                                                                                                                   stored.NumberValue = incoming.NumberValue;
+                                                                                                                   stored.Value = incoming.Value;
                                                                                                                });
 
             foreach (var entity in compareCustomFields.Added)
@@ -1845,19 +1845,19 @@ namespace Telnoren.Commerce.Repositories
 
             // The update callback also reconciles each kept sale item's variations by Id.
             // Variations added there are keyed to the sale item's existing Id.
-            var comparedSaleItems = saleItems.Compare(product.SaleItems, (i1, i2) => i1.Id == i2.Id, (i1, i2) =>
+            var comparedSaleItems = saleItems.Compare(product.SaleItems, (stored, incoming) => stored.Id == incoming.Id, (stored, incoming) =>
                                                                                                          {
-                                                                                                             i1.DeliveryDays = i2.DeliveryDays;
-                                                                                                             i1.PurchasePrice = i2.PurchasePrice;
-                                                                                                             i1.RetailPrice = i2.RetailPrice;
-                                                                                                             i1.SKU = i2.SKU;
-                                                                                                             i1.Stock = i2.Stock;
-                                                                                                             var compareProductVariations = i1.ProductVariations.Compare(i2.ProductVariations, (n1, n2) => n1.Id == n2.Id, (n1, n2) =>
+                                                                                                             stored.DeliveryDays = incoming.DeliveryDays;
+                                                                                                             stored.PurchasePrice = incoming.PurchasePrice;
+                                                                                                             stored.RetailPrice = incoming.RetailPrice;
+                                                                                                             stored.SKU = incoming.SKU;
+                                                                                                             stored.Stock = incoming.Stock;
+                                                                                                             var compareProductVariations = stored.ProductVariations.Compare(incoming.ProductVariations, (storedVariation, incomingVariation) => storedVariation.Id == incomingVariation.Id, (storedVariation, incomingVariation) =>
                                                                                                                                                                                                                               {
-                                                                                                                                                                                                                                  n1.DateTimeValue = n2.DateTimeValue;
-                                                                                                                                                                                                                                  n1.NumberValue = n2.NumberValue;
-                                                                                                                                                                                                                                  n1.Value = n2.Value;
-                                                                                                                                                                                                                                  n1.Variation = n2.Variation;
+                                                                                                                                                                                                                                  storedVariation.DateTimeValue = incomingVariation.DateTimeValue;
+                                                                                                                                                                                                                                  storedVariation.NumberValue = incomingVariation.NumberValue;
+                                                                                                                                                                                                                                  storedVariation.Value = incomingVariation.Value;
+                                                                                                                                                                                                                                  storedVariation.Variation = incomingVariation.Variation;
                                                                                                                                                                                                                               });
 
                                                                                                              foreach (var added in compareProductVariations.Added)
@@ -1869,7 +1869,7 @@ namespace Telnoren.Commerce.Repositories
                                                                                                                                   NumberValue = variation.NumberValue,
                                                                                                                                   Value = variation.Value,
                                                                                                                                   VariationId = variation.Variation.Id,
-                                                                                                                                  SaleItemId = i1.Id
+                                                                                                                                  SaleItemId = stored.Id
                                                                                                                               };
 
                                                                                                                  DataWriterContext.ProductVariations.InsertOnSubmit(pv);
@@ -1922,10 +1922,10 @@ namespace Telnoren.Commerce.Repositories
 
             // Images are compared against the product's loaded ProductImages association and
             // matched by Id.
-            var compareProductImages = (item as IProduct).ProductImages.Compare(product.ProductImages, (i1, i2) => i1.Id == i2.Id, (i1, i2) =>
+            var compareProductImages = (item as IProduct).ProductImages.Compare(product.ProductImages, (stored, incoming) => stored.Id == incoming.Id, (stored, incoming) =>
                                                                                                                                     {
-                                                                                                                                        i1.Name = i2.Name;
-                                                                                                                                        i1.CoverImage = i2.CoverImage;
+                                                                                                                                        stored.Name = incoming.Name;
+                                                                                                                                        stored.CoverImage = incoming.CoverImage;
                                                                                                                                     });
             foreach (var deleted in compareProductImages.Deleted)
             {
@@ -1952,7 +1952,7 @@ namespace Telnoren.Commerce.Repositories
 
 
 
-            var compareCategories = existingCategories.Compare(product.Categories.Select(i => i.Id), (c1, c2) => c1 == c2);
+            var compareCategories = existingCategories.Compare(product.Categories.Select(i => i.Id), (storedId, incomingId) => storedId == incomingId);
             foreach (var mvc in compareCategories.Deleted)
             {
                 var entity = mvc;
@@ -2238,7 +2238,7 @@ namespace Telnoren.Commerce.Repositories
             var cfs = DataWriterContext.ProductAttributes.Where(i => i.ProductTypeId == item.Id && i.EntityType == (int)ProductAttributeEntityType.CustomField).ToList();
 
             // UpdateProductAttribute serves as the update callback for attributes matched by Id.
-            var comparedCfs = cfs.Compare(productType.CustomFields, (m, n) => m.Id == n.Id, UpdateProductAttribute);
+            var comparedCfs = cfs.Compare(productType.CustomFields, (stored, incoming) => stored.Id == incoming.Id, UpdateProductAttribute);
 
             foreach (var added in comparedCfs.Added)
             {
@@ -2254,7 +2254,7 @@ namespace Telnoren.Commerce.Repositories
             // The variations are reconciled separately, filtered by their own EntityType.
             var vs = DataWriterContext.ProductAttributes.Where(i => i.ProductTypeId == item.Id && i.EntityType == (int)ProductAttributeEntityType.Variation).ToList();
 
-            var comparedVs = vs.Compare(productType.Variations, (m, n) => m.Id == n.Id, UpdateProductAttribute);
+            var comparedVs = vs.Compare(productType.Variations, (stored, incoming) => stored.Id == incoming.Id, UpdateProductAttribute);
 
             foreach (var added in comparedVs.Added)
             {
@@ -2365,11 +2365,11 @@ namespace Telnoren.Commerce.Repositories
             dataRow.Selections = entity.Selections;
             dataRow.Sequence = entity.Sequence;
             dataRow.WebControl = entity.WebControl;
-            var ruleCompare = dataRow.ValidationRules.Compare(entity.ValidationRules, (r1, r2) => r1.Id == r2.Id, (r1, r2) =>
+            var ruleCompare = dataRow.ValidationRules.Compare(entity.ValidationRules, (stored, incoming) => stored.Id == incoming.Id, (stored, incoming) =>
                                                                                                                   {
-                                                                                                                      r1.ErrorMessage = r2.ErrorMessage;
-                                                                                                                      r1.Parameters = r2.Parameters;
-                                                                                                                      r1.Validator = r2.Validator;
+                                                                                                                      stored.ErrorMessage = incoming.ErrorMessage;
+                                                                                                                      stored.Parameters = incoming.Parameters;
+                                                                                                                      stored.Validator = incoming.Validator;
                                                                                                                   });
 
             foreach (var added in ruleCompare.Added)
