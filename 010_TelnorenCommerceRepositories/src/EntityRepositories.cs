@@ -219,11 +219,10 @@ namespace Telnoren.Commerce.Repositories
                                                                                                                                                                              stored.Height = incoming.Height;
                                                                                                                                                                              stored.Width = incoming.Width;
                                                                                                                                                                          });
-            foreach (var added in customSizes.Added)
+            foreach (var size in customSizes.Added)
             {
                 // Added holds the caller's objects, so a fresh ImageSize row is built from them
                 // with IsCustom forced to true.
-                var size = added;
                 var entity = new ImageSize()
                                  {
                                      Name = size.Name,
@@ -315,25 +314,23 @@ namespace Telnoren.Commerce.Repositories
                                                                                                                                                         stored.State = incoming.State ?? "";
                                                                                                                                                         stored.Percent = incoming.Percent;
                                                                                                                                                     });
-            foreach (var added in compare.Added)
+            foreach (var subTax in compare.Added)
             {
-                var obj = added;
                 var data = new SubTax();
                 data.Tax = findItem;
-                data.CountryCode = obj.Country == null ? null : obj.Country.CountryCode;
-                data.Percent = obj.Percent;
-                data.State = obj.State ?? "";
+                data.CountryCode = subTax.Country == null ? null : subTax.Country.CountryCode;
+                data.Percent = subTax.Percent;
+                data.State = subTax.State ?? "";
 
                 DataWriterContext.SubTaxes.InsertOnSubmit(data);
                 // Each new sub-tax is submitted on its own so its generated Id can be written back
                 // to the caller's object on the next line.
                 DataWriterContext.SubmitChanges();
-                obj.Id = data.Id;
+                subTax.Id = data.Id;
             }
             foreach (var deleted in compare.Deleted)
             {
-                var entity = deleted;
-                DataWriterContext.SubTaxes.DeleteOnSubmit((SubTax)entity);
+                DataWriterContext.SubTaxes.DeleteOnSubmit((SubTax)deleted);
             }
             // This final submit persists the field updates and the queued deletions.
             DataWriterContext.SubmitChanges();
@@ -615,12 +612,12 @@ namespace Telnoren.Commerce.Repositories
             // rule that is excluded.
             foreach (var rule in promotionRule.KillRules)
             {
-                var ex = new PromotionExclusiveRule()
+                var link = new PromotionExclusiveRule()
                              {
                                  PromotionRule = data,
                                  PromotionRuleId2 = rule.Id
                              };
-                DataWriterContext.PromotionExclusiveRules.InsertOnSubmit(ex);
+                DataWriterContext.PromotionExclusiveRules.InsertOnSubmit(link);
             }
 
             DataWriterContext.SubmitChanges();
@@ -650,22 +647,22 @@ namespace Telnoren.Commerce.Repositories
 
             foreach (var added in compare.Added)
             {
-                var ex = new PromotionExclusiveRule()
+                var link = new PromotionExclusiveRule()
                              {
                                  PromotionRule = item,
                                  PromotionRuleId2 = added.Id
                              };
-                DataWriterContext.PromotionExclusiveRules.InsertOnSubmit(ex);
+                DataWriterContext.PromotionExclusiveRules.InsertOnSubmit(link);
             }
 
-            foreach (var deletd in compare.Deleted)
+            foreach (var deleted in compare.Deleted)
             {
                 // A removed link is found by the pair of rule Ids, and a pair that no longer
                 // exists is skipped.
-                var n = DataWriterContext.PromotionExclusiveRules.Where(i => i.PromotionRuleId1 == item.Id && i.PromotionRuleId2 == deletd.Id).FirstOrDefault();
-                if (n != null)
+                var link = DataWriterContext.PromotionExclusiveRules.Where(i => i.PromotionRuleId1 == item.Id && i.PromotionRuleId2 == deleted.Id).FirstOrDefault();
+                if (link != null)
                 {
-                    DataWriterContext.PromotionExclusiveRules.DeleteOnSubmit(n);
+                    DataWriterContext.PromotionExclusiveRules.DeleteOnSubmit(link);
                 }
             }
 
@@ -1103,32 +1100,30 @@ namespace Telnoren.Commerce.Repositories
 
             foreach (var deleted in comparedItems.Deleted)
             {
-                var entity = deleted;
-                DataWriterContext.CartItems.DeleteOnSubmit((CartItem)entity);
+                DataWriterContext.CartItems.DeleteOnSubmit((CartItem)deleted);
             }
             // Deletions are flushed before any insert is sent.
             DataWriterContext.SubmitChanges();
-            foreach (var added in comparedItems.Added)
+            foreach (var item in comparedItems.Added)
             {
-                var entity = added;
                 var cartItem = new CartItem()
                                    {
-                                       Discount = entity.Discount,
-                                       ProductName = entity.ProductName,
-                                       Quantity = entity.Quantity,
-                                       SKU = entity.SKU,
-                                       SubTotal = entity.SubTotal,
-                                       TaxCost = entity.TaxCost,
-                                       SaleItemId = entity.SaleItem.Id,
-                                       ProductId = entity.Product.Id,
-                                       Total = entity.Total,
-                                       UnitPrice = entity.UnitPrice,
+                                       Discount = item.Discount,
+                                       ProductName = item.ProductName,
+                                       Quantity = item.Quantity,
+                                       SKU = item.SKU,
+                                       SubTotal = item.SubTotal,
+                                       TaxCost = item.TaxCost,
+                                       SaleItemId = item.SaleItem.Id,
+                                       ProductId = item.Product.Id,
+                                       Total = item.Total,
+                                       UnitPrice = item.UnitPrice,
                                    };
                 // New items are tied to the cart through CartId, set from the caller's cart Id.
                 cartItem.CartId = cart.Id;
                 DataWriterContext.CartItems.InsertOnSubmit(cartItem);
                 DataWriterContext.SubmitChanges();
-                entity.Id = cartItem.Id;
+                item.Id = cartItem.Id;
             }
             DataWriterContext.SubmitChanges();
 
@@ -1213,18 +1208,16 @@ namespace Telnoren.Commerce.Repositories
 
             foreach (var deleted in compare.Deleted)
             {
-                var i = deleted;
-                DataWriterContext.OrderItems.DeleteOnSubmit((OrderItem)i);
+                DataWriterContext.OrderItems.DeleteOnSubmit((OrderItem)deleted);
             }
 
             foreach (var added in compare.Added)
             {
-                var o1 = added;
-                var oi = new OrderItem();
-                DataWriterContext.OrderItems.InsertOnSubmit(oi);
-                CopyTo(o1, item, oi);
+                var orderItem = new OrderItem();
+                DataWriterContext.OrderItems.InsertOnSubmit(orderItem);
+                CopyTo(added, item, orderItem);
                 // CopyTo submits, so the new item has its generated Id by this point.
-                o1.Id = oi.Id;
+                added.Id = orderItem.Id;
             }
 
             DataWriterContext.SubmitChanges();
@@ -1558,29 +1551,27 @@ namespace Telnoren.Commerce.Repositories
                                                                                                                     stored.UserName = incoming.UserName;
                                                                                                                 });
 
-            foreach (var added in comparedReplies.Added)
+            foreach (var reply in comparedReplies.Added)
             {
-                var entity = added;
                 var replyData = new SupportReply
                                     {
 
-                                        Body = entity.Body,
-                                        CreateDate = entity.CreateDate,
-                                        Email = entity.Email,
-                                        IsAdminReply = entity.IsAdminReply,
-                                        Subject = entity.Subject,
+                                        Body = reply.Body,
+                                        CreateDate = reply.CreateDate,
+                                        Email = reply.Email,
+                                        IsAdminReply = reply.IsAdminReply,
+                                        Subject = reply.Subject,
                                         SupportTicket = item,
-                                        UserName = entity.UserName
+                                        UserName = reply.UserName
                                     };
 
                 DataWriterContext.SupportReplies.InsertOnSubmit(replyData);
                 DataWriterContext.SubmitChanges();
-                entity.Id = replyData.Id;
+                reply.Id = replyData.Id;
             }
             foreach (var deleted in comparedReplies.Deleted)
             {
-                var entity = deleted;
-                DataWriterContext.SupportReplies.DeleteOnSubmit((SupportReply)entity);
+                DataWriterContext.SupportReplies.DeleteOnSubmit((SupportReply)deleted);
             }
             DataWriterContext.SubmitChanges();
         }
@@ -1656,18 +1647,16 @@ namespace Telnoren.Commerce.Repositories
                                                                                                 });
             foreach (var deleted in compare.Deleted)
             {
-                var entity = deleted;
-                DataWriterContext.ShippingCostRules.DeleteOnSubmit((ShippingCostRule)entity);
+                DataWriterContext.ShippingCostRules.DeleteOnSubmit((ShippingCostRule)deleted);
             }
             DataWriterContext.SubmitChanges();
-            foreach (var added in compare.Added)
+            foreach (var costRule in compare.Added)
             {
-                var entity = added;
-                var cost = new ShippingCostRule { From = entity.From, To = entity.To, ShippingId = item.Id, Cost = entity.Cost };
+                var cost = new ShippingCostRule { From = costRule.From, To = costRule.To, ShippingId = item.Id, Cost = costRule.Cost };
                 DataWriterContext.ShippingCostRules.InsertOnSubmit(cost);
                 DataWriterContext.SubmitChanges();
 
-                entity.Id = cost.Id;
+                costRule.Id = cost.Id;
             }
         }
 
@@ -1748,7 +1737,7 @@ namespace Telnoren.Commerce.Repositories
 
                 foreach (var variation in saleItem.ProductVariations)
                 {
-                    var v = new ProductVariation()
+                    var pv = new ProductVariation()
                                 {
                                     DateTimeValue = variation.DateTimeValue,
                                     NumberValue = variation.NumberValue,
@@ -1757,7 +1746,7 @@ namespace Telnoren.Commerce.Repositories
                                     VariationId = variation.Variation.Id
                                 };
 
-                    DataWriterContext.ProductVariations.InsertOnSubmit(v);
+                    DataWriterContext.ProductVariations.InsertOnSubmit(pv);
                     // The first submit here also writes the product and the rows queued before it,
                     // so the product has its Id from this point on.
                     DataWriterContext.SubmitChanges();
@@ -1821,24 +1810,22 @@ namespace Telnoren.Commerce.Repositories
                                                                                                                    stored.Value = incoming.Value;
                                                                                                                });
 
-            foreach (var entity in compareCustomFields.Added)
+            foreach (var customField in compareCustomFields.Added)
             {
-                var mappingEntity = entity;
                 var pcf = new ProductCustomField()
                               {
-                                  CustomFieldId = mappingEntity.CustomField.Id,
-                                  DateTimeValue = mappingEntity.DateTimeValue,
-                                  NumberValue = mappingEntity.NumberValue,
+                                  CustomFieldId = customField.CustomField.Id,
+                                  DateTimeValue = customField.DateTimeValue,
+                                  NumberValue = customField.NumberValue,
                                   Product = item,
-                                  Value = mappingEntity.Value,
+                                  Value = customField.Value,
                               };
 
                 DataWriterContext.ProductCustomFields.InsertOnSubmit(pcf);
             }
-            foreach (var entity in compareCustomFields.Deleted)
+            foreach (var customField in compareCustomFields.Deleted)
             {
-                var mappingEntity = entity;
-                DataWriterContext.ProductCustomFields.DeleteOnSubmit(mappingEntity as ProductCustomField);
+                DataWriterContext.ProductCustomFields.DeleteOnSubmit(customField as ProductCustomField);
             }
 
             var saleItems = DataWriterContext.SaleItems.Where(i => i.ProductId == item.Id).ToList();
@@ -1860,9 +1847,8 @@ namespace Telnoren.Commerce.Repositories
                                                                                                                                                                                                                                   storedVariation.Variation = incomingVariation.Variation;
                                                                                                                                                                                                                               });
 
-                                                                                                             foreach (var added in compareProductVariations.Added)
+                                                                                                             foreach (var variation in compareProductVariations.Added)
                                                                                                              {
-                                                                                                                 var variation = added;
                                                                                                                  var pv = new ProductVariation()
                                                                                                                               {
                                                                                                                                   DateTimeValue = variation.DateTimeValue,
@@ -1874,31 +1860,29 @@ namespace Telnoren.Commerce.Repositories
 
                                                                                                                  DataWriterContext.ProductVariations.InsertOnSubmit(pv);
                                                                                                              }
-                                                                                                             foreach (var deleted in compareProductVariations.Deleted)
+                                                                                                             foreach (var variation in compareProductVariations.Deleted)
                                                                                                              {
-                                                                                                                 var variation = deleted;
                                                                                                                  DataWriterContext.ProductVariations.DeleteOnSubmit(variation as ProductVariation);
                                                                                                              }
                                                                                                          });
 
-            foreach (var added in comparedSaleItems.Added)
+            foreach (var saleItem in comparedSaleItems.Added)
             {
-                var entity = added;
                 var si = new SaleItem()
                              {
-                                 DeliveryDays = entity.DeliveryDays,
+                                 DeliveryDays = saleItem.DeliveryDays,
                                  Product = item,
-                                 PurchasePrice = entity.PurchasePrice,
-                                 RetailPrice = entity.RetailPrice,
-                                 SKU = entity.SKU,
-                                 Stock = entity.Stock
+                                 PurchasePrice = saleItem.PurchasePrice,
+                                 RetailPrice = saleItem.RetailPrice,
+                                 SKU = saleItem.SKU,
+                                 Stock = saleItem.Stock
                              };
 
                 DataWriterContext.SaleItems.InsertOnSubmit(si);
 
-                foreach (var variation in entity.ProductVariations)
+                foreach (var variation in saleItem.ProductVariations)
                 {
-                    var v = new ProductVariation()
+                    var pv = new ProductVariation()
                                 {
                                     DateTimeValue = variation.DateTimeValue,
                                     NumberValue = variation.NumberValue,
@@ -1907,17 +1891,16 @@ namespace Telnoren.Commerce.Repositories
                                     VariationId = variation.Variation.Id
                                 };
 
-                    DataWriterContext.ProductVariations.InsertOnSubmit(v);
+                    DataWriterContext.ProductVariations.InsertOnSubmit(pv);
                 }
             }
             // The variations of a removed sale item are queued for deletion before the sale item
             // itself.
             foreach (var deleted in comparedSaleItems.Deleted)
             {
-                var entity = deleted;
-                var si = (SaleItem)entity;
+                var si = (SaleItem)deleted;
                 DataWriterContext.ProductVariations.DeleteAllOnSubmit(si.ProductVariations);
-                DataWriterContext.SaleItems.DeleteOnSubmit((SaleItem)entity);
+                DataWriterContext.SaleItems.DeleteOnSubmit(si);
             }
 
             // Images are compared against the product's loaded ProductImages association and
@@ -1927,14 +1910,12 @@ namespace Telnoren.Commerce.Repositories
                                                                                                                                         stored.Name = incoming.Name;
                                                                                                                                         stored.CoverImage = incoming.CoverImage;
                                                                                                                                     });
-            foreach (var deleted in compareProductImages.Deleted)
+            foreach (var productImage in compareProductImages.Deleted)
             {
-                var productImage = deleted;
                 DataWriterContext.ProductImages.DeleteOnSubmit((ProductImage)productImage);
             }
-            foreach (var added in compareProductImages.Added)
+            foreach (var productImage in compareProductImages.Added)
             {
-                var productImage = added;
                 var img = new ProductImage
                               {
                                   Name = productImage.Name,
@@ -1953,22 +1934,21 @@ namespace Telnoren.Commerce.Repositories
 
 
             var compareCategories = existingCategories.Compare(product.Categories.Select(i => i.Id), (storedId, incomingId) => storedId == incomingId);
-            foreach (var mvc in compareCategories.Deleted)
+            foreach (var categoryId in compareCategories.Deleted)
             {
-                var entity = mvc;
                 var cps = (from m in DataWriterContext.CategoryProducts
-                           where m.CategoryId == entity
+                           where m.CategoryId == categoryId
                                  && m.ProductId == product.Id
                            select m);
 
                 DataWriterContext.CategoryProducts.DeleteAllOnSubmit(cps);
             }
 
-            foreach (var mvc in compareCategories.Added)
+            foreach (var categoryId in compareCategories.Added)
             {
                 var cp = new CategoryProduct
                 {
-                    CategoryId = mvc,
+                    CategoryId = categoryId,
                     ProductId = product.Id
                 };
                 DataWriterContext.CategoryProducts.InsertOnSubmit(cp);
@@ -2235,36 +2215,32 @@ namespace Telnoren.Commerce.Repositories
             item.HasWeight = productType.HasWeight;
             // Only attributes whose EntityType marks a custom field are loaded, so the variation
             // rows are not counted as deleted in this comparison.
-            var cfs = DataWriterContext.ProductAttributes.Where(i => i.ProductTypeId == item.Id && i.EntityType == (int)ProductAttributeEntityType.CustomField).ToList();
+            var customFields = DataWriterContext.ProductAttributes.Where(i => i.ProductTypeId == item.Id && i.EntityType == (int)ProductAttributeEntityType.CustomField).ToList();
 
             // UpdateProductAttribute serves as the update callback for attributes matched by Id.
-            var comparedCfs = cfs.Compare(productType.CustomFields, (stored, incoming) => stored.Id == incoming.Id, UpdateProductAttribute);
+            var comparedCustomFields = customFields.Compare(productType.CustomFields, (stored, incoming) => stored.Id == incoming.Id, UpdateProductAttribute);
 
-            foreach (var added in comparedCfs.Added)
+            foreach (var customField in comparedCustomFields.Added)
             {
-                var entity = added;
-                AddCustomField(item, entity);
+                AddCustomField(item, customField);
             }
-            foreach (var deleted in comparedCfs.Deleted)
+            foreach (var customField in comparedCustomFields.Deleted)
             {
-                var entity = deleted;
-                DataWriterContext.ProductAttributes.DeleteOnSubmit(entity as ProductAttribute);
+                DataWriterContext.ProductAttributes.DeleteOnSubmit(customField as ProductAttribute);
             }
 
             // The variations are reconciled separately, filtered by their own EntityType.
-            var vs = DataWriterContext.ProductAttributes.Where(i => i.ProductTypeId == item.Id && i.EntityType == (int)ProductAttributeEntityType.Variation).ToList();
+            var variations = DataWriterContext.ProductAttributes.Where(i => i.ProductTypeId == item.Id && i.EntityType == (int)ProductAttributeEntityType.Variation).ToList();
 
-            var comparedVs = vs.Compare(productType.Variations, (stored, incoming) => stored.Id == incoming.Id, UpdateProductAttribute);
+            var comparedVariations = variations.Compare(productType.Variations, (stored, incoming) => stored.Id == incoming.Id, UpdateProductAttribute);
 
-            foreach (var added in comparedVs.Added)
+            foreach (var variation in comparedVariations.Added)
             {
-                var entity = added;
-                AddVariation(item, entity);
+                AddVariation(item, variation);
             }
-            foreach (var deleted in comparedVs.Deleted)
+            foreach (var variation in comparedVariations.Deleted)
             {
-                var entity = deleted;
-                DataWriterContext.ProductAttributes.DeleteOnSubmit(entity as ProductAttribute);
+                DataWriterContext.ProductAttributes.DeleteOnSubmit(variation as ProductAttribute);
             }
 
             DataWriterContext.SubmitChanges();
@@ -2288,63 +2264,63 @@ namespace Telnoren.Commerce.Repositories
         /// ["S","M"] becomes "S\r\nM" on Windows. The parameters of each validation rule are stored
         /// as JSON.
         /// </summary>
-        private void AddVariation(ProductType productType, IVariation i)
+        private void AddVariation(ProductType productType, IVariation variation)
         {
             var pa = new ProductAttribute()
                          {
-                             DataFormat = (int)i.DataFormat,
-                             DefaultValues = i.DefaultValues,
+                             DataFormat = (int)variation.DataFormat,
+                             DefaultValues = variation.DefaultValues,
                              EntityType = (int)ProductAttributeEntityType.Variation,
-                             Name = i.Name,
+                             Name = variation.Name,
                              ProductType = productType,
-                             Selections = string.Join(Environment.NewLine, i.Selections.ToArray()),
-                             Sequence = i.Sequence,
-                             WebControlName = i.WebControl.Name
+                             Selections = string.Join(Environment.NewLine, variation.Selections.ToArray()),
+                             Sequence = variation.Sequence,
+                             WebControlName = variation.WebControl.Name
                          };
 
             DataWriterContext.ProductAttributes.InsertOnSubmit(pa);
 
-            foreach (var rule in i.ValidationRules)
+            foreach (var rule in variation.ValidationRules)
             {
-                var ru = new ValidationRule()
+                var validationRule = new ValidationRule()
                              {
                                  ErrorMessage = rule.ErrorMessage,
                                  Parameters = serializer.Serialize(rule.Parameters),
                                  ProductAttribute = pa,
                                  ValidatorName = rule.Validator.Name
                              };
-                DataWriterContext.ValidationRules.InsertOnSubmit(ru);
+                DataWriterContext.ValidationRules.InsertOnSubmit(validationRule);
             }
         }
 
         /// <summary>
         /// Same layout as AddVariation, except that EntityType marks the row as a custom field.
         /// </summary>
-        private void AddCustomField(ProductType productType, ICustomField i)
+        private void AddCustomField(ProductType productType, ICustomField customField)
         {
             var pa = new ProductAttribute()
                          {
-                             DataFormat = (int)i.DataFormat,
-                             DefaultValues = i.DefaultValues,
+                             DataFormat = (int)customField.DataFormat,
+                             DefaultValues = customField.DefaultValues,
                              EntityType = (int)ProductAttributeEntityType.CustomField,
-                             Name = i.Name,
+                             Name = customField.Name,
                              ProductType = productType,
-                             Selections = string.Join(Environment.NewLine, i.Selections.ToArray()),
-                             Sequence = i.Sequence,
-                             WebControlName = i.WebControl.Name
+                             Selections = string.Join(Environment.NewLine, customField.Selections.ToArray()),
+                             Sequence = customField.Sequence,
+                             WebControlName = customField.WebControl.Name
                          };
 
             DataWriterContext.ProductAttributes.InsertOnSubmit(pa);
-            foreach (var rule in i.ValidationRules)
+            foreach (var rule in customField.ValidationRules)
             {
-                var ru = new ValidationRule()
+                var validationRule = new ValidationRule()
                              {
                                  ErrorMessage = rule.ErrorMessage,
                                  Parameters = serializer.Serialize(rule.Parameters),
                                  ProductAttribute = pa,
                                  ValidatorName = rule.Validator.Name
                              };
-                DataWriterContext.ValidationRules.InsertOnSubmit(ru);
+                DataWriterContext.ValidationRules.InsertOnSubmit(validationRule);
             }
         }
 
@@ -2374,20 +2350,18 @@ namespace Telnoren.Commerce.Repositories
 
             foreach (var added in ruleCompare.Added)
             {
-                var r = added;
                 var rule = new ValidationRule()
                                {
-                                   ErrorMessage = r.ErrorMessage,
-                                   Parameters = serializer.Serialize(r.Parameters),
+                                   ErrorMessage = added.ErrorMessage,
+                                   Parameters = serializer.Serialize(added.Parameters),
                                    ProductAttribute = dataRow as ProductAttribute,
-                                   ValidatorName = r.Validator.Name,
+                                   ValidatorName = added.Validator.Name,
                                };
                 DataWriterContext.ValidationRules.InsertOnSubmit(rule);
             }
             foreach (var deleted in ruleCompare.Deleted)
             {
-                var r = deleted;
-                DataWriterContext.ValidationRules.DeleteOnSubmit(r as ValidationRule);
+                DataWriterContext.ValidationRules.DeleteOnSubmit(deleted as ValidationRule);
             }
         }
         #endregion
