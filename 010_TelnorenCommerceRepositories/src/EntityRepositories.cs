@@ -236,8 +236,7 @@ namespace Telnoren.Commerce.Repositories
             {
                 // Deleted holds the stored ImageSize rows themselves, which is why the cast back
                 // to the entity type is needed.
-                var entity = (size as ImageSize);
-                DataWriterContext.ImageSizes.DeleteOnSubmit(entity);
+                DataWriterContext.ImageSizes.DeleteOnSubmit(size as ImageSize);
             }
             // One submit covers the settings row, all four built-in sizes and every custom-size
             // change.
@@ -696,7 +695,7 @@ namespace Telnoren.Commerce.Repositories
         /// </summary>
         public IQueryable<ICartItem> CartItems
         {
-            get { return DataWriterContext.CartItems as IQueryable<ICartItem>; }
+            get { return DataWriterContext.CartItems; }
         }
 
         /// <summary>
