@@ -4,6 +4,7 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Data.Linq;
 using System.Data.Linq.Mapping;
+using Telnoren.Commerce.ProductAttributes.Definition;
 
 namespace Telnoren.Commerce.Repositories
 {
@@ -52,7 +53,7 @@ namespace Telnoren.Commerce.Repositories
                     // Rows with EntityType 0 are the custom fields of this type; rows not
                     // implementing ICustomField are dropped by OfType.
                     _CustomFields = DataContext.ProductAttributes
-                        .Where(i => i.EntityType == 0 
+                        .Where(i => i.EntityType == (int)ProductAttributeEntityType.CustomField 
                             && i.ProductTypeId == this.Id)
                         .OfType<ICustomField>()
                         .ToList();
@@ -79,7 +80,7 @@ namespace Telnoren.Commerce.Repositories
                     // ToList runs the query now, so this needs an open DataContext at the first
                     // read.
                     _Variations = DataContext.ProductAttributes
-                        .Where(i => i.EntityType == 1 
+                        .Where(i => i.EntityType == (int)ProductAttributeEntityType.Variation 
                             && i.ProductTypeId == this.Id)
                         .OfType<IVariation>()
                         .ToList();
