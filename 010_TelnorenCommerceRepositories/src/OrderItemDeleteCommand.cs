@@ -19,17 +19,17 @@ namespace Telnoren.Commerce.Repositories
         protected override string BuildCondition()
         {
             // Ids are ints, so joining them into the SQL cannot inject text.
-            var commandText = string.Empty; // The ids are system-generated integers, so they are written into the command text directly.
+            var condition = string.Empty; // The ids are system-generated integers, so they are written into the command text directly.
 
             int[] ids = this.EntitySet.Select(i => i.Id).ToArray();
 
             // An empty set gives " 1=2 ", a condition that matches no row, so nothing is deleted
             // instead of an invalid "in ()". Example: ids 4 and 9 give " Id in (4, 9) ".
             if (ids.Length == 0)
-                commandText = " 1=2 ";
-            else commandText = " Id in (" + string.Join(", ", ids) + ") ";
+                condition = " 1=2 ";
+            else condition = " Id in (" + string.Join(", ", ids) + ") ";
 
-            return commandText;
+            return condition;
         }
     }
 }

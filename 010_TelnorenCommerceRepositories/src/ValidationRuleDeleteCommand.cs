@@ -23,17 +23,17 @@ namespace Telnoren.Commerce.Repositories
         protected override string BuildCondition()
         {
             var ids = this.EntitySet.Select(i => i.Id).ToArray();
-            var prefix = string.Empty;
+            var condition = string.Empty;
             if (ids.Length == 0)
             {
-                prefix = " 1=2 ";
+                condition = " 1=2 ";
             }
             else
             {
-                prefix = " Id in (" + String.Join(", ", ids) + ") ";
+                condition = " Id in (" + String.Join(", ", ids) + ") ";
 
             }
-            return prefix;
+            return condition;
         }
     }
 }
