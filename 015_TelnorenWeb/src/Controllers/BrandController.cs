@@ -34,7 +34,7 @@ namespace Telnoren.Web.Controllers
                                           var productId = i.ProductId;
                                           var productName = i.Name;
                                           var productPrice = i.Price.ToString("C");
-                                          var productThumbnail = combianThumbnailImageUrl(i.Thumbnail);
+                                          var productThumbnail = CombineThumbnailImageUrl(i.Thumbnail);
                                           var productDetailUrl = Url.Action<ProductController>(m => m.View(i.ProductId, null));
 
                                           return new { productId, productName, productPrice, productThumbnail, productDetailUrl };
@@ -49,7 +49,7 @@ namespace Telnoren.Web.Controllers
             Select(brand);
         }
        
-        private string combianThumbnailImageUrl(string thumbnailName)
+        private string CombineThumbnailImageUrl(string thumbnailName)
         {
             if (!string.IsNullOrEmpty(thumbnailName))
             {

@@ -195,13 +195,13 @@ namespace Telnoren.Web.Controllers
         {
             // The cart is cached in ViewData so repeated calls within one request open it through
             // the service only once.
-            var Cart = ViewData["Cart"] as Cart;
-            if (Cart == null)
+            var cart = ViewData["Cart"] as Cart;
+            if (cart == null)
             {
                 var service = new CartService();
-                ViewData["Cart"] = Cart = service.OpenCart();
+                ViewData["Cart"] = cart = service.OpenCart();
             }
-            return Cart;
+            return cart;
         }
 
         #endregion

@@ -27,12 +27,12 @@ namespace Telnoren.Web.Controllers
             }
             BindViewData();
 
-            var cs = new CategoryService();
-            var root = cs.GetCategoriesByProductId(id).OrderBy(i => i.Children.Count()).FirstOrDefault();
+            var categoryService = new CategoryService();
+            var root = categoryService.GetCategoriesByProductId(id).OrderBy(i => i.Children.Count()).FirstOrDefault();
             Select(root);
 
-            var ps = new ProductService();
-            var product = ps.GetProductById(id);
+            var productService = new ProductService();
+            var product = productService.GetProductById(id);
             var price = product.Sales.Min(i => i.Price).ToString("C") + " - " + product.Sales.Max(i => i.Price).ToString("C");
             var stock = product.Sales.Min(i => i.Stock) + " - " + product.Sales.Max(i => i.Stock);
             var leadTime = product.Sales.Min(s => s.DeliveryDays) + " - " + product.Sales.Max(s => s.DeliveryDays);
@@ -51,24 +51,24 @@ namespace Telnoren.Web.Controllers
 
             if (RouteData.Values.Keys.Contains("orderid"))
             {
-                var orderIdStr = RouteData.Values["orderid"].ToString();
+                var orderIdText = RouteData.Values["orderid"].ToString();
                 var orderId = 0;
-                if (int.TryParse(orderIdStr, out orderId) && orderId > 0)
+                if (int.TryParse(orderIdText, out orderId) && orderId > 0)
                 {
-                    var u = ContextContainer.Current.Resolve<User>();
-                    if (null != u)
+                    var user = ContextContainer.Current.Resolve<User>();
+                    if (null != user)
                     {
-                        var c = Telnoren.Commerce.UserAction.GetCustomer(u);
-                        if (null != c && c.Id > 0)
+                        var customer = Telnoren.Commerce.UserAction.GetCustomer(user);
+                        if (null != customer && customer.Id > 0)
                         {
-                            var s = new OrderService();
-                            var o = s.GetOrderForReview(orderId, c.Id, product.Id, OrderStatus.DeliveryCompleted);
-                            if (null != o)
+                            var orderService = new OrderService();
+                            var order = orderService.GetOrderForReview(orderId, customer.Id, product.Id, OrderStatus.DeliveryCompleted);
+                            if (null != order)
                             {
-                                var count = product.Reviews.Count(r => r.Customer.Id == c.Id && r.Order.Id == orderId);
+                                var count = product.Reviews.Count(r => r.Customer.Id == customer.Id && r.Order.Id == orderId);
                                 if (count == 0)
                                 {
-                                    ViewData["Order"] = o;
+                                    ViewData["Order"] = order;
                                 }
                             }
                         }
@@ -116,8 +116,8 @@ namespace Telnoren.Web.Controllers
 
         public ActionResult Question(int productId, int? page)
         {
-            var q = new ProductService();
-            return Json(q.GetProductQuestions(productId, page, 10), JsonRequestBehavior.AllowGet);
+            var productService = new ProductService();
+            return Json(productService.GetProductQuestions(productId, page, 10), JsonRequestBehavior.AllowGet);
         }
 
         [HttpPost]
@@ -133,8 +133,8 @@ namespace Telnoren.Web.Controllers
 
         public ActionResult Review(int productId, int? page)
         {
-            var q = new ProductService();
-            return Json(q.GetProductReviews(productId, page, 10), JsonRequestBehavior.AllowGet);
+            var productService = new ProductService();
+            return Json(productService.GetProductReviews(productId, page, 10), JsonRequestBehavior.AllowGet);
         }
 
         protected override void Execute(RequestContext requestContext)
