@@ -24,7 +24,7 @@ namespace Telnoren.Web.Controllers
         [HttpPost]
         public ActionResult Index(List<CartItem> cartItems)
         {
-            Dictionary<int, int> cartIdQuantities = new Dictionary<int, int>();
+            Dictionary<int, int> saleItemQuantities = new Dictionary<int, int>();
             // The form posts a comma-separated list of sale item ids in "Id", and each id's
             // quantity in its own field named "Id_{id}_Quantity", e.g. Id "3,7" with Id_3_Quantity
             // "2" and Id_7_Quantity "5" gives {3:2, 7:5}.
@@ -36,19 +36,19 @@ namespace Telnoren.Web.Controllers
                 {
                     var id = 0;
                     var quantity = 0;
-                    var val = Request["Id_" + itemId + "_Quantity"];
+                    var quantityText = Request["Id_" + itemId + "_Quantity"];
                     // An id with no quantity field, or an empty one, is skipped and its quantity
                     // stays unchanged.
-                    if (!string.IsNullOrEmpty(val))
+                    if (!string.IsNullOrEmpty(quantityText))
                     {
                         // Both the id and the quantity must parse as integers; a pair with either
                         // one not numeric is dropped rather than failing the whole post.
                         if (int.TryParse(itemId, out id) &&
-                       int.TryParse(val, out quantity))
+                       int.TryParse(quantityText, out quantity))
                         {
                             // Dictionary.Add throws on a repeated key, so an id listed twice in
                             // "Id" with a valid quantity makes this request fail.
-                            cartIdQuantities.Add(id, quantity);
+                            saleItemQuantities.Add(id, quantity);
                         }
                         else
                         {
@@ -59,12 +59,12 @@ namespace Telnoren.Web.Controllers
             }
 
             // With no valid pairs no service is created and the cart is shown as it was.
-            if (cartIdQuantities.Count > 0)
+            if (saleItemQuantities.Count > 0)
             {
                 CartService service = new CartService();
-                foreach (var iq in cartIdQuantities)
+                foreach (var itemQuantity in saleItemQuantities)
                 {
-                    service.UpdateItemQuntity(iq.Key, iq.Value);
+                    service.UpdateItemQuntity(itemQuantity.Key, itemQuantity.Value);
                 }
             }
 
@@ -97,15 +97,15 @@ namespace Telnoren.Web.Controllers
         {
             BindViewData();
             BindCartLinks();
-            BindAdresses();
+            BindAddresses();
 
             var service = new CartService();
-            var shippingInfo = service.GetShippingInfo(); ;
+            var shippingInfo = service.GetShippingInfo();
             BindShippingItems(shippingInfo.Shipping);
             BindShippingCountryItems(shippingInfo.Country);
             var paymentInfo = service.GetPaymentInfo();
             BindPaymentCountryItems(paymentInfo.InvoiceCountry);
-            BindPaymentItmes(paymentInfo.Payment);
+            BindPaymentItems(paymentInfo.Payment);
 
             ViewBag.Shipping = shippingInfo;
             ViewBag.Payment = paymentInfo;
@@ -159,7 +159,7 @@ namespace Telnoren.Web.Controllers
             BindShippingItems(shippingInfo.Shipping);
 
             var paymentInfo = service.GetPaymentInfo();
-            BindPaymentItmes(paymentInfo.Payment);
+            BindPaymentItems(paymentInfo.Payment);
 
             return View(paymentInfo);
         }
@@ -203,7 +203,7 @@ namespace Telnoren.Web.Controllers
             CartService cartService = new CartService();
             try
             {
-                var order = cartService.Purchase(remark, continueUrl);
+                cartService.Purchase(remark, continueUrl);
             }
             // A payment add-in that redirects ends the response with a ThreadAbortException; Mono
             // does not always raise it again after the catch below, so it is let through here.
@@ -252,7 +252,7 @@ namespace Telnoren.Web.Controllers
                     });
         }
 
-        private void BindAdresses()
+        private void BindAddresses()
         {
             CartService service = new CartService();
             ViewBag.Addresses = service.GetCurrentAddresses();
@@ -287,7 +287,7 @@ namespace Telnoren.Web.Controllers
             ViewBag.PaymentCountryItems = service.GetCountries(name);
         }
 
-        private void BindPaymentItmes(string name = null)
+        private void BindPaymentItems(string name = null)
         {
             ItemService service = new ItemService();
             ViewBag.PaymentItems = service.GetPayments(name);
