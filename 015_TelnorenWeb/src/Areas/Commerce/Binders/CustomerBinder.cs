@@ -24,7 +24,7 @@ namespace Telnoren.Web.Areas.Commerce.Binders
 
         protected override object CreateModel(ControllerContext controllerContext, ModelBindingContext bindingContext, Type modelType)
         {
-            var ret = Telnoren.IoC.ObjectContainer.CreateInstance<ICustomer>();
+            var customer = Telnoren.IoC.ObjectContainer.CreateInstance<ICustomer>();
             var formData = controllerContext.HttpContext.Request.Form;
             var countryCode = formData["Country.CountryCode"];
             // A blank country code leaves Country null rather than holding an empty code.
@@ -32,10 +32,10 @@ namespace Telnoren.Web.Areas.Commerce.Binders
             {
                 var country = Telnoren.IoC.ObjectContainer.CreateInstance<ICountry>();
                 country.CountryCode = countryCode;
-                ret.Country = country;
+                customer.Country = country;
             }
 
-            return ret;
+            return customer;
         }
     }
 }

@@ -34,39 +34,39 @@ namespace Telnoren.Web.Areas.Commerce.Binders
             {
                 return base.CreateModel(controllerContext, bindingContext, modelType);
             }
-            var ret = Telnoren.IoC.ObjectContainer.CreateInstance<IProduct>();
-            var context = controllerContext.HttpContext.Request.Form;
+            var product = Telnoren.IoC.ObjectContainer.CreateInstance<IProduct>();
+            var form = controllerContext.HttpContext.Request.Form;
             // Throws when the form has no parseable "Id", so every post must carry one, including
             // for a new product.
-            ret.Id = int.Parse(context["Id"]);
+            product.Id = int.Parse(form["Id"]);
 
             int typeId;
-            if (int.TryParse(context["ProductType.Id"], out typeId))
+            if (int.TryParse(form["ProductType.Id"], out typeId))
             {
                 var type = Telnoren.IoC.ObjectContainer.CreateInstance<IProductType>();
                 type.Id = typeId;
-                ret.ProductType = type;
+                product.ProductType = type;
             }
 
             // An empty or whitespace BrandId leaves Brand null; any other value must parse as an
             // int or binding throws.
-            var brandId = context["BrandId"];
+            var brandId = form["BrandId"];
             if (!string.IsNullOrWhiteSpace(brandId))
             {
                 var brand = Telnoren.IoC.ObjectContainer.CreateInstance<IBrand>();
                 brand.Id = int.Parse(brandId);
-                ret.Brand = brand;
+                product.Brand = brand;
             }
 
             int taxId;
-            if (int.TryParse(context["Tax.Id"], out taxId))
+            if (int.TryParse(form["Tax.Id"], out taxId))
             {
                 var tax = Telnoren.IoC.ObjectContainer.CreateInstance<ITax>();
                 tax.Id = taxId;
-                ret.Tax = tax;
+                product.Tax = tax;
             }
 
-            ret.ProductCustomFields = new List<IProductCustomField>();
+            product.ProductCustomFields = new List<IProductCustomField>();
             var i = 0;
             // Rows are read in order from index 0 while a row posts its Id; a blank Name is handed
             // on to the field's rules.
@@ -74,8 +74,8 @@ namespace Telnoren.Web.Areas.Commerce.Binders
             {
                 var prefix = "CustomFields[" + i.ToString() + "]";
                 var fieldNameKey = prefix + ".Name";
-                var fieldValue = context[fieldNameKey];
-                var existingFieldId = context[prefix + ".Id"];
+                var fieldValue = form[fieldNameKey];
+                var existingFieldId = form[prefix + ".Id"];
                 if (existingFieldId == null)
                 {
                     break;
@@ -86,14 +86,14 @@ namespace Telnoren.Web.Areas.Commerce.Binders
                 // throws.
                 fieldValueEntity.Id = int.Parse(existingFieldId);
                 fieldValueEntity.Value = fieldValue;
-                fieldValueEntity.Product = ret;
+                fieldValueEntity.Product = product;
 
-                var customFieldId = int.Parse(context[prefix + ".CustomField.Id"]);
+                var customFieldId = int.Parse(form[prefix + ".CustomField.Id"]);
                 // The type stub created above loads its CustomFields by its Id; a row whose field
                 // is not of the posted type is refused.
-                var element = ret.ProductType == null ? null : ret.ProductType.CustomFields.Where(n => n.Id == customFieldId).FirstOrDefault();
-                fieldValueEntity.CustomField = element;
-                if (element == null)
+                var customField = product.ProductType == null ? null : product.ProductType.CustomFields.Where(n => n.Id == customFieldId).FirstOrDefault();
+                fieldValueEntity.CustomField = customField;
+                if (customField == null)
                 {
                     bindingContext.ModelState.AddModelError(fieldNameKey, "The custom field cannot be found.".Localize());
                     i++;
@@ -102,27 +102,27 @@ namespace Telnoren.Web.Areas.Commerce.Binders
 
                 // Validation errors go under the ".Name" key so they show against the field the
                 // user typed into.
-                var errors = ProductAttributeCommand.Validate(element, fieldValueEntity.Value);
+                var errors = ProductAttributeCommand.Validate(customField, fieldValueEntity.Value);
                 if (errors.Count > 0)
                 {
-                    var ms = new ModelState();
+                    var modelState = new ModelState();
                     for (var j = 0; j < errors.Count; j++)
                     {
-                        ms.Errors.Add(errors[j]);
+                        modelState.Errors.Add(errors[j]);
                     }
 
-                    bindingContext.ModelState.Add(fieldNameKey, ms);
+                    bindingContext.ModelState.Add(fieldNameKey, modelState);
                 }
 
                 // Number and DateTime fields also keep a typed copy of the text; on a parse
                 // failure the copy is cleared and an error is added under the same key, creating
                 // the ModelState entry if Validate added none.
-                if (element.DataFormat == Telnoren.Commerce.DataFormat.Number)
+                if (customField.DataFormat == Telnoren.Commerce.DataFormat.Number)
                 {
-                    decimal nv;
-                    if (decimal.TryParse(fieldValueEntity.Value, out nv))
+                    decimal number;
+                    if (decimal.TryParse(fieldValueEntity.Value, out number))
                     {
-                        fieldValueEntity.NumberValue = nv;
+                        fieldValueEntity.NumberValue = number;
                     }
                     else
                     {
@@ -138,7 +138,7 @@ namespace Telnoren.Web.Areas.Commerce.Binders
                         bindingContext.ModelState[fieldNameKey].Errors.Add(fieldValueEntity.Value + " is an invalid numeric string".Localize());
                     }
                 }
-                else if (element.DataFormat == Telnoren.Commerce.DataFormat.DateTime)
+                else if (customField.DataFormat == Telnoren.Commerce.DataFormat.DateTime)
                 {
                     DateTime dtValue;
                     if (DateTime.TryParse(fieldValueEntity.Value, out dtValue))
@@ -158,26 +158,26 @@ namespace Telnoren.Web.Areas.Commerce.Binders
                     }
                 }
 
-                ret.ProductCustomFields.Add(fieldValueEntity);
+                product.ProductCustomFields.Add(fieldValueEntity);
                 i++;
             }
 
             var saleItems = new List<ISaleItem>();
             // "SaleItems.index" holds the comma-separated row keys posted by the form, e.g.
             // "0,3,7", so rows need not be numbered in a row without gaps.
-            var saleItemIndexes = context["SaleItems.index"];
+            var saleItemIndexes = form["SaleItems.index"];
             if (saleItemIndexes != null)
             {
                 foreach (var saleItemIndex in saleItemIndexes.Split(','))
                 {
                     var saleItemKeyPrefix = "SaleItems[" + saleItemIndex + "]";
                     var saleItem = Telnoren.IoC.ObjectContainer.CreateInstance<ISaleItem>();
-                    saleItem.Id = int.Parse(context[saleItemKeyPrefix + ".Id"]);
-                    saleItem.SKU = context[saleItemKeyPrefix + ".SKU"];
+                    saleItem.Id = int.Parse(form[saleItemKeyPrefix + ".Id"]);
+                    saleItem.SKU = form[saleItemKeyPrefix + ".SKU"];
                     decimal purchasePrice;
                     // Blank or unparseable prices, stock and delivery days become zero rather than
                     // model errors.
-                    if (decimal.TryParse(context[saleItemKeyPrefix + ".PurchasePrice"], out purchasePrice))
+                    if (decimal.TryParse(form[saleItemKeyPrefix + ".PurchasePrice"], out purchasePrice))
                     {
                         saleItem.PurchasePrice = purchasePrice;
                     }
@@ -187,7 +187,7 @@ namespace Telnoren.Web.Areas.Commerce.Binders
                     }
 
                     decimal retailPrice;
-                    if (decimal.TryParse(context[saleItemKeyPrefix + ".RetailPrice"], out retailPrice))
+                    if (decimal.TryParse(form[saleItemKeyPrefix + ".RetailPrice"], out retailPrice))
                     {
                         saleItem.RetailPrice = retailPrice;
                     }
@@ -197,7 +197,7 @@ namespace Telnoren.Web.Areas.Commerce.Binders
                     }
 
                     int stock;
-                    if (int.TryParse(context[saleItemKeyPrefix + ".Stock"], out stock))
+                    if (int.TryParse(form[saleItemKeyPrefix + ".Stock"], out stock))
                     {
                         saleItem.Stock = stock;
                     }
@@ -207,7 +207,7 @@ namespace Telnoren.Web.Areas.Commerce.Binders
                     }
 
                     int deliveryDays;
-                    if (int.TryParse(context[saleItemKeyPrefix + ".DeliveryDays"], out deliveryDays))
+                    if (int.TryParse(form[saleItemKeyPrefix + ".DeliveryDays"], out deliveryDays))
                     {
                         saleItem.DeliveryDays = deliveryDays;
                     }
@@ -216,18 +216,18 @@ namespace Telnoren.Web.Areas.Commerce.Binders
                         saleItem.DeliveryDays = 0;
                     }
 
-                    var productAttributes = new List<IProductVariation>();
-                    saleItem.ProductVariations = productAttributes;
+                    var productVariations = new List<IProductVariation>();
+                    saleItem.ProductVariations = productVariations;
 
-                    var productVariationIndexes = context[saleItemKeyPrefix + ".ProductVariations.index"];
+                    var productVariationIndexes = form[saleItemKeyPrefix + ".ProductVariations.index"];
                     if (productVariationIndexes != null)
                     {
                         foreach (var varIdx in productVariationIndexes.Split(','))
                         {
                             var productVariation = Telnoren.IoC.ObjectContainer.CreateInstance<IProductVariation>();
-                            var productAttrKeyPrefix = saleItemKeyPrefix + ".ProductVariations[" + varIdx + "]";
-                            productVariation.Id = int.Parse(context[productAttrKeyPrefix + ".Id"]);
-                            productVariation.Value = context[productAttrKeyPrefix + ".Value"];
+                            var productVariationKeyPrefix = saleItemKeyPrefix + ".ProductVariations[" + varIdx + "]";
+                            productVariation.Id = int.Parse(form[productVariationKeyPrefix + ".Id"]);
+                            productVariation.Value = form[productVariationKeyPrefix + ".Value"];
                             DateTime dtValue;
                             // A variation value is tried as both a date and a number, since its
                             // format is not known here; either typed copy stays null when that
@@ -241,10 +241,10 @@ namespace Telnoren.Web.Areas.Commerce.Binders
                                 productVariation.DateTimeValue = null;
                             }
 
-                            decimal nv;
-                            if (decimal.TryParse(productVariation.Value, out nv))
+                            decimal number;
+                            if (decimal.TryParse(productVariation.Value, out number))
                             {
-                                productVariation.NumberValue = nv;
+                                productVariation.NumberValue = number;
                             }
                             else
                             {
@@ -254,7 +254,7 @@ namespace Telnoren.Web.Areas.Commerce.Binders
                             var variation = Telnoren.IoC.ObjectContainer.CreateInstance<IVariation>();
                             // Each variation row must post numeric Id and Variation.Id values, or
                             // int.Parse throws.
-                            variation.Id = int.Parse(context[productAttrKeyPrefix + ".Variation.Id"]);
+                            variation.Id = int.Parse(form[productVariationKeyPrefix + ".Variation.Id"]);
                             productVariation.Variation = variation;
                             saleItem.ProductVariations.Add(productVariation);
                         }
@@ -264,30 +264,30 @@ namespace Telnoren.Web.Areas.Commerce.Binders
                 }
             }
 
-            ret.SaleItems = saleItems;
+            product.SaleItems = saleItems;
 
             var productImages = new List<IProductImage>();
             // Always set, even with no images posted, so callers get an empty list rather than
             // null.
-            ret.ProductImages = productImages;
+            product.ProductImages = productImages;
 
-            var imageIndexes = context["ProductImages.index"];
+            var imageIndexes = form["ProductImages.index"];
             if (imageIndexes != null)
             {
                 foreach (var imageIdx in imageIndexes.Split(','))
                 {
                     var image = Telnoren.IoC.ObjectContainer.CreateInstance<IProductImage>();
                     var imageKeyPrefix = "ProductImages[" + imageIdx + "]";
-                    image.Id = int.Parse(context[imageKeyPrefix + ".Id"]);
-                    image.Name = context[imageKeyPrefix + ".Name"];
+                    image.Id = int.Parse(form[imageKeyPrefix + ".Id"]);
+                    image.Name = form[imageKeyPrefix + ".Name"];
                     // bool.Parse accepts only "True" or "False" (any case); a missing or other
                     // value throws.
-                    image.CoverImage = bool.Parse(context[imageKeyPrefix + ".CoverImage"]);
-                    ret.ProductImages.Add(image);
+                    image.CoverImage = bool.Parse(form[imageKeyPrefix + ".CoverImage"]);
+                    product.ProductImages.Add(image);
                 }
             }
 
-            return ret;
+            return product;
         }
     }
 }
