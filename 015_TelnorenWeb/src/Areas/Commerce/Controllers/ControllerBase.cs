@@ -23,10 +23,10 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
         /// </summary>
         protected virtual ActionResult RedirectToIndex()
         {
-            var rvd = ControllerContext.RequestContext.AllRouteValues();
+            var routeValues = ControllerContext.RequestContext.AllRouteValues();
             // Add throws if a value named Area is already present among the route values.
-            rvd.Add("Area", "Commerce");
-            return RedirectToAction("Index", rvd);
+            routeValues.Add("Area", "Commerce");
+            return RedirectToAction("Index", routeValues);
         }
 
         /// <summary>

@@ -98,10 +98,10 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
                 .QueryCountries(Actor)
                 .ToSelectableList(order.InvoiceCountry);
 
-            var action = Request.Url.ToString();
+            var currentUrl = Request.Url.ToString();
             if (order.Customer != null)
             {
-                ViewData["customer_view_action"] = Url.Action("Edit", "Customer", new { id = order.Customer.Id, returnUrl = action });
+                ViewData["customer_view_action"] = Url.Action("Edit", "Customer", new { id = order.Customer.Id, returnUrl = currentUrl });
             }
             else
             {

@@ -15,15 +15,15 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
 
         public ActionResult Index(int? page, int? pageSize)
         {
-            var p = page ?? 1;
-            var ps = pageSize ?? Configuration.PageSize;
+            var pageIndex = page ?? 1;
+            var size = pageSize ?? Configuration.PageSize;
 
             var query = Products.VistorBehavior.QueryProductReviews(Actor).OrderByDescending(i => i.Id);
 
             ViewData["delete_action"] = Url.Action<ProductReviewController>(i => i.Delete(null));
             ViewData["publish_action"] = Url.Action<ProductReviewController>(i => i.Publish(UrlParameter<int>.Empty));
 
-            ViewData["Pager"] = PagerModelBuilder.BuildPagerModel(query, Url.Action<ProductReviewController>(i => i.Index(null, null)), p, ps);
+            ViewData["Pager"] = PagerModelBuilder.BuildPagerModel(query, Url.Action<ProductReviewController>(i => i.Index(null, null)), pageIndex, size);
             // Passed as returnUrl so the customer edit page can return to this list.
             var url = Request.Url.ToString();
             var urls = new
@@ -34,7 +34,7 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
 
             // Skip is based on a 1-based page number. Page 3 with size 20 skips 40 reviews and
             // takes the next 20.
-            ViewData["Reviews"] = query.Skip((p - 1) * ps).Take(ps).Select(i => new
+            ViewData["Reviews"] = query.Skip((pageIndex - 1) * size).Take(size).Select(i => new
             {
                 i.Id,
                 i.IsPublished,

@@ -17,10 +17,10 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
         {
             // Newest tickets first; the pager and the page slice are both taken from this one
             // ordered query.
-            var t = Telnoren.Commerce.Contexts.SupportTickets.VistorBehavior
+            var tickets = Telnoren.Commerce.Contexts.SupportTickets.VistorBehavior
                 .QuerySupportTickets(Actor).OrderByDescending(i => i.Id);
 
-            ViewData["Pager"] = Telnoren.Commerce.PagerModelBuilder.BuildPagerModel(t,
+            ViewData["Pager"] = Telnoren.Commerce.PagerModelBuilder.BuildPagerModel(tickets,
                 Url.Action<SupportTicketController>(i => i.Index(null, null)),
                 page ?? 1,
                 pagesize?? Configuration.PageSize);
@@ -34,7 +34,7 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
             // Builds one link with -1 as the id, then swaps in each ticket id per row. Replace
             // acts on every "-1" in the URL, not only the id.
             var viewUrl = Url.Action<SupportTicketController>(i => i.Edit(-1));
-            var items = t.Skip(skip)
+            var items = tickets.Skip(skip)
                 .Take(take)
                 .Select(i => new SupportTicketViewModel
                 {
@@ -54,10 +54,10 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
         public ActionResult Edit(int id)
         {
             // Only tickets visible to this actor are found; an unknown or hidden id is not found.
-            var t = Telnoren.Commerce.Contexts.SupportTickets.VistorBehavior
+            var ticket = Telnoren.Commerce.Contexts.SupportTickets.VistorBehavior
                 .QuerySupportTickets(Actor).Where(i => i.Id == id)
                 .FirstOrDefault();
-            if (t == null)
+            if (ticket == null)
             {
                 return this.HttpNotFound();
             }
@@ -65,29 +65,29 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
             ViewData["changestatus_action"] = Url.Action<SupportTicketController>(i => i.ChangeStatus(id, UrlParameter<SupportStatus>.Empty));
             ViewData["reply_add_action"] = Url.Action<SupportTicketController>(i => i.AddReply(id, null));
             ViewData["index_action"] = Url.Action<SupportTicketController>(i => i.Index(null, null));      
-            ViewData["Status"] = t.Status.ToSelectableList();
+            ViewData["Status"] = ticket.Status.ToSelectableList();
 
-            return View(t);
+            return View(ticket);
         }
 
 
         [HttpPost]
         public ActionResult ChangeStatus(int id, SupportStatus status)
         {
-            var t = Telnoren.Commerce.Contexts.SupportTickets.VistorBehavior
+            var ticket = Telnoren.Commerce.Contexts.SupportTickets.VistorBehavior
                 .QuerySupportTickets(Actor).Where(i => i.Id == id)
                 .FirstOrDefault();
-            if (t == null)
+            if (ticket == null)
             {
                 return Json(new { Errors = "The support ticket cannot be found.".Localize() });
             }
             // Saves only when the status really changes, so posting the same status writes
             // nothing.
-            if (t.Status != status)
+            if (ticket.Status != status)
             {
-                t.Status = status;
+                ticket.Status = status;
                 Telnoren.Commerce.Contexts.SupportTickets
-                    .EditorBehavior.Put(Actor, t);
+                    .EditorBehavior.Put(Actor, ticket);
             }
 
             return Json(true);
@@ -98,11 +98,11 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
         {
             if (ModelState.IsValid)
             {
-                var t = Telnoren.Commerce.Contexts.SupportTickets.VistorBehavior
+                var ticket = Telnoren.Commerce.Contexts.SupportTickets.VistorBehavior
                 .QuerySupportTickets(Actor)
                 .Where(i => i.Id == supportId)
                 .FirstOrDefault();
-                if (t == null)
+                if (ticket == null)
                 {
                     return Json(new { Errors = "The support ticket cannot be found.".Localize() });
                 }
@@ -113,9 +113,9 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
                 // Local server time, not UTC.
                 reply.CreateDate = DateTime.Now;
                 // The reply is saved by putting the whole ticket, not the reply on its own.
-                t.SupportReplies.Add(reply);
+                ticket.SupportReplies.Add(reply);
                 Telnoren.Commerce.Contexts.SupportTickets
-                    .EditorBehavior.Put(Actor, t);
+                    .EditorBehavior.Put(Actor, ticket);
 
                 return Json(true);
             }
