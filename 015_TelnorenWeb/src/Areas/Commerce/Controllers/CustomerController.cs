@@ -110,7 +110,7 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
             ViewData["Orders"] = GetOrders(customer, 1).SerializeToJson();
             // Orders are shown two per page, matching the page size in GetOrders. For example, 5
             // orders give Ceiling(5 / 2.0) = 3 pages, and 0 orders give 0 pages.
-            ViewData["PageCount"] = (int)Math.Ceiling(customer.Orders.Count() / (double)2);
+            ViewData["PageCount"] = (int)Math.Ceiling(customer.Orders.Count() / 2.0);
             ViewData["EditMode"] = true;
 
             return View(customer);

@@ -23,11 +23,11 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
 
         public virtual ActionResult Upload(string folder, bool isOverwrite)
         {
-            Image defaultImage = null;
+            Image originalImage = null;
             try
             {
-                defaultImage = ReadImage(Request.Files["Filedata"]);
-                var extension = ImageManager.GetExtension(defaultImage, Request.Files["Filedata"].FileName);
+                originalImage = ReadImage(Request.Files["Filedata"]);
+                var extension = ImageManager.GetExtension(originalImage, Request.Files["Filedata"].FileName);
                 var name = Request.Form["Name"];
 
                 var serviceHost = new ServiceHost();
@@ -40,33 +40,33 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
                 }
 
                 // Save original image
-                var originalImagePath = SaveImage(defaultImage, name, extension, destinationFolderPath, isOverwrite);
+                var originalImagePath = SaveImage(originalImage, name, extension, destinationFolderPath, isOverwrite);
 
                 // Save thumbnail image
                 var thumbnailImageWidth = (int)shopSetting.ImageSettings.Thumbnail.Width;
                 var thumbnailImageHeight = (int)shopSetting.ImageSettings.Thumbnail.Height;
-                var thumbnailImage = ScaleImage(defaultImage, thumbnailImageWidth, thumbnailImageHeight);
+                var thumbnailImage = ScaleImage(originalImage, thumbnailImageWidth, thumbnailImageHeight);
                 var thumbnailImagePath = SaveImage(thumbnailImage, name, extension, Path.Combine(destinationFolderPath, shopSetting.ImageSettings.Thumbnail.Name), isOverwrite);
                 thumbnailImage.Dispose();
 
                 // Save detail image
                 var detailImageWidth = (int)shopSetting.ImageSettings.Detail.Width;
                 var detailImageHeight = (int)shopSetting.ImageSettings.Detail.Height;
-                var detailImage = ScaleImage(defaultImage, detailImageWidth, detailImageHeight);
+                var detailImage = ScaleImage(originalImage, detailImageWidth, detailImageHeight);
                 var detailImagePath = SaveImage(detailImage, name, extension, Path.Combine(destinationFolderPath, shopSetting.ImageSettings.Detail.Name), isOverwrite);
                 detailImage.Dispose();
 
                 // Save list image
                 var listImageWidth = (int)shopSetting.ImageSettings.List.Width;
                 var listImageHeight = (int)shopSetting.ImageSettings.List.Height;
-                var listImage = ScaleImage(defaultImage, listImageWidth, listImageHeight);
+                var listImage = ScaleImage(originalImage, listImageWidth, listImageHeight);
                 var listImagePath = SaveImage(listImage, name, extension, Path.Combine(destinationFolderPath, shopSetting.ImageSettings.List.Name), isOverwrite);
                 listImage.Dispose();
 
                 // Save cart image
                 var cartImageWidth = (int)shopSetting.ImageSettings.Cart.Width;
                 var cartImageHeight = (int)shopSetting.ImageSettings.Cart.Height;
-                var cartImage = ScaleImage(defaultImage, cartImageWidth, cartImageHeight);
+                var cartImage = ScaleImage(originalImage, cartImageWidth, cartImageHeight);
                 var cartImagePath = SaveImage(cartImage, name, extension, Path.Combine(destinationFolderPath, shopSetting.ImageSettings.Cart.Name), isOverwrite);
                 cartImage.Dispose();
 
@@ -75,7 +75,7 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
 
                 foreach (var size in customSizes)
                 {
-                    var image = ScaleImage(defaultImage, (int)size.Width, (int)size.Height);
+                    var image = ScaleImage(originalImage, (int)size.Width, (int)size.Height);
                     SaveImage(image, name, extension, Path.Combine(destinationFolderPath, size.Name), isOverwrite);
                     image.Dispose();
                 }
@@ -94,17 +94,17 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
             }
             finally
             {
-                if (defaultImage != null)
+                if (originalImage != null)
                 {
-                    defaultImage.Dispose();
+                    originalImage.Dispose();
                 }
             }
         }
 
         private Image ScaleImage(Image source, int width, int height)
         {
-            var result = (Bitmap)null;
-            var canvas = (Graphics)null;
+            Bitmap result = null;
+            Graphics canvas = null;
 
             var sourceWidth = source.Width;
             var sourceHeight = source.Height;
@@ -149,7 +149,7 @@ namespace Telnoren.Web.Areas.Commerce.Controllers
             canvas.DrawImage(source, x, y, resizedWidth, resizedHeight);
             canvas.Dispose();
 
-            return (Image)result;
+            return result;
         }
 
         private Image ReadImage(HttpPostedFileBase file)
