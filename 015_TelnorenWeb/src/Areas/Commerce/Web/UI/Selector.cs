@@ -43,9 +43,7 @@ namespace Telnoren.Web.Areas.Commerce.Web.UI
                 list.AddRange(BuildSelectListItems(category, selecteds, "·"));
             }
 
-            var html = htmlHelper.DropDownList(name, list, htmlAttributes);
-
-            return html;
+            return htmlHelper.DropDownList(name, list, htmlAttributes);
         }
 
         [Obsolete]
@@ -73,9 +71,7 @@ namespace Telnoren.Web.Areas.Commerce.Web.UI
                 list.AddRange(BuildSelectListItems(category, selecteds, "·"));
             }
 
-            MvcHtmlString result = htmlHelper.DropDownListFor(expression, list);
-
-            return result;
+            return htmlHelper.DropDownListFor(expression, list);
         }
 
         [Obsolete]
@@ -121,15 +117,11 @@ namespace Telnoren.Web.Areas.Commerce.Web.UI
 
             var multiSelectList = htmlHelper.DropDownList(name, list, new { multiple = "multiple"});
 
-            var serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
-
             // The script finds the list by '#' + name, so it relies on the rendered id equalling
             // the name. The page must also load the dropdownchecklist plugin.
             var jquerySelectAll = string.Format("<script type=text/javascript>$(document).ready(function(){{$('#{0}').dropdownchecklist(); }})</script>", name);
 
-            var result = MvcHtmlString.Create(multiSelectList.ToHtmlString() + jquerySelectAll);
-
-            return result;
+            return MvcHtmlString.Create(multiSelectList.ToHtmlString() + jquerySelectAll);
         }
 
         /// <summary>
@@ -165,13 +157,13 @@ namespace Telnoren.Web.Areas.Commerce.Web.UI
             bool allowNull = false)
         {
             var host = new ServiceHost();
-            var q = host.QueryBrands().OrderBy(i => i.Name).ToList();
+            var brands = host.QueryBrands().OrderBy(i => i.Name).ToList();
 
             // -1 stands for "no brand", so no item is marked when selected is null.
             int selectedId = (selected == null) ? -1 : selected.Id;
 
             List<SelectListItem> list = new List<SelectListItem>();
-            foreach (var item in q)
+            foreach (var item in brands)
             {
                 list.Add(new SelectListItem
                 {
@@ -191,9 +183,7 @@ namespace Telnoren.Web.Areas.Commerce.Web.UI
                 });
             }
 
-            var result = html.DropDownList(name, list, htmlAttributes);
-
-            return result;
+            return html.DropDownList(name, list, htmlAttributes);
         }
 
         [Obsolete]
@@ -212,11 +202,11 @@ namespace Telnoren.Web.Areas.Commerce.Web.UI
             var script = @"<script type=text/javascript>$.fn.validationrule.defaults.validators = [";
             List<string> json = new List<string>();
 
-            foreach (var v in validators)
+            foreach (var validator in validators)
             {
                 // Each validator becomes one JSON object. Two validators give "[{..}, {..}]", and
                 // none gives "[]".
-                json.Add(serializer.Serialize(new { Name = v.Name, Parameters = v.GetParameters() }));
+                json.Add(serializer.Serialize(new { Name = validator.Name, Parameters = validator.GetParameters() }));
             }
 
             script += string.Join(", ", json.ToArray());
@@ -232,11 +222,11 @@ namespace Telnoren.Web.Areas.Commerce.Web.UI
         {
             // The bound string holds the promotion's Name, while HeadLine is only the visible
             // text.
-            var params1 = from i in ObjectContainer.CreateInstances<Telnoren.Commerce.AddIn.IPromotion>(null)
+            var promotions = from i in ObjectContainer.CreateInstances<Telnoren.Commerce.AddIn.IPromotion>(null)
                           select new { Name = i.Name, HeadLine = i.HeadLine };
 
 
-            return html.DropDownListFor(expression, new SelectList(params1, "Name", "HeadLine"), htmlAttributes);
+            return html.DropDownListFor(expression, new SelectList(promotions, "Name", "HeadLine"), htmlAttributes);
         }
 
         [Obsolete]
@@ -266,25 +256,21 @@ namespace Telnoren.Web.Areas.Commerce.Web.UI
             var query = host.QueryProductTypes().Where(i => i.IsEnable).OrderBy(i => i.Name);
 
             List<SelectListItem> list = new List<SelectListItem>();
-            foreach (var c in query)
+            foreach (var productType in query)
             {
                 var item = new SelectListItem();
-                item.Value = c.Id.ToString();
-                item.Text = c.Name;
+                item.Value = productType.Id.ToString();
+                item.Text = productType.Name;
                 // selecteds must not be null, because Any throws on a null source.
-                item.Selected = selecteds.Any(n => n.Id == c.Id);
+                item.Selected = selecteds.Any(n => n.Id == productType.Id);
                 list.Add(item);
             }
 
             var multiSelectList = htmlHelper.DropDownList(name, list, new { multiple = "multiple" });
 
-            var serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
-
             var jquerySelectAll = string.Format("<script type=text/javascript>$(document).ready(function(){{$('#{0}').dropdownchecklist(); }})</script>", name);
 
-            var result = MvcHtmlString.Create(multiSelectList.ToHtmlString() + jquerySelectAll);
-
-            return result;
+            return MvcHtmlString.Create(multiSelectList.ToHtmlString() + jquerySelectAll);
         }
 
         [Obsolete]
@@ -307,9 +293,9 @@ namespace Telnoren.Web.Areas.Commerce.Web.UI
             // Countries are matched by CountryCode, which is also the posted value.
             var selectedCode = (selected == null) ? "" : selected.CountryCode;
 
-            var q = host.QueryCountries().OrderBy(i => i.CountryName);
+            var countries = host.QueryCountries().OrderBy(i => i.CountryName);
 
-            var list = q.Select(i => new SelectListItem
+            var list = countries.Select(i => new SelectListItem
                 {
                     Value = i.CountryCode,
                     Text = i.CountryName,
