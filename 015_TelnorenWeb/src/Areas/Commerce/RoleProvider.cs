@@ -28,7 +28,7 @@ namespace Telnoren.Web.Areas.Commerce
                 {
                     var administrator = ObjectContainer.CreateInstance<Telnoren.Commerce.IAdministrator>(null);
                     administrator.UserName = username;
-                    ((Telnoren.Commerce.IEditor)client).Post(administrator);
+                    client.Post(administrator);
                 }
                 if (roleNames.Contains(Roles.Customer))
                 {
@@ -70,14 +70,14 @@ namespace Telnoren.Web.Areas.Commerce
             {
                 // Matching is a case-sensitive substring test, so an empty usernameToMatch returns
                 // every administrator.
-                return ((Telnoren.Commerce.IEditor)client).QueryAdministrators()
+                return client.QueryAdministrators()
                     .Where(i => i.UserName.Contains(usernameToMatch))
                     .Select(i => i.UserName)
                     .ToArray();
             }
             else if (roleName == Roles.Customer)
             {
-                return ((Telnoren.Commerce.IVistor)client)
+                return client
                     .QueryCustomers()
                     .Where(i => i.UserName.Contains(usernameToMatch))
                     .Select(i => i.UserName)
@@ -97,11 +97,11 @@ namespace Telnoren.Web.Areas.Commerce
             var client = new Telnoren.Commerce.ServiceHost();
             var roles = new List<string>();
             // Both checks run independently, so a user held in both record sets gets both roles.
-            if (((Telnoren.Commerce.IEditor)client).QueryAdministrators().Any(i => i.UserName ==username))
+            if (client.QueryAdministrators().Any(i => i.UserName ==username))
             {
                 roles.Add(Roles.Administrator);
             }
-            if (((Telnoren.Commerce.IVistor)client).QueryCustomers().Any(i => i.UserName == username))
+            if (client.QueryCustomers().Any(i => i.UserName == username))
             {
                 roles.Add(Roles.Customer);
             }
@@ -114,11 +114,11 @@ namespace Telnoren.Web.Areas.Commerce
             // Roles are compared by exact, case-sensitive string equality.
             if (roleName == Roles.Administrator)
             {
-                return ((Telnoren.Commerce.IEditor)client).QueryAdministrators().Select(i => i.UserName).ToArray();
+                return client.QueryAdministrators().Select(i => i.UserName).ToArray();
             }
             else if (roleName == Roles.Customer)
             {
-                return ((Telnoren.Commerce.IVistor)client).QueryCustomers().Select(i => i.UserName).ToArray();
+                return client.QueryCustomers().Select(i => i.UserName).ToArray();
             }
             return new string[0];
         }
@@ -129,11 +129,11 @@ namespace Telnoren.Web.Areas.Commerce
 
             if (roleName == Roles.Administrator)
             {
-                return ((Telnoren.Commerce.IEditor)client).QueryAdministrators().Any(i => i.UserName == username);
+                return client.QueryAdministrators().Any(i => i.UserName == username);
             }
             else if (roleName == Roles.Customer)
             {
-                return ((Telnoren.Commerce.IVistor)client).QueryCustomers().Any(i => i.UserName == username);
+                return client.QueryCustomers().Any(i => i.UserName == username);
             }
             return false;
         }
@@ -150,7 +150,7 @@ namespace Telnoren.Web.Areas.Commerce
                 {
                     var administrator = ObjectContainer.CreateInstance<Telnoren.Commerce.IAdministrator>(null);
                     administrator.UserName = username;
-                    ((Telnoren.Commerce.IEditor)client).Delete(administrator);
+                    client.Delete(administrator);
                 }
                 if (roleNames.Contains(Roles.Customer))
                 {

@@ -93,7 +93,7 @@ namespace Telnoren.Web.Areas.Commerce.Web.UI
                     if (this._SubMenus == null)
                     {
                         //children
-                        var children = Category == null ? Telnoren.Commerce.Contexts.Categories.VistorBehavior.QueryCategories((IVistor)Host).Where(i => i.Parent == null) : Category.Children;
+                        var children = Category == null ? Telnoren.Commerce.Contexts.Categories.VistorBehavior.QueryCategories(Host).Where(i => i.Parent == null) : Category.Children;
 
                         this._SubMenus = children.OrderBy(i => i.Name).Select(i => new CategoryMenuItem()
                         {
@@ -129,7 +129,7 @@ namespace Telnoren.Web.Areas.Commerce.Web.UI
                     {
                         // Queried lazily, so brands are only loaded when the Brands branch is
                         // expanded.
-                        _SubMenus = Telnoren.Commerce.Contexts.Brands.VistorBehavior.QueryBrands((IVistor)Host).OrderBy(i => i.Name).Select(i => new MenuItem()
+                        _SubMenus = Telnoren.Commerce.Contexts.Brands.VistorBehavior.QueryBrands(Host).OrderBy(i => i.Name).Select(i => new MenuItem()
                         {
                             Name = "/commerce/products/brands/" + i.Id.ToString() + "/products",
                             Text = i.Name + "(" + i.Products.Count() + ")",
