@@ -53,7 +53,7 @@ load_database() {
     for f in stubs/SqlServerOnPostgres/compat.sql \
              010_TelnorenCommerceRepositories/Schema/schema.sql \
              stubs/Telnoren.Framework/connect.sql \
-             Telnoren.Commerce.Payments.PayPal/Schema/schema.sql Telnoren.Commerce.Promotions.Cashback/Schema/schema.sql Telnoren.Commerce.Promotions.DiscountByCategory/Schema/schema.sql 009_*/Schema/schema.sql \
+             Telnoren.Commerce.Payments.PayPal/Schema/schema.sql Telnoren.Commerce.Promotions.Cashback/Schema/schema.sql Telnoren.Commerce.Promotions.DiscountByCategory/Schema/schema.sql Telnoren.Commerce.Promotions.DiscountByProduct/Schema/schema.sql \
              010_TelnorenCommerceRepositories/Schema/seed.sql; do
         if [ -f "$f" ] && ! psql_db "$DB_NAME" -f "$f"; then
             # Leave no half-loaded database behind: the next start loads it again.
