@@ -51,10 +51,13 @@ load_database() {
     psql_db postgres -c "CREATE DATABASE \"$DB_NAME\" ENCODING 'UTF8' TEMPLATE template0"
     psql_db "$DB_NAME" -c "CREATE SCHEMA dbo" -c "ALTER DATABASE \"$DB_NAME\" SET search_path = dbo, public"
     for f in stubs/SqlServerOnPostgres/compat.sql \
-             010_TelnorenCommerceRepositories/Schema/schema.sql \
+             Telnoren.Commerce.Repositories/Schema/schema.sql \
              stubs/Telnoren.Framework/connect.sql \
-             Telnoren.Commerce.Payments.PayPal/Schema/schema.sql Telnoren.Commerce.Promotions.Cashback/Schema/schema.sql Telnoren.Commerce.Promotions.DiscountByCategory/Schema/schema.sql Telnoren.Commerce.Promotions.DiscountByProduct/Schema/schema.sql \
-             010_TelnorenCommerceRepositories/Schema/seed.sql; do
+             Telnoren.Commerce.Payments.PayPal/Schema/schema.sql \
+             Telnoren.Commerce.Promotions.Cashback/Schema/schema.sql \
+             Telnoren.Commerce.Promotions.DiscountByCategory/Schema/schema.sql \
+             Telnoren.Commerce.Promotions.DiscountByProduct/Schema/schema.sql \
+             Telnoren.Commerce.Repositories/Schema/seed.sql; do
         if [ -f "$f" ] && ! psql_db "$DB_NAME" -f "$f"; then
             # Leave no half-loaded database behind: the next start loads it again.
             psql_db postgres -c "DROP DATABASE \"$DB_NAME\" WITH (FORCE)"
