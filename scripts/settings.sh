@@ -4,5 +4,5 @@ DB_PORT="${DB_PORT:-5544}"
 DB_NAME="${DB_NAME:-telnoren}"
 WEB_PORT="${WEB_PORT:-8088}"
 FASTCGI_PORT="${FASTCGI_PORT:-9088}"
-# The PayPal stand-in (stubs/PayPalStandIn); 015_TelnorenWeb/Web.config's PayPal.Sandbox* name the same port.
+# The PayPal stand-in (stubs/PayPalStandIn); Telnoren.Web/Web.config's PayPal.Sandbox* name the same port.
 PAYPAL_PORT=5590

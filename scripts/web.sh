@@ -1,17 +1,17 @@
 #!/bin/sh
-# The web shop (015_TelnorenWeb): nginx in front of fastcgi-mono-server4, with the database.
+# The web shop (Telnoren.Web): nginx in front of fastcgi-mono-server4, with the database.
 #   ./scripts/web.sh start   start PostgreSQL (scripts/db.sh), the application server, nginx and
 #                            the PayPal stand-in (stubs/PayPalStandIn, on 127.0.0.1:$PAYPAL_PORT);
 #                            the shop answers on http://127.0.0.1:$WEB_PORT/
 #   ./scripts/web.sh stop    stop the PayPal stand-in, nginx, the application server and PostgreSQL
-# Build the site first (dotnet build Telnoren.slnx): the site is the folder 015_TelnorenWeb with
+# Build the site first (dotnet build Telnoren.slnx): the site is the folder Telnoren.Web with
 # its bin/. Config, pid files and logs live under run/web (ports in scripts/settings.sh).
 set -e
 ROOT="$(cd "$(dirname "$0")/.." && pwd)"
 cd "$ROOT"
 . scripts/settings.sh
 
-SITE="$ROOT/015_TelnorenWeb"
+SITE="$ROOT/Telnoren.Web"
 RUN="$ROOT/run/web"
 NGINX_CONF="$RUN/nginx.conf"
 MONO_PID="$RUN/fastcgi.pid"

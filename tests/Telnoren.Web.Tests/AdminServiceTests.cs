@@ -55,8 +55,8 @@ namespace Telnoren.Web.Tests
             var answer = admin.Post("/commerce/Image/Upload?folder=brand&isOverwrite=false", form()).Html;
             var thumbnail = Regex.Match(answer, "\"ThumbnailPath\":\"([^\"]*)\"").Groups[1].Value;
             Assert.EndsWith("/images/brand/" + thumbnail.Split('/')[3] + "/" + name + ".png", thumbnail);
-            Assert.True(File.Exists(Path.Combine(Site.Root, "015_TelnorenWeb", "images", "brand", name + ".png")));
-            Assert.True(File.Exists(Path.Combine(Site.Root, "015_TelnorenWeb" + thumbnail.Replace('/', Path.DirectorySeparatorChar))));
+            Assert.True(File.Exists(Path.Combine(Site.Root, "Telnoren.Web", "images", "brand", name + ".png")));
+            Assert.True(File.Exists(Path.Combine(Site.Root, "Telnoren.Web" + thumbnail.Replace('/', Path.DirectorySeparatorChar))));
 
             // A file named otherwise is stored under its image format's extension.
             var named = admin.Post("/commerce/Image/Upload?folder=brand&isOverwrite=false",
