@@ -12,7 +12,7 @@ using Xunit;
 namespace Telnoren.Commerce.Tests
 {
     /// <summary>
-    /// The promotion add-ins (007 cashback, 008 discount by category, 009 discount by product),
+    /// The promotion add-ins (cashback, discount by category, discount by product),
     /// found by MEF and run by the cart calculator. Rules are made through the rule repository,
     /// their settings stored in the add-ins' own tables; each test removes its rules again, as the
     /// rule screen does, so that no other cart meets them.

@@ -5,7 +5,7 @@ using Xunit;
 namespace Telnoren.Web.Tests
 {
     /// <summary>
-    /// The PayPal plug-in (006) against the PayPal stand-in that scripts/web.sh starts: Pay, the
+    /// The PayPal plug-in against the PayPal stand-in that scripts/web.sh starts: Pay, the
     /// buyer's approval page, the IPN and its validation.
     /// </summary>
     [Collection(Site.Name)]

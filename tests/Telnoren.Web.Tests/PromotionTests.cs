@@ -4,7 +4,7 @@ using Xunit;
 namespace Telnoren.Web.Tests
 {
     /// <summary>
-    /// The promotion add-ins (007-009) set up from the admin's rule screens and seen in a cart.
+    /// The promotion add-ins set up from the admin's rule screens and seen in a cart.
     /// </summary>
     [Collection(Site.Name)]
     public class PromotionTests
